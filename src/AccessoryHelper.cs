@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AccessoryHelper : MonoBehaviour {
+	
+	public GameObject sittingAccessory;	
+	public GameObject standingAccessory;		
+}

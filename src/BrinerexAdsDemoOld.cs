@@ -1,0 +1,5 @@
+using UnityEngine;
+using BrinerexAds;
+
+public class BrinerexAdsDemoOld : MonoBehaviour {
+}
