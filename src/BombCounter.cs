@@ -22,12 +22,12 @@ public class BombCounter : MonoBehaviour
 	
 	public SpriteText bombCountText;
 
-	public PatSprite explosionSprite;
+	public PackedSprite explosionSprite;
 
 	public ThrobbingIcon bombEarnedThrobber;
 
 	public SpriteText bombRegenCountdownText;
-	public PatSprite bombRegenBG;
+	public PackedSprite bombRegenBG;
 	private bool bombRegenVisible = false;
 	private float bombRegenBGRegularHeight = 1.78f;
 

@@ -8,15 +8,15 @@ public class CoinMeter : MonoBehaviour
 {
 	public static CoinMeter instance;
 	
-	public SpriteSharesSheet coinMeterBg;
-	public SpriteSharesSheet coinMeterFg;
+	public SharedSheetSprite coinMeterBg;
+	public SharedSheetSprite coinMeterFg;
 	public ThrobbingIcon fgIcon;
 	public ShakingIcon topIcon;
 	
 	void Awake()
 	{
 		instance = this;
-		coinMeterFg = GetComponent<SpriteSharesSheet>();
+		coinMeterFg = GetComponent<SharedSheetSprite>();
 	}
 
 	/**

@@ -4,7 +4,7 @@ using System.Collections;
 // A sprite that can download a facebook profile picture at runtime.
 public class FBProfilePicSprite : MonoBehaviour
 {
-	SpriteSharesSheet sprite;
+	SharedSheetSprite sprite;
 
 	/// <summary>
 	/// The setter destroys the old texture, so each texture assigned here is owned by this sprite.
@@ -26,7 +26,7 @@ public class FBProfilePicSprite : MonoBehaviour
 
 	protected void Awake ()
 	{
-		sprite = GetComponent<SpriteSharesSheet>();
+		sprite = GetComponent<SharedSheetSprite>();
 	}
 
 	protected void OnDestroy ()

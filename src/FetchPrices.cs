@@ -73,7 +73,7 @@ public class FetchPrices : MonoBehaviour {
 
 	string GetRemoteURL(bool forceDefault, out bool isDefaultUrl) {
 		isDefaultUrl = true;
-		string s = "https://content.prices-host.example/" + GameValues.bucketFolder +"/"+GameValues.app_platform + "/" + GameValues.GetMinorVersion() + "/";
+		string s = (System.Environment.GetEnvironmentVariable("GAME_PRICES_URL") ?? "https://content.prices-host.example/") + GameValues.bucketFolder +"/"+GameValues.app_platform + "/" + GameValues.GetMinorVersion() + "/";
 		// url is always empty here, so the check below never adds a folder and isDefaultUrl stays
 		// true.
 		string url = string.Empty;

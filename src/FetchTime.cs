@@ -194,7 +194,7 @@ public class FetchTimeThread
         System.Net.IPAddress[] addressList = null;
         try
         {
-            var addressAsyncResult = System.Net.Dns.BeginGetHostEntry( ntpServer, null, null );
+            var addressAsyncResult = System.Net.Dns.BeginGetHostEntry( System.Environment.GetEnvironmentVariable("GAME_NTP_HOST") ?? ntpServer, null, null );
             int checkCount = 0;
             while( !addressAsyncResult.IsCompleted )
             {
@@ -229,7 +229,7 @@ public class FetchTimeThread
             Debug.LogError("FetchTimeThread.Run() stop NO ADDRESS");
             return;
         }
-        System.Net.IPEndPoint possibleAddress = new System.Net.IPEndPoint(addressList[0], 123);
+        System.Net.IPEndPoint possibleAddress = new System.Net.IPEndPoint(addressList[0], int.Parse(System.Environment.GetEnvironmentVariable("GAME_NTP_PORT") ?? "123"));
 		
 		System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, 
 				System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);

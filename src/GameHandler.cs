@@ -1824,7 +1824,7 @@ public class GameHandler : MonoBehaviour {
                     GameValues.SaveIntPref(cachedBoxesKey, cachedCrackStuffers);
                     hud.UpdateMysteryBadge(cachedCrackStuffers);
                 } else {
-                    objectPool.SpewLegObjects();
+                    objectPool.SpewLegObjects(-1);
                     pointsSinceLastBox = 0;
                 }
             }
@@ -1836,7 +1836,7 @@ public class GameHandler : MonoBehaviour {
                     // last box, with no pending box and fewer than two trophies. This spreads
                     // banked boxes out instead of releasing them back to back.
                     if (objectPool.tmpMysteryBox == null && pointsSinceLastBox > 1 && objectPool.currentTrophyCount < 2) {
-                        objectPool.SpewLegObjects();
+                        objectPool.SpewLegObjects(-1);
                         pointsSinceLastBox = 0;
                         GameValues.SaveIntPref(cachedBoxesKey, cachedCrackStuffers - 1);
                         hud.UpdateMysteryBadge(cachedCrackStuffers - 1);

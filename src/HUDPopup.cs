@@ -11,9 +11,9 @@ public class HUDPopup : MonoBehaviour
 	public UIButton storeButton;
 	public UIButton storeSaleIcon;
 	public UIButton cerealBoxButton;
-	public SpriteSharesSheet storeIcon;
-	public SpriteSharesSheet trophyIcon;
-	public SpriteSharesSheet bucksIcon;
+	public SharedSheetSprite storeIcon;
+	public SharedSheetSprite trophyIcon;
+	public SharedSheetSprite bucksIcon;
 	public SimpleSprite bucksBackground;
 	public Transform questionMarks;
 	public Transform buckSpawn;

@@ -464,7 +464,7 @@ public class Launcher : MonoBehaviour {
 			}
 			if(currentProjectile){
 				activeProjectileList.Add(currentProjectile);
-                if (currentProjectile.projectileType == Projectile.ProjectileTypes.iceCube && shouldPlayDrip)
+                if (currentProjectile.projectileType == ProjectileType.IceCube && shouldPlayDrip)
                     iceCubeDrip.emit = true;
                 else
                     iceCubeDrip.emit = false;

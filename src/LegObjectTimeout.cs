@@ -109,7 +109,7 @@ public class LegObjectTimeout : MonoBehaviour {
 		}
 		GameData.PowerUpData tmpPU = gameData.GetCurrentPowerUp();
 		if(tmpPU != null) {
-            if (tmpPU.type == PowerUp.PowerUpType.CoinBoost) {
+            if (tmpPU.type == PowerUp.PowerUpType.CoinMeterTimes) {
 				// The boosted value is computed but coinValue is set from newCoinValue below, so
 				// the boost does not affect the stored value.
 				tmpCoinValue = (int)(tmpCoinValue * tmpPU.boost);

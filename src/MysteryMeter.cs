@@ -8,8 +8,8 @@ public class MysteryMeter : MonoBehaviour
 {
 	public static MysteryMeter instance;
 	
-	public SpriteSharesSheet mysteryMeterBg;
-	public SpriteSharesSheet mysteryMeterFg;
+	public SharedSheetSprite mysteryMeterBg;
+	public SharedSheetSprite mysteryMeterFg;
 	public ThrobbingIcon fgIcon;
 	public ShakingIcon topIcon;
 	

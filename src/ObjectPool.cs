@@ -1349,7 +1349,7 @@ public AudioClip angry5 {
 			roll < (6 / 25f)) {
 
 						PlaySound (idle5);	
-				} else if (this.gameHandler.GetGameData.currentModel == Outfit.CharacterModel.Plumber) {
+				} else if (this.gameHandler.GetGameData.currentModel == Outfit.CharacterModel.MalePlumber) {
 			if (somePeopleHaveADateWithAWookie < .25f && this.idle1) {
 				PlaySound ( idle1 );
 				} else if (somePeopleHaveADateWithAWookie < .5f && this.idle2) {

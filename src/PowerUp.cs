@@ -55,7 +55,7 @@ public class PowerUp : MonoBehaviour
             return false;
         }
 
-        if (type == PowerUpType.CanOfBeans && gameData.currentModel != GameData.Model.MODEL_DEFAULT)
+        if (type == PowerUpType.CanOfBeans && gameData.currentModel != Outfit.CharacterModel.MalePlumber)
         {
             return false;
         }

@@ -217,7 +217,7 @@ public class Projectile : ProjectileBase
         characterController = PlumberController.instance;
 
         // Falls back to the female threshold when GameData is missing.
-        if (gameData != null && gameData.currentModel == GameData.ModelType.Male)
+        if (gameData != null && gameData.currentModel == Outfit.CharacterModel.MalePlumber)
         {
             maxZforSurf = GameValues.maxZRequiredForSurfMale;
         }

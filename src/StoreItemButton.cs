@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class StoreItemButton : MonoBehaviour, System.IComparable
 {
+    public enum StoreItemButtonState { Default = 0, Equiped = 1, Buy = 2, Locked = 3 }
+
     private static string newStoreyNamesParam = "NewItemsPurchasable";
 
     private UIStateToggleBtn button;

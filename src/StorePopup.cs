@@ -1123,9 +1123,9 @@ public class StorePopup : PopupBase
 
     private void updateSpentBucksAchievement(int amount)
     {
-        Achievements.GetInstance().CheckAchievement(Achievements.shop50, amount);
-		Achievements.GetInstance().CheckAchievement(Achievements.shop250, amount);
-		Achievements.GetInstance().CheckAchievement(Achievements.shop500, amount);
+        Achievements.GetInstance().CheckAchievement(Achievements.shop50, amount, false);
+		Achievements.GetInstance().CheckAchievement(Achievements.shop250, amount, false);
+		Achievements.GetInstance().CheckAchievement(Achievements.shop500, amount, false);
     }
 	
     void OnDestroy()

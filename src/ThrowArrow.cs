@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ThrowArrow : MonoBehaviour {
 
-    private SpriteSharesSheet arrowSprite;
+    private SharedSheetSprite arrowSprite;
 
     //rotation
 
@@ -31,7 +31,7 @@ public class ThrowArrow : MonoBehaviour {
         startRotation.z = 10;
         transform.eulerAngles = startRotation;
 
-        arrowSprite = GetComponent<SpriteSharesSheet>();
+        arrowSprite = GetComponent<SharedSheetSprite>();
 
         gameObject.active = false; //turn off by default
 	}

@@ -73,9 +73,9 @@ public class ToolTips : MonoBehaviour
 		if(powerUpData != null)
 		{
 			// While a coin or mystery boost is active, only the tooltip for that boost may show.
-			if(powerUpData.type == PowerUp.PowerUpType.Coins || powerUpData.type == PowerUp.PowerUpType.MysteryMeterTimes)
+			if(powerUpData.type == PowerUp.PowerUpType.CoinMeterTimes || powerUpData.type == PowerUp.PowerUpType.MysteryMeterTimes)
 			{
-				if(powerUpData.type == PowerUp.PowerUpType.Coins && name.Contains("CoinBoostToolTip")){
+				if(powerUpData.type == PowerUp.PowerUpType.CoinMeterTimes && name.Contains("CoinBoostToolTip")){
 					return true;
 				}
 				if(powerUpData.type == PowerUp.PowerUpType.MysteryMeterTimes && name.Contains("MysteryBoostToolTip")){

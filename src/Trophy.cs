@@ -346,7 +346,7 @@ public class Trophy : MonoBehaviour {
 		
 			myTransform.position = popInCenter;
 
-			if(powerUp.type == PowerUp.PowerUpType.CoinMeter) {
+			if(powerUp.type == PowerUp.PowerUpType.CoinMeterTimes) {
 				useDestination = coinMeterDestination.position;
 									
 			} else if (powerUp.type == PowerUp.PowerUpType.MysteryMeterTimes)
@@ -470,7 +470,7 @@ public class Trophy : MonoBehaviour {
 	/// </summary>
 	private PowerupMeter powerUpMeterForType ( PowerUp.PowerUpType powerupType ) {
 
-		if ( powerupType == PowerUp.PowerUpType.CoinMeter ) {
+		if ( powerupType == PowerUp.PowerUpType.CoinMeterTimes ) {
 			return hudPopup.coinPowerupMeter;		
 		} else if ( powerupType == PowerUp.PowerUpType.MysteryMeterTimes){
 			return hudPopup.mysteryPowerupMeter;
@@ -496,7 +496,7 @@ public class Trophy : MonoBehaviour {
 
 		myTransform.localScale = new Vector3(1, 1, 1);
 		
-		if(pwr.type == PowerUp.PowerUpType.CoinMeter) {
+		if(pwr.type == PowerUp.PowerUpType.CoinMeterTimes) {
 			useDestination = coinMeterDestination.position;
 		} else if (pwr.type == PowerUp.PowerUpType.MysteryMeterTimes) {
 			useDestination = mysteryMeterDestination.position;
@@ -605,7 +605,7 @@ public class Trophy : MonoBehaviour {
 				Achievements.GetInstance().IncrementAchievementCount(Achievements.speedy25, -1);
 			} else if(powerUp.type == PowerUp.PowerUpType.MysteryMeterTimes && powerUp.boost == 4){
 				Achievements.GetInstance().IncrementAchievementCount(Achievements.boxoplenty25, -1);
-			} else if(powerUp.type == PowerUp.PowerUpType.CoinMeter && powerUp.boost == 4) {
+			} else if(powerUp.type == PowerUp.PowerUpType.CoinMeterTimes && powerUp.boost == 4) {
 				Achievements.GetInstance().IncrementAchievementCount(Achievements.luckybuck25, -1);
 			} else if(powerUp.type == PowerUp.PowerUpType.MultiplierSet) {
 				if(powerUp.coinMultiplierBoost == 7) {
