@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy Animation: clips by name, timed in game time (Time.timeValue) by their lengths; nothing is posed.
+// Stand-in for Unity's legacy Animation: clips by name, timed in game time by their lengths; nothing is posed.
 using System.Collections;
 using System.Collections.Generic;
 

@@ -16,12 +16,10 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
 
 		static float Now { get { return Time.realtimeSinceStartup; } }
 
@@ -33,19 +31,15 @@ namespace UnityEngine
 				return playing && pausedAt < 0f;
 			}
 		}
-		public float time { get { return playing ? (pausedAt >= 0f ? pausedAt : Now) - started : 0f; } }
 
 		public void Play() { if (!clip) return; started = Now; pausedAt = -1f; playing = true; }
 		public void Stop() { playing = false; pausedAt = -1f; }
 		public void Pause() { if (isPlaying) pausedAt = Now; }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			if (routine == null) return null;
-			if (!owner || !owner.go.activeNotified)
+			if (!owner || owner.go == null || !owner.go.activeNotified)
 			{
 				Debug.LogWarning("Coroutine couldn't be started because the game object '" + (owner ? owner.name : "") + "' is inactive!");
 				return null;

@@ -295,8 +295,8 @@ namespace UnityEngine
 		{
 			Scene s = scenes.Find(x => name != null ? x.name == name : x.index == index);
 			if (s == null) { Debug.LogError("Level '" + (name ?? index.ToString()) + "' couldn't be loaded because it is not registered."); return; }
-			if (inFrame) { pendingScene = s; pendingLoad = true; return; }
-			DoLoad(s);
+			// As in Unity, the load takes effect at the end of the frame (a tap's handler runs to its end first).
+			pendingScene = s; pendingLoad = true;
 		}
 
 		static void DoLoad(Scene s)
@@ -328,7 +328,7 @@ namespace UnityEngine
 					{
 						RunStarts();
 						CallRunning("FixedUpdate");
-						Physics.Simulate(step);
+						try { Physics.Simulate(step); } catch (Exception e) { Report(e); }
 					}
 					finally { Time.inFixed = false; }
 				}

@@ -61,7 +61,9 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
+		bool kinematic;
+		// Becoming kinematic stops the body (PhysX keeps no velocity for it).
+		public bool isKinematic { get { return kinematic; } set { kinematic = value; if (value) { velocity = Vector3.zero; angularVelocity = Vector3.zero; } } }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
@@ -246,7 +248,6 @@ namespace UnityEngine
 				if (c.enabled && c.gameObject.activeInHierarchy) cols.Add(c);
 			}
 			var bodyOf = new Dictionary<Collider, Rigidbody>();
-			var shapes = new Dictionary<Collider, Shape>();
 			foreach (var c in cols) bodyOf[c] = c.attachedRigidbody;
 
 			var movers = new List<Rigidbody>();
@@ -279,9 +280,8 @@ namespace UnityEngine
 				var others = cols.FindAll(c => bodyOf[c] != rb);
 				float smallest = float.MaxValue;
 				foreach (var c in own) smallest = Math.Min(smallest, Shape.Of(c).Smallest);
-				if (own.Count == 0) smallest = float.MaxValue;
-				// Sub-steps no longer than half the body's thinnest collider, so nothing thin is passed through.
-				int n = own.Count == 0 ? 1 : Math.Min(200, Math.Max(1, (int)Math.Ceiling(rb.velocity.magnitude * step / Math.Max(0.01f, smallest * 0.5f))));
+				// Sub-steps no longer than the body's smallest half-size, so a fast throw cannot pass through a thin collider.
+				int n = own.Count == 0 ? 1 : Math.Min(200, Math.Max(1, (int)Math.Ceiling(rb.velocity.magnitude * step / Math.Max(0.01f, smallest))));
 				float dt = step / n;
 				var t = rb.transform;
 				for (int i = 0; i < n; i++)

@@ -18,7 +18,8 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; else mats = (Material[])mats.Clone(); mats[0] = value; } }
 		public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); } }
-		public Material material { get { return mats.Length > 0 ? Own(0) : null; } set { sharedMaterial = value; } }
+		// A renderer without a material gets a blank one, so logic that colours it can run.
+		public Material material { get { if (mats.Length == 0) mats = new[] { new Material { name = "Default" } }; return Own(0); } set { sharedMaterial = value; } }
 		public Material[] materials
 		{
 			get { for (int i = 0; i < mats.Length; i++) Own(i); return (Material[])mats.Clone(); }

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable
 	{
-		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly Task run;
 		byte[] data = new byte[0];
@@ -125,10 +125,9 @@ namespace UnityEngine
 
 		static Type FindType(string name)
 		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (var t in asm.GetTypes())
-					if ((t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t)) return t;
-			throw new ArgumentException("AssetBundle: no component type " + name);
+			var t = Engine.FindType(name);
+			if (t == null) throw new ArgumentException("AssetBundle: no component type " + name);
+			return t;
 		}
 
 		void Set(Component c, string line)

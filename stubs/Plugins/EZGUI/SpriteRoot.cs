@@ -81,8 +81,6 @@ public class SpriteRoot : MonoBehaviour
 		set { pixelSize = value; SetSize(value.x, value.y); }
 	}
 
-	public Texture2D Texture { get { return texture; } }
-
 	protected virtual void Awake()
 	{
 		if (renderer == null)
@@ -188,8 +186,6 @@ public class AutoSpriteBase : SpriteRoot
 			return m_animations;
 		}
 	}
-
-	public int CurStateIndex { get { return curAnimIndex; } }
 
 	public override int GetStateIndex(string stateName)
 	{
