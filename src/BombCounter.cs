@@ -182,16 +182,19 @@ public class BombCounter : MonoBehaviour
 
 			if(visible)
 			{
-				StartCoroutine(FadeRegen(true, 0.15f));
+				StartCoroutine("FadeRegen", true);
 			}
 			else 
 			{
-				StartCoroutine(FadeRegen(false, 0.15f));
+				StartCoroutine("FadeRegen", false);
 			}
 
 			this.bombRegenVisible = visible;
 		}
 	}
+
+	// Started by name (one argument) so that StopCoroutine("FadeRegen") stops it.
+	IEnumerator FadeRegen(bool fadeIn) { return FadeRegen(fadeIn, 0.15f); }
 
 	/// <summary>
 	/// Snaps to the start pose first, so a duration of zero skips the loop and jumps straight to

@@ -29,7 +29,7 @@ public class BundleTracker : MonoBehaviour
 		}
 	}
 
-	void Start()
+	System.Collections.IEnumerator Start()
 	{
 		RequestPrices();
 		if (KeychainPrefs.HasKey(BUNDLEDATE))
@@ -41,6 +41,8 @@ public class BundleTracker : MonoBehaviour
 			// The offer clock starts only when neither BundleDate nor TotalHits is stored.
 			if (!KeychainPrefs.HasKey("TotalHits"))
 			{
+				// The start date must be network time, which FetchTime has only once it answered.
+				while (!FetchTime.GetInstance().TimeHasBeenFetched()) yield return null;
 				StartBundleDate();
 			}
 		}
@@ -207,14 +209,14 @@ public class BundleTracker : MonoBehaviour
 	public int SecondsToFill()
 	{
 		var diffDate = FetchTime.GetInstance().GetNtpTime() - bundleDateTime;
-		int secs = 0;
+		long secs = 0;
 		// Summing the TimeSpan components gives whole elapsed seconds; milliseconds are dropped.
 		secs += diffDate.Seconds;
 		secs += diffDate.Minutes * 60;
 		secs += diffDate.Hours * 60 * 60;
-		secs += diffDate.Days * 24 * 60 * 60;
+		secs += diffDate.Days * 24L * 60 * 60;
 		// 172800 is two days in seconds (48 × 3600). The result goes negative once the offer has
 		// run past that. For example, 36 hours elapsed leaves 43200.
-		return 172800 - secs;
+		return (int)System.Math.Max(System.Math.Min(172800 - secs, int.MaxValue), int.MinValue);
 	}
 }

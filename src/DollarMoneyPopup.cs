@@ -363,6 +363,7 @@ public class DollarMoneyPopup : PopupBase {
 	{
 		Debug.Log("StartPurchase(" + identifier + ")");
 		currentProductId = identifier;
+		popupOutcome = Outcome.AttemptedPurchase;
 		if("Amazon" == GameValues.app_platform)
 		{
 			StartPurchaseAmazon();
@@ -601,6 +602,7 @@ public class DollarMoneyPopup : PopupBase {
 		//we're in business completing validation so finish purchase
 		StopCoroutine("PurchaseFailed");
 		productRecieved = true;
+		popupOutcome = Outcome.CompletedPurchase;
 	
 		playerStats = FindObjectOfType( typeof(PlayerStats) ) as PlayerStats;
 		gameData = FindObjectOfType( typeof(GameData) ) as GameData;
@@ -640,6 +642,7 @@ public class DollarMoneyPopup : PopupBase {
 			Yerdy.PurchasedInApp(purchaseData, "Bucks", buckVal);
 			playerStats.ModifyBuckValue(buckVal, GameValues.ModifiedBuckType.Purchased);
 			UpdateMoneyValues();
+			BundleTracker.instance.PurchaseBundle();
 		}
 		else
 		{

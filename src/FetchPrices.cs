@@ -366,7 +366,7 @@ public class FetchPrices : MonoBehaviour {
 		    sr.Close();
 		    
 		    string pricesSig = PlayerPrefs.GetString(trustworthySigKey);
-		    if (string.IsNullOrEmpty(trustworthySigKey)) {
+		    if (string.IsNullOrEmpty(pricesSig)) {
 		    	Debug.Log("FetchPrices:readFromDisk() no key ... trusted");
 		    	trusted = true;
 		    	return fileContents;

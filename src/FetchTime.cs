@@ -250,7 +250,8 @@ public class FetchTimeThread
 		socket.ReceiveTimeout = 1500;
 
 		// if this fails due to time-out, the IP might be dummy.
-		socket.Receive(ntpData);
+		try { socket.Receive(ntpData); }
+		catch (System.Net.Sockets.SocketException) { socket.Close(); result = DateTime.MinValue; nonClobberResult = DateTime.MinValue; return; }
 		// Offset to get to the "Transmit Timestamp" field (time at which the reply 
 		// departed the server for the client, in 64-bit timestamp format."
 		const byte serverReplyTime = 40;

@@ -280,7 +280,7 @@ public class GameData : MonoBehaviour {
                 AndroidNotificationBinding.AddNotification(new AndroidNotification()
                 {
                     notifyTime = (long)time2 * 1000,
-                    notificationId = 2,
+                    notificationId = 3,
                     title = "Plumber Crack",
                     alertBody = text,
                     tickerText = text

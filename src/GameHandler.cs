@@ -1312,7 +1312,7 @@ public class GameHandler : MonoBehaviour {
 		}
 		else
 		{// if there's nothing to show... load the next menu (THIS IS A FAILSAFE)
-			gameData.levelNameToLoad = GameValues.mainMenuScene;
+			gameData.nextSceneToLoad = GameValues.mainMenuScene;
             LoadScene();
 		}
 		
@@ -1428,8 +1428,6 @@ public class GameHandler : MonoBehaviour {
 			yield return null;
 		}
 
-		// Trophies are waited on only after the coin loops, so trophiesDone set by an earlier
-		// WaitForTrophies run may already be true at this point.
 		StartCoroutine(WaitForTrophies());
 
         Debug.Log("On cleanup,  before while, trophies done =  " + trophiesDone);
@@ -1469,7 +1467,7 @@ public class GameHandler : MonoBehaviour {
 
 	        Debug.Log("On cleanup, load scene!! ");
 	        // Always goes to the "Load" scene. The destination is taken from
-	        // gameData.levelNameToLoad there.
+	        // gameData.nextSceneToLoad there.
 	        Application.LoadLevel("Load");
 	}
 
@@ -1483,6 +1481,7 @@ public class GameHandler : MonoBehaviour {
     }
 
     IEnumerator WaitForTrophies() {
+        trophiesDone = false;
         UnityEngine.Object[] trophies = GameObject.FindObjectsOfType(typeof(Trophy));
 
         float start = Time.realtimeSinceStartup;

@@ -28,8 +28,8 @@ public class GooseScript : MonoBehaviour {
 	}
 	
 	private void OnCollisionEnter(Collision collision) {
-		if (collision.collider.transform.root.CompareTag("Projectile")) {
-			Debug.Log("Goose Hit!");
+		if (collision.collider.CompareTag("Projectile")) {
+			collision.collider.SendMessageUpwards("HitDuck");
 		}
 	}
 }

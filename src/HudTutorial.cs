@@ -125,7 +125,7 @@ public class HudTutorial : MonoBehaviour {
 	
 	public void CloseTutorial() {
 		inUse = false;
-		pooledTutorial.gameObject.SetActiveRecursively(true);
+		pooledTutorial.gameObject.SetActiveRecursively(false);
 	
 	}
 	

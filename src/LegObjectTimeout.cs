@@ -110,8 +110,6 @@ public class LegObjectTimeout : MonoBehaviour {
 		GameData.PowerUpData tmpPU = gameData.GetCurrentPowerUp();
 		if(tmpPU != null) {
             if (tmpPU.type == PowerUp.PowerUpType.CoinMeterTimes) {
-				// The boosted value is computed but coinValue is set from newCoinValue below, so
-				// the boost does not affect the stored value.
 				tmpCoinValue = (int)(tmpCoinValue * tmpPU.boost);
 			}
 		}
@@ -124,14 +122,14 @@ public class LegObjectTimeout : MonoBehaviour {
 		myTransform.rigidbody.isKinematic = false;
 		gameObject.active = true;
 		
-		coinValue = newCoinValue;
+		coinValue = tmpCoinValue;
 		
 		// Coins collect themselves after timeOut seconds even if never tapped.
-		StartCoroutine(AutoCollectCoins(timeOut));
+		StartCoroutine("AutoCollectCoins", timeOut);
 	}
 	
 	public void CollectCoinAfter (float time) {
-		StartCoroutine(AutoCollectCoins(time));
+		StartCoroutine("AutoCollectCoins", time);
 	}
 	
 	IEnumerator AutoCollectCoins(float time){
@@ -234,8 +232,6 @@ public class LegObjectTimeout : MonoBehaviour {
 			myTransform.position = poolTransform.position;
 		}
 		
-		// StopCoroutine by name does not stop coroutines that were started with an IEnumerator, as
-		// AutoCollectCoins is. The isInPool check in Reset prevents a double collect.
 		StopCoroutine("AutoCollectCoins");
 		isInPool = true;
 		if(myCollider && myTransform){

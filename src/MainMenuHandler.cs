@@ -176,7 +176,7 @@ public class MainMenuHandler : MonoBehaviour
 	// Update is called once per frame
 	public void Update()
 	{		
-		if (Input.GetKey (KeyCode.Escape))
+		if (Input.GetKeyDown (KeyCode.Escape))
 		{
 			DialogYesNo dialog = PopupManager.GetInstance.YesNoPopup("Are you sure you want to quit", "Confirm Exit");
 			dialog.yesClickDelegate = QuitApp;

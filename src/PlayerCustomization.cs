@@ -359,12 +359,12 @@ public class PlayerCustomization : MonoBehaviour {
 
         character.currentShoeL = SwitchObject(character.currentShoeL, outfit.shoeLPrefab, outfit.shoeTextureL, 
             GameValues.savedShoeLTexName, GameValues.savedShoeLPrefabName, 
-            gameData.playerSavedOutfit.shoeLPrefab, gameData.playerSavedOutfit.shoeTextureL,
+            ref gameData.playerSavedOutfit.shoeLPrefab, ref gameData.playerSavedOutfit.shoeTextureL,
             plumberBones.leftShoeBone, "shoe", shouldSave, 0f, 0f, 0f);
 
         character.currentShoeR = SwitchObject(character.currentShoeR, outfit.shoeRPrefab, outfit.shoeTextureR,
             GameValues.savedShoeRTexName, GameValues.savedShoeRPrefabName,
-            gameData.playerSavedOutfit.shoeRPrefab, gameData.playerSavedOutfit.shoeTextureR,
+            ref gameData.playerSavedOutfit.shoeRPrefab, ref gameData.playerSavedOutfit.shoeTextureR,
             plumberBones.rightShoeBone, "shoe", shouldSave, 0f, 0f, 0f);
 
         // Clears the outfit's shoe prefab when nothing was spawned, so later saves agree with what
@@ -379,7 +379,7 @@ public class PlayerCustomization : MonoBehaviour {
 
     // Switch prefabToSaveTo to the value of prefab if shouldSave is true
     // Return the instantiated object.
-    private GameObject SwitchObject(GameObject currObj, GameObject prefab, Texture2D texture, string texKey, string prefabKey, GameObject prefabToSaveTo, Texture2D textureToSaveTo, Transform parentBone, string targetMatName, bool shouldSave, float xOffset, float yOffset, float zOffset) {
+    private GameObject SwitchObject(GameObject currObj, GameObject prefab, Texture2D texture, string texKey, string prefabKey, ref GameObject prefabToSaveTo, ref Texture2D textureToSaveTo, Transform parentBone, string targetMatName, bool shouldSave, float xOffset, float yOffset, float zOffset) {
         if (currObj) {
             Destroy (currObj);
         }
@@ -389,8 +389,6 @@ public class PlayerCustomization : MonoBehaviour {
                 PlayerPrefs.SetString(texKey, texture.name);
                 PlayerPrefs.SetString(prefabKey, prefab.name);
 
-                // These assignments change only the local parameters; the saved outfit fields
-                // passed in are not updated.
                 prefabToSaveTo = prefab; //outfit
                 textureToSaveTo = texture; //outfit
             }

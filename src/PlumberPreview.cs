@@ -127,8 +127,8 @@ public class PlumberPreview : Preview {
 			
 		}
 
-		// Runs on every selection, not only for outfits, so each call adds the handler again; when
-		// it runs more than once, one press calls HandleBuyClick more than once.
+		// Runs on every selection, so the handler is removed first to keep it added once.
+		buyMeButton.RemoveInputDelegate(BuyMeClicked);
 		buyMeButton.AddInputDelegate(BuyMeClicked);
 		
 		if (item is ProjectileItem) {

@@ -39,6 +39,11 @@ public class PopupManager : MonoBehaviour
         activePopups = new List<GameObject>();
 	}
 
+	// A scene load destroys the scene's popups without Kill, so their entries go with them.
+	void OnLevelWasLoaded(int level) {
+		ClearPopups();
+	}
+
     public void CreateGameOverPopup()
     {
         GameObject loadedPrefab = Resources.Load("Popups/GameOverPopup") as GameObject;

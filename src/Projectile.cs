@@ -652,6 +652,18 @@ public class Projectile : ProjectileBase
         fadeStartTime = Time.time;
     }
 
+    // Sent by a DisableForce trigger: turns off the downward push that Launch enabled.
+    void DisableForce()
+    {
+        constantForce.enabled = false;
+    }
+
+    // Sent by the goose when this projectile hits it; HitCrack then gives the duck-hunt bonus.
+    void HitDuck()
+    {
+        hitDuck = true;
+    }
+
 
     public void HitBounds() {
         if (this.myState != ProjectileState.InHud)

@@ -236,7 +236,6 @@ public class SessionMHandler : MonoBehaviour, ISessionMCallback {
 			}
 			sessionMOpen = true;
 			sessionM.PresentActivity(ActivityType.Portal);
-			prevTimeScale = Time.timeScale;
 			Yerdy.LogFeatureUse("sessionM");
 		});
 	}

@@ -307,6 +307,7 @@ namespace UnityEngine
 			Application.loadedLevel = s.index;
 			Time.levelLoadTime = Time.timeValue;
 			try { s.build?.Invoke(); } catch (Exception e) { Report(e); }
+			CallAll("OnLevelWasLoaded", s.index);  // after the new scene's Awakes, before its Starts, as Unity does
 		}
 
 		// ---- the frame ----
