@@ -1,8 +1,23 @@
-// The start: plays Unity's part (scene builders and the command loop arrive with the host issue).
-public static class Program
+// The start: runs the game as Unity would and wires standard input and output to the host.
+using System;
+
+static class Program
 {
-	public static int Main(string[] args)
+	static void Main(string[] args)
 	{
-		return 0;
+		string prefs = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_PREFS_PATH");
+		using (GameHost host = new GameHost(prefs))
+		{
+			Console.Write(host.Show());
+			string line;
+			while (!host.Quit && (line = Console.ReadLine()) != null)
+			{
+				// Piped commands are echoed, so the output reads as a transcript.
+				if (Console.IsInputRedirected)
+					Console.WriteLine("> " + line);
+				Console.Write(host.Execute(line));
+				Console.Out.Flush();
+			}
+		}
 	}
 }

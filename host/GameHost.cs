@@ -1,0 +1,326 @@
+// Unity's part at run time: starts the game at its first scene, runs frames in game time, hands the
+// player's taps, touches, swipes and keys to the game, and reports what is on screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class GameHost : IDisposable
+{
+	public const float Dt = 1f / 30f;
+	const int SettleFrames = 3;
+
+	// The screen as last reported, and what changed since, frame by frame.
+	static Screenshot last;
+	static StringBuilder changes = new StringBuilder();
+	public bool Quit { get; private set; }
+
+	public GameHost(string prefsPath)
+	{
+		EngineHost.Reset();
+		if (prefsPath != null)
+			EngineHost.PrefsPath = prefsPath;
+		Scenes.Register();
+		Application.LoadLevel(0);
+		last = new Screenshot();
+		Settle();
+		changes.Length = 0;
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+	}
+
+	// The screen as it is now, in full.
+	public string Show()
+	{
+		return last.ToString();
+	}
+
+	// Runs one command line and returns what it printed.
+	public string Execute(string commandLine)
+	{
+		string[] a = (commandLine ?? "").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (a.Length == 0)
+			return "";
+		string cmd = a[0].ToLowerInvariant();
+		string rest = a.Length > 1 ? commandLine.Trim().Substring(a[0].Length).Trim() : "";
+		changes.Length = 0;
+		try
+		{
+			switch (cmd)
+			{
+			case "tap":
+				if (!Tap(rest))
+					return "no active control " + rest + "\n";
+				Settle();
+				break;
+			case "touch":
+				Touch(V(a, 1));
+				break;
+			case "swipe":
+				Swipe(V(a, 1), V(a, 3), F(a, 5));
+				break;
+			case "key":
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
+				Input.SimulateKey(key, true);
+				Frames(1);
+				Input.SimulateKey(key, false);
+				Settle();
+				break;
+			case "wait":
+				Frames(Mathf.RoundToInt(F(a, 1) / Dt));
+				break;
+			case "pause":
+				EngineHost.SendApplicationPause(true);
+				break;
+			case "resume":
+				EngineHost.SendApplicationPause(false);
+				Settle();
+				break;
+			case "quit":
+				EngineHost.SendApplicationQuit();
+				Quit = true;
+				return "quit\n";
+			case "show":
+				return last.ToString();
+			case "prefs":
+				return Prefs(rest);
+			default:
+				return "unknown command " + cmd + "\n";
+			}
+		}
+		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+		{
+			return "bad command: " + commandLine + "\n";
+		}
+		if (Application.quitRequested)
+		{
+			Quit = true;
+			changes.Append("quit\n");
+		}
+		return changes.ToString();
+	}
+
+	static float F(string[] a, int i)
+	{
+		return float.Parse(a[i], CultureInfo.InvariantCulture);
+	}
+
+	static Vector2 V(string[] a, int i)
+	{
+		return new Vector2(F(a, i), F(a, i + 1));
+	}
+
+	// A few frames for what a command sets off; passing through "Load" runs on to the next scene.
+	static void Settle()
+	{
+		Frames(SettleFrames);
+		for (int i = 0; i < 60 && Application.loadedLevelName == "Load"; i++)
+		{
+			Frames(1);
+			if (Application.loadedLevelName != "Load")
+				Frames(SettleFrames);
+		}
+	}
+
+	// Runs n frames, noting after each what changed on screen.
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineHost.Frame(Dt);
+			Screenshot now = new Screenshot();
+			changes.Append(now.Changes(last));
+			last = now;
+		}
+	}
+
+	// A tap on the active EZ GUI control named name (the newest one when several have that name).
+	static bool Tap(string name)
+	{
+		List<AutoSpriteControlBase> found = new List<AutoSpriteControlBase>();
+		foreach (GameObject go in EngineHost.AllSceneObjects())
+		{
+			AutoSpriteControlBase c = go.GetComponent<AutoSpriteControlBase>();
+			if (c != null && go.name == name && go.activeInHierarchy)
+				found.Add(c);
+		}
+		for (int i = found.Count - 1; i >= 0; i--)
+			if (UIManager.SimulateTap(found[i].gameObject))
+				return true;
+		return false;
+	}
+
+	// A finger down and up at one point of the screen.
+	static void Touch(Vector2 p)
+	{
+		Input.SimulateTouches(new Touch(0, p, Vector2.zero, TouchPhase.Began));
+		Frames(1);
+		Input.SimulateTouches(new Touch(0, p, Vector2.zero, TouchPhase.Ended));
+		Frames(1);
+		Input.SimulateTouches();
+		Settle();
+	}
+
+	// A finger that goes down at p0, moves in a straight line and leaves the screen at p1 after the
+	// given time.
+	static void Swipe(Vector2 p0, Vector2 p1, float seconds)
+	{
+		int n = Mathf.Max(1, Mathf.RoundToInt(seconds / Dt));
+		Input.SimulateTouches(new Touch(0, p0, Vector2.zero, TouchPhase.Began));
+		Frames(1);
+		Vector2 before = p0;
+		for (int i = 1; i < n; i++)
+		{
+			Vector2 p = Vector2.Lerp(p0, p1, (float)i / n);
+			Input.SimulateTouches(new Touch(0, p, p - before, TouchPhase.Moved));
+			Frames(1);
+			before = p;
+		}
+		Input.SimulateTouches(new Touch(0, p1, p1 - before, TouchPhase.Ended));
+		Frames(1);
+		Input.SimulateTouches();
+		Settle();
+	}
+
+	// The saved values (the prefs file: type, key, value a line), all or those whose key holds key.
+	static string Prefs(string key)
+	{
+		PlayerPrefs.Save();
+		StringBuilder sb = new StringBuilder();
+		if (File.Exists(EngineHost.PrefsPath))
+		{
+			foreach (string line in File.ReadAllLines(EngineHost.PrefsPath))
+			{
+				string[] p = line.Split('\t');
+				if (p.Length == 3 && p[1].IndexOf(key, StringComparison.Ordinal) >= 0)
+					sb.Append(p[1]).Append(" = ").Append(p[2]).Append('\n');
+			}
+		}
+		return sb.Length > 0 ? sb.ToString() : "no saved values" + (key.Length > 0 ? " for " + key : "") + "\n";
+	}
+
+	// What the player sees: the scene, the popups up, the active controls and the visible texts.
+	class Screenshot
+	{
+		static readonly string[] PopupTypes = { "ChoosePlumberPopup", "ChooseScenePopup", "OptionsPopup", "OffersPopup", "GenericDialog" };
+
+		string scene = Application.loadedLevelName;
+		List<string> popups = new List<string>();
+		List<string> controls = new List<string>();
+		// What a touch can pick on the play field (the box, trophies, unlocks) and where on screen.
+		List<string> things = new List<string>();
+		List<string> thingsAt = new List<string>();
+		// Texts by object id: "where: text".
+		Dictionary<int, string> texts = new Dictionary<int, string>();
+		List<int> textOrder = new List<int>();
+
+		public Screenshot()
+		{
+			List<Camera> cameras = new List<Camera>();
+			foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
+				if (c.enabled)
+					cameras.Add(c);
+			Camera main = Camera.main;
+			foreach (GameObject go in EngineHost.AllSceneObjects())
+			{
+				if (go == null || !go.activeInHierarchy)
+					continue;
+				foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
+				{
+					if (m == null)
+						continue;
+					if (m is PopupBase || Array.IndexOf(PopupTypes, m.GetType().Name) >= 0)
+						popups.Add(go.name);
+					if ((m is MysteryBox || m is Trophy || m is UnlockItem) && main != null && InView(new List<Camera> { main }, go.transform.position))
+					{
+						Vector3 p = main.WorldToScreenPoint(go.transform.position);
+						things.Add(go.name);
+						thingsAt.Add(go.name + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y));
+					}
+					AutoSpriteControlBase c = m as AutoSpriteControlBase;
+					if (c != null && !c.IsHidden())
+						controls.Add(go.name + (c.controlIsEnabled ? "" : " (off)"));
+					SpriteText t = m as SpriteText;
+					if (t != null && t.enabled && (t.renderer == null || t.renderer.enabled) && !string.IsNullOrEmpty(t.Text) && go.transform.lossyScale.x != 0f && InView(cameras, go.transform.position))
+					{
+						int id = go.GetInstanceID();
+						string where = go.transform.parent != null ? go.transform.parent.name + "/" + go.name : go.name;
+						texts[id] = where + ": " + t.Text.Replace("\n", " | ");
+						textOrder.Add(id);
+					}
+				}
+			}
+		}
+
+		// In front of a camera and inside its picture (pooled objects wait far off screen).
+		static bool InView(List<Camera> cameras, Vector3 p)
+		{
+			foreach (Camera c in cameras)
+			{
+				Vector3 s = c.WorldToScreenPoint(p);
+				if (s.z >= c.nearClipPlane && s.z <= c.farClipPlane && s.x >= -1f && s.x <= Screen.width + 1f && s.y >= -1f && s.y <= Screen.height + 1f)
+					return true;
+			}
+			return false;
+		}
+
+		public override string ToString()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append("scene ").Append(scene).Append('\n');
+			sb.Append("popups: ").Append(string.Join(", ", popups)).Append('\n');
+			sb.Append("controls: ").Append(string.Join(", ", controls)).Append('\n');
+			if (thingsAt.Count > 0)
+				sb.Append("things: ").Append(string.Join(", ", thingsAt)).Append('\n');
+			foreach (int id in textOrder)
+				sb.Append("text ").Append(texts[id]).Append('\n');
+			return sb.ToString();
+		}
+
+		public string Changes(Screenshot before)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (scene != before.scene)
+				sb.Append("scene ").Append(scene).Append('\n');
+			foreach (string p in Minus(before.popups, popups))
+				sb.Append("-popup ").Append(p).Append('\n');
+			foreach (string p in Minus(popups, before.popups))
+				sb.Append("+popup ").Append(p).Append('\n');
+			foreach (string c in Minus(before.controls, controls))
+				sb.Append("-control ").Append(c).Append('\n');
+			foreach (string c in Minus(controls, before.controls))
+				sb.Append("+control ").Append(c).Append('\n');
+			foreach (string t in Minus(before.things, things))
+				sb.Append("-thing ").Append(t).Append('\n');
+			foreach (string t in Minus(things, before.things))
+				sb.Append("+thing ").Append(t).Append('\n');
+			foreach (int id in before.textOrder)
+				if (!texts.ContainsKey(id))
+					sb.Append("-text ").Append(before.texts[id]).Append('\n');
+			foreach (int id in textOrder)
+			{
+				string was;
+				if (!before.texts.TryGetValue(id, out was) || was != texts[id])
+					sb.Append("text ").Append(texts[id]).Append('\n');
+			}
+			return sb.ToString();
+		}
+
+		// The items of a not in b, counting repeats.
+		static List<string> Minus(List<string> a, List<string> b)
+		{
+			List<string> rest = new List<string>(b);
+			List<string> result = new List<string>();
+			foreach (string s in a)
+				if (!rest.Remove(s))
+					result.Add(s);
+			return result;
+		}
+	}
+}
