@@ -119,12 +119,13 @@ public class GameHost : IDisposable
 	// A few frames for what a command sets off; passing through "Load" runs on to the next scene.
 	static void Settle()
 	{
-		Frames(SettleFrames);
-		for (int i = 0; i < 60 && Application.loadedLevelName == "Load"; i++)
+		// Until SettleFrames frames have run in one scene (not "Load") since the last scene change.
+		string scene = Application.loadedLevelName;
+		for (int i = 0, quiet = 0; i < 60 && quiet < SettleFrames; i++)
 		{
 			Frames(1);
-			if (Application.loadedLevelName != "Load")
-				Frames(SettleFrames);
+			quiet = Application.loadedLevelName == scene && scene != "Load" ? quiet + 1 : 0;
+			scene = Application.loadedLevelName;
 		}
 	}
 
@@ -216,6 +217,12 @@ public class GameHost : IDisposable
 		// What a touch can pick on the play field (the box, trophies, unlocks) and where on screen.
 		List<string> things = new List<string>();
 		List<string> thingsAt = new List<string>();
+		// The level and the plumber on the play field; what the player hears.
+		List<string> stage = new List<string>();
+		// What is in the air (thrown and not yet landed).
+		List<string> flying = new List<string>();
+		string sound = "sound " + (AudioListener.volume > 0f ? "on" : "off");
+		List<string> music = new List<string>();
 		// Texts by object id: "where: text".
 		Dictionary<int, string> texts = new Dictionary<int, string>();
 		List<int> textOrder = new List<int>();
@@ -231,6 +238,9 @@ public class GameHost : IDisposable
 			{
 				if (go == null || !go.activeInHierarchy)
 					continue;
+				foreach (AudioSource a in go.GetComponents<AudioSource>())
+					if (a.loop && a.isPlaying)
+						music.Add(a.clip.name);
 				foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
 				{
 					if (m == null)
@@ -243,9 +253,14 @@ public class GameHost : IDisposable
 						things.Add(go.name);
 						thingsAt.Add(go.name + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y));
 					}
+					Projectile thrown = m as Projectile;
+					if (thrown != null && thrown.myState == Projectile.ProjectileState.Flying)
+						flying.Add(thrown.projectileType.ToString());
+					if (m is PlumberController || (m is ProbablilityProperties && go.transform.parent == null))
+						stage.Add(go.name.Replace("(Clone)", "") + Clip(go.GetComponent<Animation>()));
 					AutoSpriteControlBase c = m as AutoSpriteControlBase;
-					if (c != null && !c.IsHidden())
-						controls.Add(go.name + (c.controlIsEnabled ? "" : " (off)"));
+					if (c != null && c.enabled && !c.IsHidden())
+						controls.Add(go.name + (c.controlIsEnabled ? "" : " (off)") + Toggle(c as UIStateToggleBtn));
 					SpriteText t = m as SpriteText;
 					if (t != null && t.enabled && (t.renderer == null || t.renderer.enabled) && !string.IsNullOrEmpty(t.Text) && go.transform.lossyScale.x != 0f && InView(cameras, go.transform.position))
 					{
@@ -256,6 +271,25 @@ public class GameHost : IDisposable
 					}
 				}
 			}
+			sound += music.Count > 0 ? ", music " + string.Join(", ", music) : ", no music";
+		}
+
+		// The clip an animated thing is playing (the plumber's idles, hit reactions, leg shake).
+		static string Clip(Animation a)
+		{
+			if (a != null)
+				foreach (AnimationState s in a)
+					if (s.enabled)
+						return " " + s.name;
+			return "";
+		}
+
+		// A toggle's state when its states are named (e.g. On/Off).
+		static string Toggle(UIStateToggleBtn t)
+		{
+			if (t == null || t.StateNum >= t.states.Length || t.states[t.StateNum].name.StartsWith("State ", StringComparison.Ordinal))
+				return "";
+			return " [" + t.states[t.StateNum].name + "]";
 		}
 
 		// In front of a camera and inside its picture (pooled objects wait far off screen).
@@ -278,6 +312,11 @@ public class GameHost : IDisposable
 			sb.Append("controls: ").Append(string.Join(", ", controls)).Append('\n');
 			if (thingsAt.Count > 0)
 				sb.Append("things: ").Append(string.Join(", ", thingsAt)).Append('\n');
+			if (stage.Count > 0)
+				sb.Append("stage: ").Append(string.Join(", ", stage)).Append('\n');
+			if (flying.Count > 0)
+				sb.Append("flying: ").Append(string.Join(", ", flying)).Append('\n');
+			sb.Append(sound).Append('\n');
 			foreach (int id in textOrder)
 				sb.Append("text ").Append(texts[id]).Append('\n');
 			return sb.ToString();
@@ -300,6 +339,12 @@ public class GameHost : IDisposable
 				sb.Append("-thing ").Append(t).Append('\n');
 			foreach (string t in Minus(things, before.things))
 				sb.Append("+thing ").Append(t).Append('\n');
+			if (string.Join(", ", stage) != string.Join(", ", before.stage))
+				sb.Append("stage: ").Append(string.Join(", ", stage)).Append('\n');
+			if (flying.Count != before.flying.Count)
+				sb.Append("flying: ").Append(flying.Count > 0 ? string.Join(", ", flying) : "none").Append('\n');
+			if (sound != before.sound)
+				sb.Append(sound).Append('\n');
 			foreach (int id in before.textOrder)
 				if (!texts.ContainsKey(id))
 					sb.Append("-text ").Append(before.texts[id]).Append('\n');

@@ -107,11 +107,13 @@ static class Prefabs
 		// toward the crack), the head past it. The crack sits where the launcher's aim help sends
 		// a throw.
 		Make.Box(Make.Obj("Legs", root, 0, 4.6f, -1f), new Vector3(5f, 9.2f, 2.4f));
-		GameObject back = Make.Obj("Back", root, 0, 12.02f, -5.4f);
-		back.transform.localRotation = Quaternion.Euler(17.5f, 0, 0);
+		GameObject back = Make.Obj("Back", root, 0, 13.39f, -4.73f);
+		back.transform.localRotation = Quaternion.Euler(35f, 0, 0);
 		Make.Box(back, new Vector3(5f, 1f, 10f));
 		Make.Box(Make.Obj("Head", root, 0, 14.5f, -10.5f), new Vector3(3f, 3f, 3f));
-		Make.Box(Make.Obj("RightHandCol", root, 3f, 9f, 0), new Vector3(1f, 2f, 1f));
+		GameObject hand = Make.Obj("RightHandCol", root, 3.2f, 10.2f, 0.2f);
+		hand.transform.localRotation = Quaternion.Euler(0, -45f, 0);
+		Make.Box(hand, new Vector3(1.6f, 1.6f, 0.4f));
 		GameObject crack = Make.Obj("Crack", root, 1.1f, 10.2f, 0.2f);
 		crack.tag = "ButtCrack";
 		crack.AddComponent<CrackCollider>();
@@ -186,7 +188,10 @@ static class Prefabs
 		Make.Obj("UnlockDiagDest", Popup<DialogUnlock>("DialogUnlock", "unlockItem").gameObject, 0, 0, 5f);
 		Make.Obj("UnlockThrowDiagDest", Popup<DialogUnlockThrowable>("DialogUnlockThrowable", "unlockItem").gameObject, 0, 0, 5f);
 		Make.Obj("DiagTrophyDest", Popup<DialogTrophy>("DialogTrophy", "trophyGO").gameObject, 0, 0, 5f);
-		Popup<PauseMenuPopup>("PauseMenuPopup").soundButton.states = OnOff();
+		PauseMenuPopup pause = Popup<PauseMenuPopup>("PauseMenuPopup");
+		pause.soundButton.states = OnOff();
+		// The restart button stands in its group, which Zen hides.
+		pause.restartButton.transform.parent = pause.restartButtonTopLevel;
 
 		GameOverPopup over = Popup<GameOverPopup>("GameOverPopup", "arcadeUnlock", "timeattackUnlock", "sharpshooterUnlock");
 		over.arcadeUnlock = ArcadeUnlock;
@@ -194,9 +199,15 @@ static class Prefabs
 		over.sharpshooterUnlock = SharpShooterUnlock;
 
 		DollarMoneyPopup money = Popup<DollarMoneyPopup>("DollarMoneyPopUp", "promoCodeClient");
-		// The five buck packs' price labels, in the order 25, 125, 250, 500, 1000.
+		// The five buck packs' price labels, in the order 25, 125, 250, 500, 1000, each on its button,
+		// as the no-ads and bundle labels are; the promo code field and button are in its panel.
+		UIButton[] packs = { money.levelOneButton, money.levelTwoButton, money.levelThreeButton, money.levelFourButton, money.levelFiveButton };
 		foreach (string pack in new[] { "price25", "price125", "price250", "price500", "price1000" })
-			money.buckPriceLabels.Add(Make.Text(money.gameObject, pack));
+			money.buckPriceLabels.Add(Make.Text(packs[money.buckPriceLabels.Count].gameObject, pack));
+		money.noadsPriceLabel.transform.parent = money.noAdsButton.transform;
+		money.bundlePriceLabel.transform.parent = money.bundleButton.transform;
+		money.promoSubmitButton.transform.parent = money.promoCodeStuff.transform;
+		money.promoCodeInput.transform.parent = money.promoCodeStuff.transform;
 
 		OptionsPopup options = Popup<OptionsPopup>("OptionsPopup");
 		options.tutorialButton.states = OnOff();
@@ -250,7 +261,8 @@ static class Prefabs
 		h.coinMultiplierCoin = Make.Obj("coinMultiplierCoin", hud, 2.5f, 3f);
 		h.coinMultiplierCoin.AddComponent<ThrobbingIcon>();
 		h.coinMultiplier = Make.Child<UIStateToggleBtn>(hud, "coinMultiplier", 2.5f, 3f);
-		h.coinMultiplier.states = States(6);
+		// The multiplier shows x1, x2, x3, x4, x5 or x10.
+		h.coinMultiplier.states = new[] { new TextureAnim("x1"), new TextureAnim("x2"), new TextureAnim("x3"), new TextureAnim("x4"), new TextureAnim("x5"), new TextureAnim("x10") };
 
 		BombCounter bombs = Make.Child<BombCounter>(hud, "BombCounter", -2.5f, -4f);
 		bombs.gameObject.AddComponent<EZScreenPlacement>().screenPos = new Vector3(5, 0, HudZ);
@@ -283,6 +295,8 @@ static class Prefabs
 		ToolTip(h.mysteryPowerupMeter.gameObject, "MysteryBoostToolTip");
 
 		Make.Fill(h, "xXx");
+		// The buck count shows on the buck button's label.
+		Make.Text(h.buckButton.gameObject, "bucksText");
 		h.projectilePreview.localPosition = new Vector3(0, -3f, 0);
 	}
 

@@ -2069,11 +2069,11 @@ public class GameHandler : MonoBehaviour {
 	
 	IEnumerator EndGameAfterAllProjectilesDone()
 	{
+        launcher.IsGameOver = true;
 		StartCoroutine(WaitForTrophies());
 		while (!trophiesDone) {
 			yield return null;
 		}
-        launcher.IsGameOver = true;
         while (launcher.ActiveProjectiles.Count != 0 || launcher.CurrentProjectile != null)
 		{
 			yield return null;

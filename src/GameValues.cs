@@ -142,8 +142,10 @@ public static class GameValues {
 	public static int hitsToDate = 0;
 	public static int consecutiveMisses = 0;
 	public static float rimJobTime = 0.5f;
-	public static float maxZRequiredForSurfMale = 0f;
-	public static float maxZRequiredForSurfFemale = 0f;
+	// A body surf starts on the plumber past this z: his shoulders, where Projectile's back wind
+	// always blows toward the crack (shouldersStartAtWindAtZ).
+	public static float maxZRequiredForSurfMale = 60f;
+	public static float maxZRequiredForSurfFemale = 60f;
 	public static int maxProjectilesBeforeSpewStart = 5;
 	public static int maxProjectilesBeforeSpew = 10;
 	public static float timeBetweenFarts = 6f;
@@ -520,7 +522,7 @@ public static class GameValues {
 
 	// Store item names (Resources/StoreItems/<folder>/<name>).
 	public static string defaultOutfit = "Original";
-	public static string defaultOutfitFemale = "Original";
+	public static string defaultOutfitFemale = "OriginalFemale";
 	public static string defaultTattoo = "None";
 	public static ProjectileType defaultProjectile = ProjectileType.IceCube;
 	public static string defaultITTMaleOutfit = "ITT";

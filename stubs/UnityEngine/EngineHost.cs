@@ -40,6 +40,7 @@ namespace UnityEngine
 			PlayerPrefs.ResetCache();
 			Application.Reset();
 			Screen.Reset();
+			AudioListener.volume = 1f;
 			Random.seed = Random.DefaultSeed;
 		}
 
