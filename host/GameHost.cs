@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -21,6 +22,7 @@ public class GameHost : IDisposable
 	public GameHost(string prefsPath)
 	{
 		EngineHost.Reset();
+		FreshStatics();
 		if (prefsPath != null)
 			EngineHost.PrefsPath = prefsPath;
 		Scenes.Register();
@@ -28,6 +30,26 @@ public class GameHost : IDisposable
 		last = new Screenshot();
 		Settle();
 		changes.Length = 0;
+	}
+
+	// The numbers, flags and texts the game keeps in static fields, as they were before any play:
+	// each run starts from them, as a new process of the game would.
+	static List<KeyValuePair<FieldInfo, object>> statics;
+
+	static void FreshStatics()
+	{
+		if (statics != null)
+		{
+			foreach (KeyValuePair<FieldInfo, object> s in statics)
+				s.Key.SetValue(null, s.Value);
+			return;
+		}
+		statics = new List<KeyValuePair<FieldInfo, object>>();
+		foreach (Type t in typeof(GameData).Assembly.GetTypes())
+			if (!t.ContainsGenericParameters)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+						statics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
 	}
 
 	public void Dispose()

@@ -104,8 +104,9 @@ static class Prefabs
 		// The plumber is turned 180 degrees: its local +z (and the crack) faces the camera, its
 		// local x is mirrored. He is bent over: legs below the crack, the back rising from the crack
 		// (about 55 units from the camera) to the neck (65; the game's back wind blows over it
-		// toward the crack), the head past it. The crack sits where the launcher's aim help sends
-		// a throw.
+		// toward the crack), too steep for a throw to rest on, the head past it. The crack sits
+		// where the launcher's aim help sends a throw; the right hand, beside it, turns a throw
+		// that strikes it into the crack.
 		Make.Box(Make.Obj("Legs", root, 0, 4.6f, -1f), new Vector3(5f, 9.2f, 2.4f));
 		GameObject back = Make.Obj("Back", root, 0, 13.39f, -4.73f);
 		back.transform.localRotation = Quaternion.Euler(35f, 0, 0);
@@ -118,10 +119,11 @@ static class Prefabs
 		crack.tag = "ButtCrack";
 		crack.AddComponent<CrackCollider>();
 		Make.Box(crack, new Vector3(3f, 1.6f, 1.2f));
-		// The rim surrounds the crack: a throw rolling on it for a while before it drops in is a rim shot.
+		// The rim surrounds the crack and the foot of the back: a throw rolling on it for a while
+		// before it drops in is a rim shot.
 		GameObject rim = Make.Obj("Rim", root, 1.1f, 10.2f, 0.2f);
 		rim.AddComponent<RimJob>();
-		Make.Box(rim, new Vector3(3.6f, 2.2f, 2f), default(Vector3), true);
+		Make.Box(rim, new Vector3(3.6f, 4f, 4.2f), new Vector3(0, 0.9f, -1.1f), true);
 		pc.legObjectSpawnPoint = Make.Obj("legObjectSpawnPoint", root, 0, 2f, 1.5f).transform;
 		pc.starsSpawnPoint = Make.Obj("starsSpawnPoint", root, 0, 15f, 0).transform;
 		pc.bone = Make.Obj("bone", root, 0, 10f, 0).transform;

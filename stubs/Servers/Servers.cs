@@ -1,6 +1,7 @@
 // Stand-in for the game's servers, on 127.0.0.1 only: the web host of the price list (FetchPrices), the
 // properties file (FetchProperties) and the store's downloadable content (ContentDownloader), all served as
-// plain files from a data folder; and the NTP time server (FetchTime), answering from this machine's clock.
+// plain files from a data folder; and the NTP time server (FetchTime), answering from this machine's clock
+// (moved on by env SERVERS_NTP_OFFSET seconds, so a test can be days later).
 // Usage: Servers [dataFolder] [--http PORT] [--ntp PORT]   (or env SERVERS_DATA, SERVERS_HTTP_PORT, SERVERS_NTP_PORT)
 // Default folder: data/ beside the program; default ports 0 = a free port. The addresses are printed on stdout.
 // Folder layout (the paths the game asks for): <bucketFolder>/<platform>/<minor version>/prices.txt (FetchPrices),
@@ -93,7 +94,7 @@ static class Servers
 				a[3] = 0xEC;						// precision 2^-20 s
 				Encoding.ASCII.GetBytes("LOCL").CopyTo(a, 12);
 				Array.Copy(q, 40, a, 24, 8);		// originate = the client's transmit timestamp
-				byte[] now = Stamp(DateTime.UtcNow);
+				byte[] now = Stamp(DateTime.UtcNow.AddSeconds(double.Parse(Environment.GetEnvironmentVariable("SERVERS_NTP_OFFSET") ?? "0")));
 				now.CopyTo(a, 16);					// reference
 				now.CopyTo(a, 32);					// receive
 				now.CopyTo(a, 40);					// transmit

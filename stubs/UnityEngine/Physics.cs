@@ -184,6 +184,9 @@ namespace UnityEngine
 		static bool Overlap(Shape a, Shape b, float skin, out Vector3 n, out float depth)
 		{
 			n = Vector3.up; depth = 0f;
+			// Bounding spheres apart: no overlap (spares the full test for most pairs).
+			float reach = (a.sphere ? a.r : a.h.magnitude) + (b.sphere ? b.r : b.h.magnitude) + skin;
+			if ((a.c - b.c).sqrMagnitude > reach * reach) return false;
 			if (a.sphere && b.sphere)
 			{
 				var d = a.c - b.c; float m = d.magnitude;
@@ -249,6 +252,9 @@ namespace UnityEngine
 			}
 			var bodyOf = new Dictionary<Collider, Rigidbody>();
 			foreach (var c in cols) bodyOf[c] = c.attachedRigidbody;
+			// Each collider's place, kept up to date as the bodies move.
+			var shapes = new Dictionary<Collider, Shape>();
+			foreach (var c in cols) shapes[c] = Shape.Of(c);
 
 			var movers = new List<Rigidbody>();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
@@ -277,7 +283,6 @@ namespace UnityEngine
 			foreach (var rb in movers)
 			{
 				var own = cols.FindAll(c => bodyOf[c] == rb);
-				var others = cols.FindAll(c => bodyOf[c] != rb);
 				float smallest = float.MaxValue;
 				foreach (var c in own) smallest = Math.Min(smallest, Shape.Of(c).Smallest);
 				// Sub-steps no longer than the body's smallest half-size, so a fast throw cannot pass through a thin collider.
@@ -291,12 +296,13 @@ namespace UnityEngine
 					if (w.sqrMagnitude > 1e-8f) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * t.rotation;
 					foreach (var c in own)
 					{
-						foreach (var o in others)
+						var sc = Shape.Of(c);
+						foreach (var o in cols)
 						{
-							if (ignored.Contains(Key(c, o))) continue;
+							if (bodyOf[o] == rb || ignored.Contains(Key(c, o))) continue;
 							var ob = bodyOf[o];
 							Vector3 nrm; float depth;
-							if (!Overlap(Shape.Of(c), Shape.Of(o), Skin, out nrm, out depth)) continue;
+							if (!Overlap(sc, shapes[o], Skin, out nrm, out depth)) continue;
 							bool trigger = c.isTrigger || o.isTrigger;
 							if (trigger && depth <= 0f) continue;
 							now[Key(c, o)] = new Pair { a = c, b = o, trigger = trigger };
@@ -306,6 +312,7 @@ namespace UnityEngine
 							var rel = rb.velocity - ov;
 							float vn = Vector3.Dot(rel, nrm);
 							t.position += nrm * depth;
+							sc = Shape.Of(c);
 							if (vn < 0f)
 							{
 								bool both = ob != null && !ob.isKinematic && ob != rb;
@@ -314,7 +321,7 @@ namespace UnityEngine
 								float tm = tan.magnitude, cut = Math.Min(tm, Friction * -vn);
 								var dv = -nrm * vn - (tm > 1e-6f ? tan / tm * cut : Vector3.zero);
 								if (!hits.Exists(h => h.self == c && h.other == o))
-									hits.Add(new Hit { self = c, other = o, n = nrm, point = Shape.Of(o).Closest(Shape.Of(c).c), relVel = rel });
+									hits.Add(new Hit { self = c, other = o, n = nrm, point = shapes[o].Closest(sc.c), relVel = rel });
 								rb.velocity += dv * share;
 								if (both) ob.velocity -= dv * (1f - share);
 								rb.angularVelocity *= 0.9f;
@@ -322,6 +329,7 @@ namespace UnityEngine
 						}
 					}
 				}
+				foreach (var c in own) shapes[c] = Shape.Of(c);
 			}
 
 			// Trigger overlaps (kinematic bodies included) and resting contacts at the final places.
@@ -336,7 +344,7 @@ namespace UnityEngine
 					long k = Key(a, b);
 					if (now.ContainsKey(k) || ignored.Contains(k)) continue;
 					Vector3 nrm; float depth;
-					if (Overlap(Shape.Of(a), Shape.Of(b), trigger ? 0f : Skin * 2f, out nrm, out depth) && (!trigger || depth > 0f))
+					if (Overlap(shapes[a], shapes[b], trigger ? 0f : Skin * 2f, out nrm, out depth) && (!trigger || depth > 0f))
 						now[k] = new Pair { a = a, b = b, trigger = trigger };
 				}
 
