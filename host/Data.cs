@@ -199,7 +199,8 @@ static class TrophyRoom
 		go.AddComponent<Camera>().orthographic = true;
 		TrophyPopup popup = go.AddComponent<TrophyPopup>();
 		popup.loadLevelOnCancel = true;
-		Make.Obj("Walls", go).AddComponent<UIScrollList>();
+		// One wall a page: the list shows a page's width (wider than the popup's camera sees).
+		Make.Obj("Walls", go).AddComponent<UIScrollList>().viewableArea = new Vector2(10f, 8f);
 
 		GameObject wall = Make.Prefab("CollectionWall");
 		wall.AddComponent<UIListItemContainer>();

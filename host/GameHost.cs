@@ -1,6 +1,7 @@
 // Unity's part at run time: starts the game at its first scene, runs frames in game time, hands the
 // player's taps, touches, swipes and keys to the game, and reports what is on screen.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -32,9 +33,12 @@ public class GameHost : IDisposable
 		changes.Length = 0;
 	}
 
-	// The numbers, flags and texts the game keeps in static fields, as they were before any play:
-	// each run starts from them, as a new process of the game would.
+	// The numbers, flags, texts and references the game keeps in static fields, and what its static
+	// lists and tables hold, as they were before any play: each run starts from them, as a new
+	// process of the game would.
 	static List<KeyValuePair<FieldInfo, object>> statics;
+	static List<KeyValuePair<IList, object[]>> lists;
+	static List<KeyValuePair<IDictionary, DictionaryEntry[]>> tables;
 
 	static void FreshStatics()
 	{
@@ -42,14 +46,47 @@ public class GameHost : IDisposable
 		{
 			foreach (KeyValuePair<FieldInfo, object> s in statics)
 				s.Key.SetValue(null, s.Value);
+			foreach (KeyValuePair<IList, object[]> l in lists)
+			{
+				l.Key.Clear();
+				foreach (object o in l.Value)
+					l.Key.Add(o);
+			}
+			foreach (KeyValuePair<IDictionary, DictionaryEntry[]> d in tables)
+			{
+				d.Key.Clear();
+				foreach (DictionaryEntry e in d.Value)
+					d.Key.Add(e.Key, e.Value);
+			}
 			return;
 		}
 		statics = new List<KeyValuePair<FieldInfo, object>>();
+		lists = new List<KeyValuePair<IList, object[]>>();
+		tables = new List<KeyValuePair<IDictionary, DictionaryEntry[]>>();
 		foreach (Type t in typeof(GameData).Assembly.GetTypes())
 			if (!t.ContainsGenericParameters)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
-						statics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+				{
+					if (f.IsLiteral)
+						continue;
+					object v = f.GetValue(null);
+					if (!f.IsInitOnly)
+						statics.Add(new KeyValuePair<FieldInfo, object>(f, v));
+					IList list = v as IList;
+					IDictionary table = v as IDictionary;
+					if (list != null && !list.IsFixedSize)
+					{
+						object[] items = new object[list.Count];
+						list.CopyTo(items, 0);
+						lists.Add(new KeyValuePair<IList, object[]>(list, items));
+					}
+					else if (table != null)
+					{
+						DictionaryEntry[] entries = new DictionaryEntry[table.Count];
+						table.CopyTo(entries, 0);
+						tables.Add(new KeyValuePair<IDictionary, DictionaryEntry[]>(table, entries));
+					}
+				}
 	}
 
 	public void Dispose()
@@ -99,6 +136,11 @@ public class GameHost : IDisposable
 				break;
 			case "pause":
 				EngineHost.SendApplicationPause(true);
+				// What the phone now holds for later: the reminders the game scheduled.
+				foreach (AndroidNotification n in AndroidNotificationBinding.Scheduled)
+					changes.Append("notification ").Append(n.notificationId).Append(" at ")
+						.Append(DateTimeOffset.FromUnixTimeMilliseconds(n.notifyTime).UtcDateTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture))
+						.Append(" UTC: ").Append(n.alertBody).Append('\n');
 				break;
 			case "resume":
 				EngineHost.SendApplicationPause(false);
@@ -173,9 +215,12 @@ public class GameHost : IDisposable
 			if (c != null && go.name == name && go.activeInHierarchy)
 				found.Add(c);
 		}
-		for (int i = found.Count - 1; i >= 0; i--)
-			if (UIManager.SimulateTap(found[i].gameObject))
-				return true;
+		// A finger taps what is on screen: those in a camera's view first (a scroll list's other pages are not).
+		List<Camera> cameras = Screenshot.Cameras();
+		for (int pass = 0; pass < 2; pass++)
+			for (int i = found.Count - 1; i >= 0; i--)
+				if (Screenshot.InView(cameras, found[i].transform.position) == (pass == 0) && UIManager.SimulateTap(found[i].gameObject))
+					return true;
 		return false;
 	}
 
@@ -243,6 +288,12 @@ public class GameHost : IDisposable
 		List<string> stage = new List<string>();
 		// What is in the air (thrown and not yet landed).
 		List<string> flying = new List<string>();
+		// The trophy room's shelves in view: each trophy, dark until collected, and its "new" mark.
+		List<string> shelves = new List<string>();
+		// The coins out and not yet credited, and what they are worth.
+		int coins, coinsWorth;
+		// The power-ups running on their HUD meters.
+		List<string> powerups = new List<string>();
 		string sound = "sound " + (AudioListener.volume > 0f ? "on" : "off");
 		List<string> music = new List<string>();
 		// Texts by object id: "where: text".
@@ -251,10 +302,7 @@ public class GameHost : IDisposable
 
 		public Screenshot()
 		{
-			List<Camera> cameras = new List<Camera>();
-			foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
-				if (c.enabled)
-					cameras.Add(c);
+			List<Camera> cameras = Cameras();
 			Camera main = Camera.main;
 			foreach (GameObject go in EngineHost.AllSceneObjects())
 			{
@@ -275,6 +323,17 @@ public class GameHost : IDisposable
 						things.Add(go.name);
 						thingsAt.Add(go.name + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y));
 					}
+					Transform spot = go.transform.parent;
+					if (m is Trophy && spot != null && spot.parent != null && spot.parent.GetComponent<TrophyShelf>() != null && InView(cameras, go.transform.position))
+						shelves.Add(Shelved((Trophy)m, spot));
+					LegObjectTimeout coin = m as LegObjectTimeout;
+					if (coin != null && coin.itemType == LegObjectTimeout.ItemType.Coin && !coin.IsInPool)
+					{
+						coins++;
+						coinsWorth += coin.coinValue;
+					}
+					if (m is PowerUp && go.transform.parent != null && go.transform.parent.GetComponent<PowerupMeter>() != null)
+						powerups.Add(go.name.Replace("(Clone)", ""));
 					Projectile thrown = m as Projectile;
 					if (thrown != null && thrown.myState == Projectile.ProjectileState.Flying)
 						flying.Add(thrown.projectileType.ToString());
@@ -306,6 +365,15 @@ public class GameHost : IDisposable
 			return "";
 		}
 
+		static string Shelved(Trophy t, Transform spot)
+		{
+			string s = t.trophyName + (t.renderer.material.color.a < 1f ? " (dark)" : "");
+			foreach (Transform mark in spot)
+				if (mark.name.StartsWith("NewTrophyIcon", StringComparison.Ordinal) && mark.gameObject.activeSelf)
+					s += " (new)";
+			return s;
+		}
+
 		// A toggle's state when its states are named (e.g. On/Off).
 		static string Toggle(UIStateToggleBtn t)
 		{
@@ -314,8 +382,18 @@ public class GameHost : IDisposable
 			return " [" + t.states[t.StateNum].name + "]";
 		}
 
+		// The cameras that draw.
+		internal static List<Camera> Cameras()
+		{
+			List<Camera> cameras = new List<Camera>();
+			foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
+				if (c.enabled)
+					cameras.Add(c);
+			return cameras;
+		}
+
 		// In front of a camera and inside its picture (pooled objects wait far off screen).
-		static bool InView(List<Camera> cameras, Vector3 p)
+		internal static bool InView(List<Camera> cameras, Vector3 p)
 		{
 			foreach (Camera c in cameras)
 			{
@@ -338,6 +416,12 @@ public class GameHost : IDisposable
 				sb.Append("stage: ").Append(string.Join(", ", stage)).Append('\n');
 			if (flying.Count > 0)
 				sb.Append("flying: ").Append(string.Join(", ", flying)).Append('\n');
+			if (shelves.Count > 0)
+				sb.Append("shelves: ").Append(string.Join(", ", shelves)).Append('\n');
+			if (powerups.Count > 0)
+				sb.Append("powerups: ").Append(string.Join(", ", powerups)).Append('\n');
+			if (coins > 0)
+				sb.Append("coins: ").Append(coins).Append(" worth ").Append(coinsWorth).Append('\n');
 			sb.Append(sound).Append('\n');
 			foreach (int id in textOrder)
 				sb.Append("text ").Append(texts[id]).Append('\n');
@@ -363,6 +447,10 @@ public class GameHost : IDisposable
 				sb.Append("+thing ").Append(t).Append('\n');
 			if (string.Join(", ", stage) != string.Join(", ", before.stage))
 				sb.Append("stage: ").Append(string.Join(", ", stage)).Append('\n');
+			if (string.Join(", ", shelves) != string.Join(", ", before.shelves))
+				sb.Append("shelves: ").Append(shelves.Count > 0 ? string.Join(", ", shelves) : "none").Append('\n');
+			if (string.Join(", ", powerups) != string.Join(", ", before.powerups))
+				sb.Append("powerups: ").Append(powerups.Count > 0 ? string.Join(", ", powerups) : "none").Append('\n');
 			if (flying.Count != before.flying.Count)
 				sb.Append("flying: ").Append(flying.Count > 0 ? string.Join(", ", flying) : "none").Append('\n');
 			if (sound != before.sound)

@@ -1,6 +1,8 @@
 // Stand-in for EZ GUI's UIScrollList, UIListItemContainer and IUIListObject, written from the game's
 // calls alone. The list holds its items and a scroll position from 0 (first item) to 1 (last item);
-// ScrollToItem moves there over the given real time, with autoScrolling true meanwhile.
+// ScrollToItem moves there over the given real time, with autoScrolling true meanwhile. A list given a
+// viewable width lays its items out side by side, one width apart, the item at the scroll position in
+// its middle, so only that one lies in the viewable area.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -59,6 +61,7 @@ public class UIScrollList : MonoBehaviour
 		{
 			autoScrolling = false;
 			scrollPos = Mathf.Clamp01(value);
+			Place();
 			if (snap)
 				Snapped();
 		}
@@ -77,6 +80,20 @@ public class UIScrollList : MonoBehaviour
 	{
 		for (int i = 0; i < Items.Count; ++i)
 			Items[i].Index = i;
+		Place();
+	}
+
+	void Place()
+	{
+		if (viewableArea.x <= 0f)
+			return;
+		float at = scrollPos * Mathf.Max(0, Items.Count - 1);
+		for (int i = 0; i < Items.Count; ++i)
+		{
+			Transform t = Items[i].gameObject.transform;
+			t.parent = transform;
+			t.localPosition = new Vector3((i - at) * viewableArea.x, 0f, 0f);
+		}
 	}
 
 	public void ClearList(bool destroy)
@@ -123,6 +140,7 @@ public class UIScrollList : MonoBehaviour
 		}
 		else
 			scrollPos = Mathf.Lerp(scrollFrom, scrollTo, scrollElapsed / scrollTime);
+		Place();
 	}
 
 	// Tells the snapped delegates which item the position rests on.
