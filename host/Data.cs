@@ -67,6 +67,9 @@ static class Data
 				outfit.modelToUse = category == StoreManager.CategoryType.Outfits ? Outfit.CharacterModel.MalePlumber : Outfit.CharacterModel.FemalePlumber;
 				outfit.outfitTexture = Art(name);
 				item = outfit;
+				// The older store's button for a plumber's outfit; the "Top Model" achievement counts them.
+				if (category == StoreManager.CategoryType.Outfits)
+					Make.Prefab(name, "StoreButtons/Outfits/" + name).AddComponent<StoreItemButton>();
 				break;
 			case StoreManager.CategoryType.Tattoos:
 				TattooItem tattoo = go.AddComponent<TattooItem>();

@@ -1,0 +1,324 @@
+// Menus and meta (M9, M10, M14, M15, M16): the trophy room, achievements, timed bombs and reminders, the
+// price list and network time, driven through the host's commands.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+public class MetaTests
+{
+	const string Hit = "swipe 320 100 320 450 0.25", Short = "swipe 320 100 320 300 0.5";
+	const int TwoDays = 2 * 24 * 3600;
+
+	// The player's second launch (the first went into the Zen tutorial game), at the menu.
+	static Play Menu(Play first = null)
+	{
+		Play p = (first ?? new Play()).Restart();
+		p.Do("tap cancelButton");
+		return p;
+	}
+
+	// Throws that hit, one at a time, closing the tips that come up and opening each mystery box, until
+	// done (told all that was printed) or max throws; returns what was printed.
+	static string Throw(Play p, int max, Func<string, bool> done)
+	{
+		StringBuilder seen = new StringBuilder();
+		for (int i = 0; i < max && !done(seen.ToString()); i++)
+		{
+			string screen = p.Screen;
+			if (screen.Contains("cancelButton"))
+				seen.Append(p.Do("tap cancelButton"));
+			Match box = Regex.Match(screen, @"MysteryBox\(Clone\) at (\d+) (\d+)");
+			seen.Append(p.Do(box.Success ? "touch " + box.Groups[1] + " " + box.Groups[2] : Hit, "wait 0.2"));
+		}
+		return seen.ToString();
+	}
+
+	// A Zen game from the menu with the tutorials switched off in the options (bombs work from the start).
+	static void Zen(Play p)
+	{
+		p.Do("tap optionsButton", "tap tutorialButton", "tap cancelButton", "tap zenButton", "tap kitchenButton", "tap normButton", "wait 1");
+	}
+
+	// Waits (in real time: the servers answer in real time, the time server's first answer takes a few
+	// seconds here) until the game has saved key.
+	static bool Await(Play p, string key, int tenths = 60)
+	{
+		for (int i = 0; i < tenths && p.Pref(key) == null; i++)
+		{
+			Thread.Sleep(100);
+			p.Do("wait 0.1");
+		}
+		return p.Pref(key) != null;
+	}
+
+	// The server stand-ins with the time server's clock moved by offset seconds.
+	static ServerStandIns Servers(int offset, string dataFolder = null)
+	{
+		Environment.SetEnvironmentVariable("SERVERS_NTP_OFFSET", offset.ToString());
+		try { return new ServerStandIns(dataFolder); }
+		finally { Environment.SetEnvironmentVariable("SERVERS_NTP_OFFSET", null); }
+	}
+
+	static double Days(string unixTime)
+	{
+		return (double.Parse(unixTime, CultureInfo.InvariantCulture) - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) / 86400;
+	}
+
+	// ---------------------------------------------------------------------------------------------
+	// M9 Trophy room
+
+	// Every wall of the trophy room, from the first page to the last.
+	static string Walls(Play p)
+	{
+		return p.Do("tap prevPage", "tap prevPage", "tap prevPage") + p.Screen + p.Do("tap nextPage", "tap nextPage", "tap nextPage");
+	}
+
+	[Fact]
+	public void M9_WonTrophiesShowLitAndNewOnTheirWallsAndARewardIsUnlockedEarlyWithBucks()
+	{
+		using (Play first = new Play())
+		{
+			Throw(first, 200, _ => (first.Pref("NewTrophiesWon") ?? "").Contains(","));
+			string[] won = first.Pref("NewTrophiesWon").Split(',');
+			int bucks = int.Parse(first.Pref("bucks"));
+			using (Play p = Menu(first))
+			{
+				string walls = p.Do("tap trophyButton", "wait 1", "tap cancelButton") + Walls(p);
+				foreach (string t in won)
+					Assert.Contains(t + " (new)", walls);
+				foreach (string wall in new[] { "GARAGE", "GARDEN", "KITCHEN", "PLUMBING" })
+					Assert.Contains("collectionDisplayName: " + wall, walls);
+				Assert.Null(p.Pref("NewTrophiesWon"));
+				Assert.Contains("scene MainMenu", p.Do("wait 1", "tap cancelButton"));
+				walls = p.Do("tap trophyButton", "wait 1") + Walls(p);
+				foreach (string t in won)
+					Assert.Matches(Regex.Escape(t) + "(,|\n)", walls);
+				Assert.DoesNotContain("(new)", walls);
+				Assert.Contains("GARAGE", p.Do("tap prevPage", "tap prevPage", "tap prevPage"));
+				Assert.Contains("COLLECT THE BOUNCYBALL TROPHY OR UNLOCK NOW FOR 10 CRACK BUCKS", p.Do("tap LockedIconButton(Clone)"));
+				Assert.Contains("-control LockedIconButton(Clone)", p.Do("tap yesButton"));
+				Assert.Equal("1", p.Pref("unlocked.BouncyBall"));
+				Assert.Equal((bucks - 10).ToString(), p.Pref("bucks"));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheTrophyRoomPagesOneWallAtATimeAndTooFewBucksForAnUnlockOpensTheBucksPopup()
+	{
+		using (Play p = Menu())
+		{
+			p.Do("tap trophyButton", "wait 1", "tap cancelButton");
+			Assert.Contains("shelves: Spark Plug (dark), Tire (dark), Toolbox (dark), Golden Hubcap (dark)", p.Screen);
+			Assert.Contains("text Garage/collectionDisplayName: GARAGE", p.Screen);
+			Assert.DoesNotContain("GARDEN", p.Screen);
+			Assert.DoesNotContain("prevPage", p.Screen);
+			string pages = p.Do("tap nextPage", "tap nextPage", "tap nextPage");
+			Assert.Contains("text Garden/collectionDisplayName: GARDEN", pages);
+			Assert.Contains("text Kitchen/collectionDisplayName: KITCHEN", pages);
+			Assert.Contains("text Plumbing/collectionDisplayName: PLUMBING", p.Screen);
+			Assert.DoesNotContain("GARAGE", p.Screen);
+			Assert.DoesNotContain("nextPage", p.Screen);
+			Assert.Contains("UNLOCK NOW FOR 50 CRACK BUCKS", p.Do("tap LockedIconButton(Clone)"));
+			Assert.Contains("+popup DollarMoneyPopup", p.Do("tap yesButton"));
+			Assert.Null(p.Pref("unlocked.Elvis"));
+			Assert.Equal("0", p.Pref("bucksToDateSpent"));
+		}
+	}
+
+	// ---------------------------------------------------------------------------------------------
+	// M10 Achievements
+
+	[Fact]
+	public void M10_StreaksOfTenAndThirtyUnlockTheirAchievementsWithABannerAndAreSaved()
+	{
+		using (Play p = new Play())
+		{
+			string banners = Throw(p, 60, seen => seen.Contains("PRECISION"));
+			Assert.Contains("text AchievementsPopup/achievementText: STEADY SHOT", banners);
+			Assert.Contains("text AchievementsPopup/achievementText: PRECISION", banners);
+			Assert.Equal("100", p.Pref("combo.inarow10"));
+			Assert.Equal("100", p.Pref("combo.inarow30"));
+			Assert.Equal("combo.inarow10,combo.inarow30", p.Pref("achieve.newlist"));
+		}
+	}
+
+	[Fact]
+	public void AnAchievementReachedAgainIsCountedButAnnouncedOnlyOnce()
+	{
+		using (Play p = Menu())
+		{
+			Zen(p);
+			Assert.Contains("STEADY SHOT", Throw(p, 15, seen => seen.Contains("STEADY SHOT")));
+			p.Do(Short, "wait 5");
+			Assert.DoesNotContain("STEADY SHOT", Throw(p, 15, seen => seen.Contains("10 SHOT STREAK")) + p.Do("wait 3"));
+			Assert.Equal("2", p.Pref("combo.inarow10.c"));
+			Assert.Equal("combo.inarow10", p.Pref("achieve.newlist"));
+		}
+	}
+
+	[Fact]
+	public void AnOutfitPlayedCountsTowardTopModelWhichNeedsEveryOutfit()
+	{
+		using (Play p = Menu())
+		{
+			p.Do("tap storeButton", "tap cancelButton", "tap OutfitsTab", "tap Original", "tap backButton");
+			Assert.DoesNotContain("TOP MODEL", p.Do("tap zenButton", "tap kitchenButton", "tap normButton", "wait 4"));
+			Assert.Equal("Original", p.Pref("achieve.usedOutfits"));
+			Assert.Null(p.Pref("fashion.top"));
+		}
+	}
+
+	// ---------------------------------------------------------------------------------------------
+	// M14 Timed rewards. The game reads the time server's time once it has it, else the phone's clock;
+	// the stand-in's clock two days behind makes the last play two days before the next launch.
+
+	[Fact]
+	public void M14_BackAfterTwoDaysBombsRegenerateUpToTheCapPlusTheComebackBonusAndRemindersWereSet()
+	{
+		Play p;
+		using (Servers(-TwoDays))
+		{
+			Zen(p = Menu());
+			p.Do(Hit, "tap bombButton", "wait 1", Hit, "tap bombButton", "wait 1");
+			Assert.Equal("3", p.Pref("bombCount"));
+			Assert.True(Await(p, "BundleDate"));
+			string paused = p.Do("pause");
+			Assert.Contains(": You have 5 bombs! Take another crack at it!", paused);
+			Assert.Contains("notification 2 at ", paused);
+			Assert.Contains("notification 3 at ", paused);
+			Assert.Contains("UTC: Plumber Crack misses you. Come back now for 3 free bombs!", paused);
+		}
+		using (p = p.Restart())
+		{
+			Assert.Contains("text DialogOK/mainText: YOU EARNED 5 BOMBS WHILE YOU WERE AWAY!", p.Screen);
+			Assert.Equal("8", p.Pref("bombCount"));
+		}
+	}
+
+	[Fact]
+	public void InGameABombRegeneratesEveryFiveMinutesOnlyBelowTheCap()
+	{
+		using (Play p = Menu())
+		{
+			Zen(p);
+			Assert.DoesNotContain("bombRegenCountdownText", p.Do("wait 3"));
+			p.Do(Hit, "tap bombButton");
+			Assert.Contains("text BombCounter/bombCountText: 4", p.Output);
+			Assert.Contains("text BombCounter/bombRegenCountdownText: 4:59", p.Do("wait 2"));
+			Assert.Contains("text BombCounter/bombCountText: 5", p.Do("wait 305"));
+			Assert.DoesNotContain("bombRegenCountdownText", p.Do("wait 3"));
+			Assert.Equal("5", p.Pref("bombCount"));
+		}
+	}
+
+	[Fact]
+	public void ANetworkClockAheadOfThePhoneGivesNoBombsOnTheNextLaunch()
+	{
+		Play p;
+		using (Servers(TwoDays))
+		{
+			Zen(p = Menu());
+			p.Do(Hit, "tap bombButton", "wait 1");
+			Assert.True(Await(p, "BundleDate"));
+			p.Do("pause");
+		}
+		using (p = p.Restart())
+		{
+			Assert.DoesNotContain("WHILE YOU WERE AWAY", p.Screen);
+			Assert.Equal("4", p.Pref("bombCount"));
+		}
+	}
+
+	// ---------------------------------------------------------------------------------------------
+	// M15 Price list
+
+	static string ArcadeUpgradePrice(Play p)
+	{
+		string dialog = p.Do("tap arcadeUnlockButton");
+		p.Do("tap cancelButton");
+		return Regex.Match(dialog, @"FOR (\d+) CRACK BUCKS").Groups[1].Value;
+	}
+
+	static string Md5(string file)
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (byte b in MD5.HashData(File.ReadAllBytes(file)))
+			sb.Append(b.ToString("x2"));
+		return sb.ToString();
+	}
+
+	[Fact]
+	public void M15_ANewerPriceListFromTheServerIsAppliedCachedWithItsSignatureAndUsedOffline()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-prices-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(data, "prices", "Google", "1.0"));
+		File.WriteAllText(Path.Combine(data, "prices", "Google", "1.0", "prices.txt"), "[UPG_ARCADE1_KEY][20][normal]\n[UPG_TIMEATTACK1_KEY][25][normal]\n");
+		Play first = new Play();
+		using (Play p = Menu(first))
+			Assert.Equal("30", ArcadeUpgradePrice(p));
+		string cache = Path.Combine(first.Dir, "data", "prices.txt");
+		using (Servers(0, data))
+		using (Play p = Menu(first))
+		{
+			Assert.True(Await(p, "FetchPricesLastDownload"));
+			Assert.Equal("20", ArcadeUpgradePrice(p));
+			Assert.Contains("FOR 25 CRACK BUCKS", p.Do("tap timeAttackUnlockButton"));
+			Assert.Equal(File.ReadAllText(Path.Combine(data, "prices", "Google", "1.0", "prices.txt")), File.ReadAllText(cache));
+			Assert.Equal(Md5(cache), p.Pref("FetchPricesSig"));
+		}
+		using (Play p = Menu(first))
+			Assert.Equal("20", ArcadeUpgradePrice(p));
+	}
+
+	[Fact]
+	public void WithNoNetworkTheBundledListIsUsedAndACacheWithABadSignatureIsReplacedByIt()
+	{
+		using (Play first = new Play())
+		{
+			string cache = Path.Combine(first.Dir, "data", "prices.txt");
+			Assert.Contains("[UPG_ARCADE1_KEY][30][normal]", File.ReadAllText(cache));
+			Assert.Equal(Md5(cache), first.Pref("FetchPricesSig"));
+			File.WriteAllText(cache, File.ReadAllText(cache).Replace("[UPG_ARCADE1_KEY][30]", "[UPG_ARCADE1_KEY][1]"));
+			using (Play p = Menu(first))
+			{
+				Assert.Equal("30", ArcadeUpgradePrice(p));
+				Assert.Contains("[UPG_ARCADE1_KEY][30][normal]", File.ReadAllText(cache));
+				Assert.Equal(Md5(cache), p.Pref("FetchPricesSig"));
+			}
+		}
+	}
+
+	// ---------------------------------------------------------------------------------------------
+	// M16 Network time
+
+	[Fact]
+	public void M16_TheTimeComesFromTheTimeServerAndStampsTheBundleAndTheLastPlay()
+	{
+		using (Servers(-10 * 86400))
+		using (Play p = new Play())
+		{
+			Assert.True(Await(p, "BundleDate"));
+			DateTime bundle = DateTime.Parse(p.Pref("BundleDate"), CultureInfo.CurrentCulture);
+			Assert.InRange((DateTime.Now - bundle).TotalDays, 9.9, 10.1);
+			p.Do("pause");
+			Assert.InRange(Days(p.Pref("bombRegenLastTimePlayed")), -10.1, -9.9);
+		}
+	}
+
+	[Fact]
+	public void WithTheTimeServerDownThereIsNoNetworkTimeAndThePhonesClockIsUsed()
+	{
+		using (Play p = new Play())
+		{
+			Assert.False(Await(p, "BundleDate", 20));
+			p.Do("pause");
+			Assert.InRange(Days(p.Pref("bombRegenLastTimePlayed")), -0.01, 0.01);
+		}
+	}
+}
