@@ -40,14 +40,7 @@ public static class GameValues {
 		return "1.0";
 	}
 
-	/// <summary>
-	/// The time server's time once FetchTime has it, else the phone's clock (FetchTime: "Falls back
-	/// to the phone's date if this fails").
-	/// </summary>
 	public static float CurrentUnixTime() {
-		FetchTime fetchTime = FetchTime.GetInstance();
-		if (fetchTime != null && fetchTime.TimeHasBeenFetched())
-			return UtilScript.UnixTime(fetchTime.GetNtpUtcTime());
 		return UtilScript.CurrentUnixTime();
 	}
 	#endregion

@@ -1,6 +1,7 @@
 // Menus and meta (M9, M10, M14, M15, M16): the trophy room, achievements, timed bombs and reminders, the
 // price list and network time, driven through the host's commands.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
@@ -62,11 +63,6 @@ public class MetaTests
 		Environment.SetEnvironmentVariable("SERVERS_NTP_OFFSET", offset.ToString());
 		try { return new ServerStandIns(dataFolder); }
 		finally { Environment.SetEnvironmentVariable("SERVERS_NTP_OFFSET", null); }
-	}
-
-	static double Days(string unixTime)
-	{
-		return (double.Parse(unixTime, CultureInfo.InvariantCulture) - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) / 86400;
 	}
 
 	// ---------------------------------------------------------------------------------------------
@@ -175,30 +171,41 @@ public class MetaTests
 	}
 
 	// ---------------------------------------------------------------------------------------------
-	// M14 Timed rewards. The game reads the time server's time once it has it, else the phone's clock;
-	// the stand-in's clock two days behind makes the last play two days before the next launch.
+	// M14 Timed rewards. The game's clock is the phone's: the next launch runs the host in its own
+	// process under faketime, on the same saved values, as the phone would be days later.
+
+	static string LaunchLater(Play p, string shift, params string[] commands)
+	{
+		p.Dispose();
+		ProcessStartInfo psi = new ProcessStartInfo("faketime") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		foreach (string a in new[] { "-f", shift, "dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"), Path.Combine(p.Dir, "prefs.txt") })
+			psi.ArgumentList.Add(a);
+		psi.Environment["FAKETIME_DONT_FAKE_MONOTONIC"] = "1";
+		using (Process proc = Process.Start(psi))
+		{
+			proc.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+			proc.StandardInput.Close();
+			string output = proc.StandardOutput.ReadToEnd();
+			proc.WaitForExit();
+			return output;
+		}
+	}
 
 	[Fact]
 	public void M14_BackAfterTwoDaysBombsRegenerateUpToTheCapPlusTheComebackBonusAndRemindersWereSet()
 	{
-		Play p;
-		using (Servers(-TwoDays))
-		{
-			Zen(p = Menu());
-			p.Do(Hit, "tap bombButton", "wait 1", Hit, "tap bombButton", "wait 1");
-			Assert.Equal("3", p.Pref("bombCount"));
-			Assert.True(Await(p, "BundleDate"));
-			string paused = p.Do("pause");
-			Assert.Contains(": You have 5 bombs! Take another crack at it!", paused);
-			Assert.Contains("notification 2 at ", paused);
-			Assert.Contains("notification 3 at ", paused);
-			Assert.Contains("UTC: Plumber Crack misses you. Come back now for 3 free bombs!", paused);
-		}
-		using (p = p.Restart())
-		{
-			Assert.Contains("text DialogOK/mainText: YOU EARNED 5 BOMBS WHILE YOU WERE AWAY!", p.Screen);
-			Assert.Equal("8", p.Pref("bombCount"));
-		}
+		Play p = Menu();
+		Zen(p);
+		p.Do(Hit, "tap bombButton", "wait 1", Hit, "tap bombButton", "wait 1");
+		Assert.Equal("3", p.Pref("bombCount"));
+		string paused = p.Do("pause");
+		Assert.Contains(": You have 5 bombs! Take another crack at it!", paused);
+		Assert.Contains("notification 2 at ", paused);
+		Assert.Contains("notification 3 at ", paused);
+		Assert.Contains("UTC: Plumber Crack misses you. Come back now for 3 free bombs!", paused);
+		string later = LaunchLater(p, "+2d", "prefs bombCount");
+		Assert.Contains("text DialogOK/mainText: YOU EARNED 5 BOMBS WHILE YOU WERE AWAY!", later);
+		Assert.Contains("bombCount = 8", later);
 	}
 
 	[Fact]
@@ -218,21 +225,14 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void ANetworkClockAheadOfThePhoneGivesNoBombsOnTheNextLaunch()
+	public void APhoneClockTurnedBackGivesNoBombsOnTheNextLaunch()
 	{
-		Play p;
-		using (Servers(TwoDays))
-		{
-			Zen(p = Menu());
-			p.Do(Hit, "tap bombButton", "wait 1");
-			Assert.True(Await(p, "BundleDate"));
-			p.Do("pause");
-		}
-		using (p = p.Restart())
-		{
-			Assert.DoesNotContain("WHILE YOU WERE AWAY", p.Screen);
-			Assert.Equal("4", p.Pref("bombCount"));
-		}
+		Play p = Menu();
+		Zen(p);
+		p.Do(Hit, "tap bombButton", "wait 1", "pause");
+		string later = LaunchLater(p, "-2d", "prefs bombCount");
+		Assert.DoesNotContain("WHILE YOU WERE AWAY", later);
+		Assert.Contains("bombCount = 4", later);
 	}
 
 	// ---------------------------------------------------------------------------------------------
@@ -298,7 +298,7 @@ public class MetaTests
 	// M16 Network time
 
 	[Fact]
-	public void M16_TheTimeComesFromTheTimeServerAndStampsTheBundleAndTheLastPlay()
+	public void M16_TheTimeComesFromTheTimeServerAndStampsTheBundle()
 	{
 		using (Servers(-10 * 86400))
 		using (Play p = new Play())
@@ -306,19 +306,13 @@ public class MetaTests
 			Assert.True(Await(p, "BundleDate"));
 			DateTime bundle = DateTime.Parse(p.Pref("BundleDate"), CultureInfo.CurrentCulture);
 			Assert.InRange((DateTime.Now - bundle).TotalDays, 9.9, 10.1);
-			p.Do("pause");
-			Assert.InRange(Days(p.Pref("bombRegenLastTimePlayed")), -10.1, -9.9);
 		}
 	}
 
 	[Fact]
-	public void WithTheTimeServerDownThereIsNoNetworkTimeAndThePhonesClockIsUsed()
+	public void WithTheTimeServerDownThereIsNoNetworkTimeAndNoBundleClock()
 	{
 		using (Play p = new Play())
-		{
 			Assert.False(Await(p, "BundleDate", 20));
-			p.Do("pause");
-			Assert.InRange(Days(p.Pref("bombRegenLastTimePlayed")), -0.01, 0.01);
-		}
 	}
 }
