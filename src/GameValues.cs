@@ -229,7 +229,7 @@ public static class GameValues {
 
 	#region Hits and throws
 	const string hitsToDateKey = "hitsToDate";
-	const string totalHitsKey = "totalHits";
+	const string totalHitsKey = "TotalHits";	// the key BundleTracker.Start looks for
 	const string totalThrowsKey = "totalThrows";
 	public const string LAUNCH_COUNT = "launchCount";
 

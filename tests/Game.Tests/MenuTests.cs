@@ -5,15 +5,6 @@ using Xunit;
 
 public class MenuTests
 {
-	// The player's second launch: the first went straight into the Zen tutorial game, this one
-	// opens the main menu (its Zen hint closed).
-	static Play Menu()
-	{
-		Play p = new Play().Restart();
-		p.Do("tap cancelButton");
-		return p;
-	}
-
 	// Starts mode on level with plumber from the menu's own buttons.
 	static string Start(Play p, string mode, string level, string plumber)
 	{
@@ -58,7 +49,7 @@ public class MenuTests
 	[Fact]
 	public void M2_ModeScenePlumberLoadTheChosenGameAndLockedModesRunOnTrial()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			string run = Start(p, "arcadeButton", "officeButton", "bettyButton");
 			Assert.Contains("scene Load\n", run);
@@ -76,7 +67,7 @@ public class MenuTests
 	[Fact]
 	public void M2_CancelClosesEachPickerAndNoGameStarts()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			p.Do("tap timeAttackButton", "tap cancelButton");
 			Assert.DoesNotContain("ChooseScenePopup", p.Screen);
@@ -90,7 +81,7 @@ public class MenuTests
 	[Fact]
 	public void M3_OptionsTogglesGovernSoundNotificationsAndTutorials()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			p.Do("pause");
 			Assert.NotEmpty(AndroidNotificationBinding.Scheduled);
@@ -113,7 +104,7 @@ public class MenuTests
 	[Fact]
 	public void M3_SoundLastsTheRunWhileNotificationAndTutorialChoicesAreSaved()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			p.Do("tap optionsButton", "tap soundButton", "tap notifyButton", "tap cancelButton", "tap tutorialButton", "tap cancelButton");
 			using (Play q = p.Restart())
@@ -130,7 +121,7 @@ public class MenuTests
 	[Fact]
 	public void M11_UnlockShortsSpendBucksAndTheModeKeepsItsFullLimits()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Reward(p, "Bucks", 35);
 			Assert.Contains("UNLOCK THE FULL TIME ATTACK MODE, WITH 60 SECONDS, FOR 30 CRACK BUCKS?", p.Do("tap timeAttackUnlockButton"));
@@ -148,7 +139,7 @@ public class MenuTests
 	[Fact]
 	public void M11_TooFewBucksOpensTheBucksPopupAndTheModeStaysLocked()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Reward(p, "Bucks", 29);
 			p.Do("wait 1", "tap arcadeUnlockButton");
@@ -164,7 +155,7 @@ public class MenuTests
 	[Fact]
 	public void M11_TheUpsellAtTheThirdGameOverUnlocksAndReplaysWithFullLimits()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Reward(p, "Bucks", 30);
 			Start(p, "arcadeButton", "kitchenButton", "normButton");
@@ -187,7 +178,7 @@ public class MenuTests
 	[Fact]
 	public void M12_EscapeAsksToConfirmNoClosesYesQuits()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Assert.Contains("+popup DialogYesNo\n", p.Do("key Escape"));
 			Assert.Contains("CONFIRM EXIT", p.Output);
@@ -202,7 +193,7 @@ public class MenuTests
 	[Fact]
 	public void M13_ServerMessagesCreditRewardsBuyThePreselectedBucksAndOpenStoreAndCashplay()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			YerdyCallbacks.HandleRewards(new Dictionary<string, int> { { "Bucks", 40 }, { "Bombs", 3 } });
 			p.Do("wait 0.2");
@@ -229,7 +220,7 @@ public class MenuTests
 	[Fact]
 	public void M13_UnknownMessagesAreIgnoredAndAnUnpaidPurchaseFails()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			YerdyCallbacks.HandleRewards(new Dictionary<string, int> { { "Coins", 50 } });
 			YerdyCallbacks.HandleInAppPurchase("bucks999");

@@ -9,20 +9,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
+using static Play;
 
 public class MetaTests
 {
-	const string Hit = "swipe 320 100 320 450 0.25", Short = "swipe 320 100 320 300 0.5";
-	const int TwoDays = 2 * 24 * 3600;
-
-	// The player's second launch (the first went into the Zen tutorial game), at the menu.
-	static Play Menu(Play first = null)
-	{
-		Play p = (first ?? new Play()).Restart();
-		p.Do("tap cancelButton");
-		return p;
-	}
-
 	// Throws that hit, one at a time, closing the tips that come up and opening each mystery box, until
 	// done (told all that was printed) or max throws; returns what was printed.
 	static string Throw(Play p, int max, Func<string, bool> done)
@@ -82,7 +72,7 @@ public class MetaTests
 			Throw(first, 200, _ => (first.Pref("NewTrophiesWon") ?? "").Contains(","));
 			string[] won = first.Pref("NewTrophiesWon").Split(',');
 			int bucks = int.Parse(first.Pref("bucks"));
-			using (Play p = Menu(first))
+			using (Play p = Play.SecondLaunch(first))
 			{
 				string walls = p.Do("tap trophyButton", "wait 1", "tap cancelButton") + Walls(p);
 				foreach (string t in won)
@@ -107,7 +97,7 @@ public class MetaTests
 	[Fact]
 	public void TheTrophyRoomPagesOneWallAtATimeAndTooFewBucksForAnUnlockOpensTheBucksPopup()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			p.Do("tap trophyButton", "wait 1", "tap cancelButton");
 			Assert.Contains("shelves: Spark Plug (dark), Tire (dark), Toolbox (dark), Golden Hubcap (dark)", p.Screen);
@@ -147,7 +137,7 @@ public class MetaTests
 	[Fact]
 	public void AnAchievementReachedAgainIsCountedButAnnouncedOnlyOnce()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Zen(p);
 			Assert.Contains("STEADY SHOT", Throw(p, 15, seen => seen.Contains("STEADY SHOT")));
@@ -161,7 +151,7 @@ public class MetaTests
 	[Fact]
 	public void AnOutfitPlayedCountsTowardTopModelWhichNeedsEveryOutfit()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			p.Do("tap storeButton", "tap cancelButton", "tap OutfitsTab", "tap Original", "tap backButton");
 			Assert.DoesNotContain("TOP MODEL", p.Do("tap zenButton", "tap kitchenButton", "tap normButton", "wait 4"));
@@ -194,7 +184,7 @@ public class MetaTests
 	[Fact]
 	public void M14_BackAfterTwoDaysBombsRegenerateUpToTheCapPlusTheComebackBonusAndRemindersWereSet()
 	{
-		Play p = Menu();
+		Play p = Play.SecondLaunch();
 		Zen(p);
 		p.Do(Hit, "tap bombButton", "wait 1", Hit, "tap bombButton", "wait 1");
 		Assert.Equal("3", p.Pref("bombCount"));
@@ -211,7 +201,7 @@ public class MetaTests
 	[Fact]
 	public void InGameABombRegeneratesEveryFiveMinutesOnlyBelowTheCap()
 	{
-		using (Play p = Menu())
+		using (Play p = Play.SecondLaunch())
 		{
 			Zen(p);
 			Assert.DoesNotContain("bombRegenCountdownText", p.Do("wait 3"));
@@ -227,7 +217,7 @@ public class MetaTests
 	[Fact]
 	public void APhoneClockTurnedBackGivesNoBombsOnTheNextLaunch()
 	{
-		Play p = Menu();
+		Play p = Play.SecondLaunch();
 		Zen(p);
 		p.Do(Hit, "tap bombButton", "wait 1", "pause");
 		string later = LaunchLater(p, "-2d", "prefs bombCount");
@@ -260,11 +250,11 @@ public class MetaTests
 		Directory.CreateDirectory(Path.Combine(data, "prices", "Google", "1.0"));
 		File.WriteAllText(Path.Combine(data, "prices", "Google", "1.0", "prices.txt"), "[UPG_ARCADE1_KEY][20][normal]\n[UPG_TIMEATTACK1_KEY][25][normal]\n");
 		Play first = new Play();
-		using (Play p = Menu(first))
+		using (Play p = Play.SecondLaunch(first))
 			Assert.Equal("30", ArcadeUpgradePrice(p));
 		string cache = Path.Combine(first.Dir, "data", "prices.txt");
 		using (Servers(0, data))
-		using (Play p = Menu(first))
+		using (Play p = Play.SecondLaunch(first))
 		{
 			Assert.True(Await(p, "FetchPricesLastDownload"));
 			Assert.Equal("20", ArcadeUpgradePrice(p));
@@ -272,7 +262,7 @@ public class MetaTests
 			Assert.Equal(File.ReadAllText(Path.Combine(data, "prices", "Google", "1.0", "prices.txt")), File.ReadAllText(cache));
 			Assert.Equal(Md5(cache), p.Pref("FetchPricesSig"));
 		}
-		using (Play p = Menu(first))
+		using (Play p = Play.SecondLaunch(first))
 			Assert.Equal("20", ArcadeUpgradePrice(p));
 	}
 
@@ -285,7 +275,7 @@ public class MetaTests
 			Assert.Contains("[UPG_ARCADE1_KEY][30][normal]", File.ReadAllText(cache));
 			Assert.Equal(Md5(cache), first.Pref("FetchPricesSig"));
 			File.WriteAllText(cache, File.ReadAllText(cache).Replace("[UPG_ARCADE1_KEY][30]", "[UPG_ARCADE1_KEY][1]"));
-			using (Play p = Menu(first))
+			using (Play p = Play.SecondLaunch(first))
 			{
 				Assert.Equal("30", ArcadeUpgradePrice(p));
 				Assert.Contains("[UPG_ARCADE1_KEY][30][normal]", File.ReadAllText(cache));

@@ -8,6 +8,9 @@ using Xunit;
 
 public sealed class Play : IDisposable
 {
+	// A swipe up the middle that reaches the crack, and one that falls short.
+	public const string Hit = "swipe 320 100 320 450 0.25", Short = "swipe 320 100 320 300 0.5";
+
 	public readonly string Dir;
 	GameHost host;
 	public string Output = "";
@@ -48,6 +51,15 @@ public sealed class Play : IDisposable
 			if (line.StartsWith(key + " = ", StringComparison.Ordinal))
 				return line.Substring(key.Length + 3);
 		return null;
+	}
+
+	// The player's second launch (the first went straight into the Zen tutorial game): the main menu,
+	// its Zen hint closed.
+	public static Play SecondLaunch(Play first = null)
+	{
+		Play p = (first ?? new Play()).Restart();
+		p.Do("tap cancelButton");
+		return p;
 	}
 
 	// The same player starts the game again: what was saved stays.

@@ -4,10 +4,10 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 public class PlayExtrasTests
 {
-	const string Hit = "swipe 320 100 320 450 0.25";
 	// A touch on the play field away from the box and the trophies: it lands on the HitBox.
 	const string Collect = "touch 160 600";
 
@@ -23,8 +23,8 @@ public class PlayExtrasTests
 	// started in the kitchen with the male plumber.
 	static Play Zen()
 	{
-		Play p = new Play().Restart();
-		p.Do("tap cancelButton", "tap optionsButton", "tap tutorialButton", "tap cancelButton", "tap zenButton", "tap kitchenButton", "tap normButton", "wait 1");
+		Play p = Play.SecondLaunch();
+		p.Do("tap optionsButton", "tap tutorialButton", "tap cancelButton", "tap zenButton", "tap kitchenButton", "tap normButton", "wait 1");
 		return p;
 	}
 
@@ -144,7 +144,7 @@ public class PlayExtrasTests
 			Assert.Contains("flying: none", run);
 			Assert.Equal("4", p.Pref("bombCount"));
 			Assert.Equal("1", p.Pref("bombsUsed"));
-			Assert.Equal("1", p.Pref("totalHits"));
+			Assert.Equal("1", p.Pref("TotalHits"));
 		}
 	}
 

@@ -1,18 +1,17 @@
 // Play (G1-G5, G11, G12): the four modes to their ends, swipes, hits and their bonuses, misses, the
 // plumber, pause and game over, driven through the host's commands.
 using Xunit;
+using static Play;
 
 public class PlayTests
 {
 	// A swipe that reaches the crack and one that falls short.
-	const string Hit = "swipe 320 100 320 450 0.25", Short = "swipe 320 100 320 300 0.5";
 
 	// The player's second launch (the first went into the Zen tutorial game), at the menu with the
 	// Zen hint closed and, unless kept, the tutorials switched off in the options.
 	static Play Menu(bool tutorials = false)
 	{
-		Play p = new Play().Restart();
-		p.Do("tap cancelButton");
+		Play p = Play.SecondLaunch();
 		if (!tutorials)
 			p.Do("tap optionsButton", "tap tutorialButton", "tap cancelButton");
 		return p;

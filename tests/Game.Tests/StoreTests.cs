@@ -10,8 +10,8 @@ public class StoreTests
 	// the main menu, its first hint closed. A new player has no bucks.
 	static Play Store(Play first = null)
 	{
-		Play p = (first ?? new Play()).Restart();
-		p.Do("tap cancelButton", "tap storeButton", "tap cancelButton");
+		Play p = Play.SecondLaunch(first);
+		p.Do("tap storeButton", "tap cancelButton");
 		return p;
 	}
 
