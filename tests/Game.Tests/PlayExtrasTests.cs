@@ -269,4 +269,20 @@ public class PlayExtrasTests
 			Assert.Equal("1", p.Pref("trophyCount.Watering Can"));
 		}
 	}
+
+	[Fact]
+	public void G9_WhileAPowerUpRunsBoxesHoldOnlyPowerUpsThatIgnoreItAndSuitTheMode()
+	{
+		using (Play p = FirstRun())
+		{
+			// The boxes that open while Box O Plenty runs hold no second power-up that would run with
+			// it and none of another mode's: Mulligan, which ignores the current one, comes instead.
+			Hits(p, 40, "powerups: Box O Plenty");
+			string run = Hits(p, 40, "powerups: none");
+			Assert.DoesNotMatch(@"powerups: [^\n]*,", run);
+			foreach (string other in new[] { "Extra Shots", "Extra Time", "Extra Life" })
+				Assert.DoesNotContain("+thing " + other + "(Clone)", run);
+			Assert.Contains("+thing Mulligan(Clone)", run);
+		}
+	}
 }
