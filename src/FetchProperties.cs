@@ -3,11 +3,10 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 /// <summary>
-/// Singleton that loads the remote settings: a properties file of "*name*=value" lines (or
-/// "name=value"), each setting the GameValues static of that name. The last file downloaded is
+/// Singleton that loads the remote settings: a properties file of "*name*=value" lines setting the
+/// four GameValues its readers use (see SetValue). The last file downloaded is
 /// cached and applied on start, then a newer one is fetched from GAME_PROPERTIES_URL (no fetch when
 /// it is unset). Every time values are applied, propertiesReloadedEvent is raised.
 /// </summary>
@@ -86,23 +85,9 @@ public class FetchProperties : MonoBehaviour
 		foreach (string rawLine in contents.Split('\n', '\r'))
 		{
 			string line = rawLine.Trim();
-			string name = null, value = null;
-			if (line.StartsWith("*"))
-			{
-				int close = line.IndexOf("*=", 1);
-				if (close > 1)
-				{
-					name = line.Substring(1, close - 1);
-					value = line.Substring(close + 2);
-				}
-			}
-			else if (line.Length > 0 && !line.StartsWith("#") && line.IndexOf('=') > 0)
-			{
-				name = line.Substring(0, line.IndexOf('='));
-				value = line.Substring(line.IndexOf('=') + 1);
-			}
-			if (name != null)
-				SetValue(name.Trim(), value.Trim());
+			int close = line.StartsWith("*") ? line.IndexOf("*=", 1) : -1;
+			if (close > 1)
+				SetValue(line.Substring(1, close - 1).Trim(), line.Substring(close + 2).Trim());
 		}
 
 		if (propertiesReloadedEvent != null)
@@ -110,49 +95,26 @@ public class FetchProperties : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets a writable bool, int, float or string static of GameValues; other names and values that
-	/// do not parse are skipped.
+	/// Sets featuredScene, collectionsStartBuckAmount, collectionsEndBuckAmount or sessionMEnabled,
+	/// the values the readers of propertiesReloadedEvent use; other names (the trial limits among
+	/// them) and values that do not parse are skipped.
 	/// </summary>
 	void SetValue(string name, string value)
 	{
 		try
 		{
-			FieldInfo field = typeof(GameValues).GetField(name, BindingFlags.Public | BindingFlags.Static);
-			if (field != null && !field.IsLiteral && !field.IsInitOnly)
+			switch (name)
 			{
-				object parsed = Parse(value, field.FieldType);
-				if (parsed != null)
-					field.SetValue(null, parsed);
-				return;
-			}
-			PropertyInfo property = typeof(GameValues).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
-			if (property != null && property.CanWrite)
-			{
-				object parsed = Parse(value, property.PropertyType);
-				if (parsed != null)
-					property.SetValue(null, parsed, null);
+			case "featuredScene": GameValues.featuredScene = value; break;
+			case "collectionsStartBuckAmount": GameValues.collectionsStartBuckAmount = int.Parse(value, CultureInfo.InvariantCulture); break;
+			case "collectionsEndBuckAmount": GameValues.collectionsEndBuckAmount = int.Parse(value, CultureInfo.InvariantCulture); break;
+			case "sessionMEnabled": GameValues.sessionMEnabled = bool.Parse(value); break;
 			}
 		}
 		catch (Exception)
 		{
 			Debug.Log("FetchProperties: bad value for " + name + ": " + value);
 		}
-	}
-
-	static object Parse(string value, Type type)
-	{
-		if (type == typeof(string))
-			return value;
-		if (type == typeof(bool))
-		{
-			string v = value.ToLower();
-			return v == "true" || v == "1" || v == "yes" || v == "on";
-		}
-		if (type == typeof(int))
-			return int.Parse(value, CultureInfo.InvariantCulture);
-		if (type == typeof(float))
-			return float.Parse(value, CultureInfo.InvariantCulture);
-		return null;
 	}
 
 	string PersistantFilePath()

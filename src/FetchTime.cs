@@ -250,8 +250,18 @@ public class FetchTimeThread
 		socket.ReceiveTimeout = 1500;
 
 		// if this fails due to time-out, the IP might be dummy.
-		try { socket.Receive(ntpData); }
-		catch (System.Net.Sockets.SocketException) { socket.Close(); result = DateTime.MinValue; nonClobberResult = DateTime.MinValue; return; }
+		try
+		{
+			socket.Receive(ntpData);
+		}
+		catch (System.Net.Sockets.SocketException e)
+		{ // no answer: like a thread that died, leave no result and let the caller's timeout retry
+
+			Debug.LogError("FetchTimeThread.Run() stop RECEIVE EXCEPTION");
+
+			socket.Close();
+			return;
+		}
 		// Offset to get to the "Transmit Timestamp" field (time at which the reply 
 		// departed the server for the client, in 64-bit timestamp format."
 		const byte serverReplyTime = 40;

@@ -6,7 +6,7 @@ using System.Globalization;
 /// <summary>
 /// The game's settings, tuning values, pref keys and names, and the saved counts (bucks, bombs,
 /// owned items, trophies, hit and throw totals, the running power-up), all kept in KeychainPrefs.
-/// Plain static fields may be replaced by the remote properties (FetchProperties).
+/// FetchProperties sets featuredScene, the collections buck amounts and sessionMEnabled.
 /// </summary>
 public static class GameValues {
 

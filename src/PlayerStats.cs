@@ -17,12 +17,6 @@ public class PlayerStats : MonoBehaviour {
 	private float coins;
 	private float mysteryPoints;
 
-	/// <summary>
-	/// Bucks picked up from drops and unlocks in this run; a record only, as those callers credit
-	/// the bucks through GameHandler.DollarsCollected.
-	/// </summary>
-	public int earnedBucks;
-
 	public float Coins { get { return coins; } }
 	public float MysteryPoints { get { return mysteryPoints; } }
 
@@ -89,8 +83,10 @@ public class PlayerStats : MonoBehaviour {
 		ModifyBuckValue(int.Parse(delta, CultureInfo.InvariantCulture), type);
 	}
 
+	/// <summary>
+	/// Nothing to keep: its callers credit the bucks through GameHandler.DollarsCollected.
+	/// </summary>
 	public void ModifiyEarnedBuckValue(int amount) {
-		earnedBucks += amount;
 	}
 
 	/// <summary>

@@ -1,20 +1,18 @@
-// Stand-in for Unity's Application and Screen: scene loading through EngineHost, paths from settings, host-set device state.
+// Stand-in for Unity's Application and Screen: scene loading through EngineHost, paths from settings, a fixed network and screen.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		// Set by the host; the game only reads it.
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		// The servers are local: always reachable.
+		public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		// Not Unity API: lets the host see that the game asked to quit.
 		public static bool quitRequested { get; private set; }
 
@@ -41,15 +39,13 @@ namespace UnityEngine
 			loadedLevelName = "";
 			loadedLevel = -1;
 			quitRequested = false;
-			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 	}
 
 	public static class Screen
 	{
-		// Portrait 640x960, the size the game's art is laid out for; the host may change it.
-		public static int width { get; set; } = 640;
-		public static int height { get; set; } = 960;
-		internal static void Reset() { width = 640; height = 960; }
+		// Portrait 640x960, the size the game's art is laid out for.
+		public static int width { get; } = 640;
+		public static int height { get; } = 960;
 	}
 }

@@ -4,8 +4,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public AudioClip() { }
-		// Host side: a clip of the given length in seconds.
-		public AudioClip(string name, float length) { this.name = name; this.length = length; }
 		public float length { get; internal set; }
 	}
 
@@ -17,7 +15,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
 
@@ -35,7 +32,6 @@ namespace UnityEngine
 		public void Play() { if (!clip) return; started = Now; pausedAt = -1f; playing = true; }
 		public void Stop() { playing = false; pausedAt = -1f; }
 		public void Pause() { if (isPlaying) pausedAt = Now; }
-		public void PlayOneShot(AudioClip clip) { }
 	}
 
 	public sealed class AudioListener : Behaviour

@@ -5,18 +5,12 @@ namespace UnityEngine
 	{
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		// Normalized viewport rectangle on the screen.
-		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public Rect pixelRect
-		{
-			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
-			set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
-		}
+		// The whole screen; a perspective camera sees 60 degrees vertically (the Tan(30) below).
+		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 		public float pixelWidth { get { return pixelRect.width; } }
 		public float pixelHeight { get { return pixelRect.height; } }
 		public float aspect { get { return pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; } }
@@ -41,7 +35,7 @@ namespace UnityEngine
 			var r = pixelRect;
 			float nx = (p.x - r.x) / r.width * 2f - 1f, ny = (p.y - r.y) / r.height * 2f - 1f;
 			if (orthographic) return new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, z);
-			float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float t = Mathf.Tan(30f * Mathf.Deg2Rad);
 			return new Vector3(nx * t * aspect * z, ny * t * z, z);
 		}
 
@@ -65,7 +59,7 @@ namespace UnityEngine
 			if (orthographic) { nx = c.x / (orthographicSize * aspect); ny = c.y / orthographicSize; }
 			else
 			{
-				float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), z = c.z != 0f ? c.z : 1e-6f;
+				float t = Mathf.Tan(30f * Mathf.Deg2Rad), z = c.z != 0f ? c.z : 1e-6f;
 				nx = c.x / (z * t * aspect); ny = c.y / (z * t);
 			}
 			return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, c.z);

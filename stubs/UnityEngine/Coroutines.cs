@@ -58,11 +58,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in all) if (c.owner == (object)owner && c.methodName == methodName) c.done = true;
 		}
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in all) if (c.owner == (object)owner && c.routine == routine) c.done = true;
-		}
-		internal static void Stop(Coroutine c) { if (c != null) c.done = true; }
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in all) if (c.owner == (object)owner) c.done = true;

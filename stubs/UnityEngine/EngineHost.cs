@@ -39,7 +39,6 @@ namespace UnityEngine
 			Physics.Reset();
 			PlayerPrefs.ResetCache();
 			Application.Reset();
-			Screen.Reset();
 			AudioListener.volume = 1f;
 			Random.seed = Random.DefaultSeed;
 		}
@@ -59,7 +58,7 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
-		internal static bool inFrame, inEndOfFrame;
+		internal static bool inEndOfFrame;
 		static Scene pendingScene;
 		static bool pendingLoad;
 
@@ -306,7 +305,6 @@ namespace UnityEngine
 				if (!g.destroyed && g.tr.parentTr == null && !g.keepOnLoad && !g.IsAsset) DestroyObject(g);
 			Application.loadedLevelName = s.name;
 			Application.loadedLevel = s.index;
-			Time.levelLoadTime = Time.timeValue;
 			try { s.build?.Invoke(); } catch (Exception e) { Report(e); }
 			CallAll("OnLevelWasLoaded", s.index);  // after the new scene's Awakes, before its Starts, as Unity does
 		}
@@ -315,38 +313,33 @@ namespace UnityEngine
 
 		internal static void Frame(float dt)
 		{
-			inFrame = true;
-			try
+			RunDestroys();  // those asked for between frames (the host's taps) go before this frame runs
+			Time.Advance(dt);
+			RunStarts();
+			float step = Time.FixedStep;
+			while (step > 0f && Time.fixedTimeValue + step <= Time.timeValue)
 			{
-				RunDestroys();  // those asked for between frames (the host's taps) go before this frame runs
-				Time.Advance(dt);
-				RunStarts();
-				float step = Time.fixedDeltaTime;
-				while (step > 0f && Time.fixedTimeValue + step <= Time.timeValue)
+				Time.fixedTimeValue += step;
+				Time.inFixed = true;
+				try
 				{
-					Time.fixedTimeValue += step;
-					Time.inFixed = true;
-					try
-					{
-						RunStarts();
-						CallRunning("FixedUpdate");
-						try { Physics.Simulate(step); } catch (Exception e) { Report(e); }
-					}
-					finally { Time.inFixed = false; }
+					RunStarts();
+					CallRunning("FixedUpdate");
+					try { Physics.Simulate(step); } catch (Exception e) { Report(e); }
 				}
-				RunStarts();
-				CallRunning("Update");
-				Coroutines.Run(false);
-				Invokes.Run();
-				RunStarts();
-				CallRunning("LateUpdate");
-				RunDestroys();
-				inEndOfFrame = true;
-				try { Coroutines.Run(true); } finally { inEndOfFrame = false; }
-				RunDestroys();
-				Input.EndFrame();
+				finally { Time.inFixed = false; }
 			}
-			finally { inFrame = false; }
+			RunStarts();
+			CallRunning("Update");
+			Coroutines.Run(false);
+			Invokes.Run();
+			RunStarts();
+			CallRunning("LateUpdate");
+			RunDestroys();
+			inEndOfFrame = true;
+			try { Coroutines.Run(true); } finally { inEndOfFrame = false; }
+			RunDestroys();
+			Input.EndFrame();
 			while (pendingLoad)
 			{
 				pendingLoad = false;
@@ -367,7 +360,7 @@ namespace UnityEngine
 			Invokes.Clear();
 			pendingLoad = false;
 			pendingScene = null;
-			inFrame = inEndOfFrame = false;
+			inEndOfFrame = false;
 		}
 	}
 

@@ -37,9 +37,7 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyObject(Object obj) { Engine.Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
 
 		public static Object FindObjectOfType(Type type) { foreach (Object o in Engine.FindOfType(type)) return o; return null; }
@@ -65,10 +63,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		internal string textValue = "";
-		internal byte[] bytesValue = new byte[0];
 		public string text { get { return textValue; } }
-		public byte[] bytes { get { return bytesValue; } }
-		public override string ToString() { return textValue; }
 	}
 }
 
@@ -124,7 +119,6 @@ namespace UnityEngine
 			made.Add(g);
 			g.layer = s.layer;
 			g.tag = s.tag;
-			g.isStatic = s.isStatic;
 			g.activeSelfValue = s.activeSelfValue;
 			map[s] = g;
 			map[src] = g.tr;

@@ -6,67 +6,36 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-	public struct Bounds
-	{
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 center { get; set; }
-		public Vector3 extents { get; set; }
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
-	}
-
 	public struct Ray
 	{
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 origin { get; set; }
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
-	}
-
-	public struct ContactPoint
-	{
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public Collider thisCollider { get; internal set; }
-		public Collider otherCollider { get; internal set; }
 	}
 
 	// What one side is told about the other.
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
-		public GameObject gameObject { get { return collider ? collider.gameObject : null; } }
-		public Transform transform { get { return rigidbody ? rigidbody.transform : collider ? collider.transform : null; } }
-		public Vector3 relativeVelocity { get; internal set; }
-		public ContactPoint[] contacts { get; internal set; }
 	}
 
 	public sealed class Rigidbody : Component
 	{
 		internal Vector3 accel;   // Force/Acceleration added since the last step, as an acceleration
 		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		bool kinematic;
 		// Becoming kinematic stops the body (PhysX keeps no velocity for it).
 		public bool isKinematic { get { return kinematic; } set { kinematic = value; if (value) { velocity = Vector3.zero; angularVelocity = Vector3.zero; } } }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
 		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 		public void AddForce(Vector3 force, ForceMode mode)
@@ -85,7 +54,6 @@ namespace UnityEngine
 	public class ConstantForce : Behaviour
 	{
 		public Vector3 force { get; set; }
-		public Vector3 relativeForce { get; set; }
 		public Vector3 torque { get; set; }
 	}
 
@@ -98,7 +66,6 @@ namespace UnityEngine
 		{
 			get { for (var t = transform; t != null; t = t.parent) { var r = t.GetComponent<Rigidbody>(); if (r) return r; } return null; }
 		}
-		public Bounds bounds { get { var s = Physics.Shape.Of(this); return new Bounds(s.c, s.AabbHalf() * 2f); } }
 	}
 
 	public sealed class BoxCollider : Collider
@@ -109,15 +76,13 @@ namespace UnityEngine
 
 	public sealed class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
 	}
 
 	public sealed class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		const float Friction = 0.6f, MaxAngularVelocity = 7f, Skin = 0.005f;
+		static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		const float Friction = 0.6f, MaxAngularVelocity = 7f, Skin = 0.005f, AngularDrag = 0.05f, SphereRadius = 0.5f;
 
 		static readonly HashSet<long> ignored = new HashSet<long>();
 		static Dictionary<long, Pair> touching = new Dictionary<long, Pair>();
@@ -135,13 +100,12 @@ namespace UnityEngine
 		}
 
 		// Called by EngineHost.Reset.
-		internal static void Reset() { ignored.Clear(); touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+		internal static void Reset() { ignored.Clear(); touching.Clear(); }
 
 		// ---- shapes in world space ----
 
 		internal struct Shape
 		{
-			public Collider col;
 			public bool sphere;
 			public Vector3 c;                 // center
 			public float r;                   // sphere radius
@@ -152,9 +116,9 @@ namespace UnityEngine
 				var t = col.transform;
 				var sc = t.lossyScale;
 				sc = new Vector3(Math.Abs(sc.x), Math.Abs(sc.y), Math.Abs(sc.z));
-				var s = new Shape { col = col };
+				var s = new Shape();
 				var sp = col as SphereCollider;
-				if (sp != null) { s.sphere = true; s.c = t.TransformPoint(sp.center); s.r = sp.radius * Math.Max(sc.x, Math.Max(sc.y, sc.z)); return s; }
+				if (sp != null) { s.sphere = true; s.c = t.position; s.r = SphereRadius * Math.Max(sc.x, Math.Max(sc.y, sc.z)); return s; }
 				var bx = col as BoxCollider;
 				var rot = t.rotation;
 				s.c = t.TransformPoint(bx != null ? bx.center : Vector3.zero);
@@ -163,11 +127,6 @@ namespace UnityEngine
 				return s;
 			}
 
-			public Vector3 AabbHalf()
-			{
-				if (sphere) return new Vector3(r, r, r);
-				return new Vector3(Ext(Vector3.right), Ext(Vector3.up), Ext(Vector3.forward));
-			}
 			// Half length of the shape projected on a unit axis.
 			public float Ext(Vector3 n) { return sphere ? r : Math.Abs(Vector3.Dot(ax, n)) * h.x + Math.Abs(Vector3.Dot(ay, n)) * h.y + Math.Abs(Vector3.Dot(az, n)) * h.z; }
 			public float Smallest { get { return sphere ? r : Math.Min(h.x, Math.Min(h.y, h.z)); } }
@@ -239,7 +198,7 @@ namespace UnityEngine
 
 		struct Pair { public Collider a, b; public bool trigger; }
 
-		struct Hit { public Collider self, other; public Vector3 n, point, relVel; }
+		struct Hit { public Collider self, other; }
 
 		// Runs one fixed step: integrate, move with sub-steps against the other colliders, then tell both sides of each new contact.
 		internal static void Simulate(float step)
@@ -268,11 +227,10 @@ namespace UnityEngine
 				var w = rb.angularVelocity;
 				if (cf && cf.enabled)
 				{
-					v += (cf.force + rb.transform.rotation * cf.relativeForce) * (step / rb.mass);
+					v += cf.force * (step / rb.mass);
 					w += cf.torque * (step / rb.mass);
 				}
-				v *= Math.Max(0f, 1f - rb.drag * step);
-				w *= Math.Max(0f, 1f - rb.angularDrag * step);
+				w *= Math.Max(0f, 1f - AngularDrag * step);
 				if (w.magnitude > MaxAngularVelocity) w = w.normalized * MaxAngularVelocity;
 				rb.velocity = v; rb.angularVelocity = w;
 				movers.Add(rb);
@@ -321,7 +279,7 @@ namespace UnityEngine
 								float tm = tan.magnitude, cut = Math.Min(tm, Friction * -vn);
 								var dv = -nrm * vn - (tm > 1e-6f ? tan / tm * cut : Vector3.zero);
 								if (!hits.Exists(h => h.self == c && h.other == o))
-									hits.Add(new Hit { self = c, other = o, n = nrm, point = shapes[o].Closest(sc.c), relVel = rel });
+									hits.Add(new Hit { self = c, other = o });
 								rb.velocity += dv * share;
 								if (both) ob.velocity -= dv * (1f - share);
 								rb.angularVelocity *= 0.9f;
@@ -359,16 +317,9 @@ namespace UnityEngine
 				Rigidbody ra = bodyOf[p.a], rbb = bodyOf[p.b];
 				if (!((ra != null && !ra.isKinematic) || (rbb != null && !rbb.isKinematic))) continue;
 				var h = hits.Find(x => (x.self == p.a && x.other == p.b) || (x.self == p.b && x.other == p.a));
-				if (h.self == null)
-				{
-					var sa = Shape.Of(p.a); var sb = Shape.Of(p.b);
-					h = new Hit { self = p.a, other = p.b, n = (sa.c - sb.c).normalized, point = sb.Closest(sa.c),
-						relVel = (ra ? ra.velocity : Vector3.zero) - (rbb ? rbb.velocity : Vector3.zero) };
-				}
-				Tell(h.self, "OnCollisionEnter", new Collision { collider = h.other, relativeVelocity = h.relVel,
-					contacts = new[] { new ContactPoint { point = h.point, normal = h.n, thisCollider = h.self, otherCollider = h.other } } });
-				Tell(h.other, "OnCollisionEnter", new Collision { collider = h.self, relativeVelocity = -h.relVel,
-					contacts = new[] { new ContactPoint { point = h.point, normal = -h.n, thisCollider = h.other, otherCollider = h.self } } });
+				if (h.self == null) h = new Hit { self = p.a, other = p.b };
+				Tell(h.self, "OnCollisionEnter", new Collision { collider = h.other });
+				Tell(h.other, "OnCollisionEnter", new Collision { collider = h.self });
 			}
 			foreach (var kv in before)
 			{
@@ -391,9 +342,9 @@ namespace UnityEngine
 
 		// ---- queries ----
 
-		static bool RayHit(Shape s, Vector3 o, Vector3 d, out float dist, out Vector3 normal)
+		static bool RayHit(Shape s, Vector3 o, Vector3 d, out float dist)
 		{
-			dist = 0f; normal = Vector3.zero;
+			dist = 0f;
 			if (s.sphere)
 			{
 				var m = o - s.c; float b = Vector3.Dot(m, d), c = Vector3.Dot(m, m) - s.r * s.r;
@@ -401,26 +352,24 @@ namespace UnityEngine
 				float disc = b * b - c;
 				if (b > 0f || disc < 0f) return false;
 				dist = -b - (float)Math.Sqrt(disc);
-				normal = (o + d * dist - s.c).normalized;
 				return true;
 			}
 			var q = o - s.c;
 			Vector3[] ax = { s.ax, s.ay, s.az };
 			float[] h = { s.h.x, s.h.y, s.h.z };
-			float tmin = float.MinValue, tmax = float.MaxValue; int hitAxis = 0; float sign = 1f;
+			float tmin = float.MinValue, tmax = float.MaxValue;
 			for (int i = 0; i < 3; i++)
 			{
 				float e = Vector3.Dot(q, ax[i]), f = Vector3.Dot(d, ax[i]);
 				if (Math.Abs(f) < 1e-9f) { if (Math.Abs(e) > h[i]) return false; continue; }
 				float t1 = (-h[i] - e) / f, t2 = (h[i] - e) / f;
-				float sg = -1f;
-				if (t1 > t2) { var x = t1; t1 = t2; t2 = x; sg = 1f; }
-				if (t1 > tmin) { tmin = t1; hitAxis = i; sign = sg; }
+				if (t1 > t2) { var x = t1; t1 = t2; t2 = x; }
+				if (t1 > tmin) tmin = t1;
 				tmax = Math.Min(tmax, t2);
 				if (tmin > tmax) return false;
 			}
 			if (tmin < 0f) return false;        // starts inside or behind
-			dist = tmin; normal = ax[hitAxis] * sign;
+			dist = tmin;
 			return true;
 		}
 
@@ -432,9 +381,9 @@ namespace UnityEngine
 			{
 				var c = (Collider)o;
 				if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				float t; Vector3 n;
-				if (RayHit(Shape.Of(c), origin, d, out t, out n) && t <= distance)
-					found.Add(new RaycastHit { collider = c, distance = t, point = origin + d * t, normal = n });
+				float t;
+				if (RayHit(Shape.Of(c), origin, d, out t) && t <= distance)
+					found.Add(new RaycastHit { collider = c, distance = t });
 			}
 			found.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return found;

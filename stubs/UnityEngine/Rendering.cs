@@ -17,13 +17,12 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; else mats = (Material[])mats.Clone(); mats[0] = value; } }
-		public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); } }
 		// A renderer without a material gets a blank one, so logic that colours it can run.
 		public Material material { get { if (mats.Length == 0) mats = new[] { new Material { name = "Default" } }; return Own(0); } set { sharedMaterial = value; } }
 		public Material[] materials
 		{
 			get { for (int i = 0; i < mats.Length; i++) Own(i); return (Material[])mats.Clone(); }
-			set { sharedMaterials = value; }
+			set { mats = (Material[])value.Clone(); }
 		}
 	}
 
@@ -35,7 +34,6 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public Material() { }
-		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
 			name = source.name; shader = source.shader;
@@ -71,7 +69,6 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width { get; set; }
 		public int height { get; set; }
 	}
 
@@ -79,18 +76,14 @@ namespace UnityEngine
 	public sealed class Texture2D : Texture
 	{
 		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
 	public class ParticleEmitter : Component
 	{
-		int count;
 		public bool enabled { get; set; } = true;
 		public bool emit { get; set; } = true;
-		public int particleCount { get { return count; } }
-		public void Emit() { count++; }
-		public void Emit(int count) { this.count += count; }
-		public void ClearParticles() { count = 0; }
+		public void Emit(int count) { }
+		public void ClearParticles() { }
 	}
 
 	public sealed class RenderSettings

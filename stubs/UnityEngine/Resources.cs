@@ -34,7 +34,6 @@ namespace UnityEngine
 			return Placeholder(path, type);
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Norm(path);
@@ -66,7 +65,7 @@ namespace UnityEngine
 			{
 				if (!File.Exists(baseName + ext)) continue;
 				byte[] bytes = File.ReadAllBytes(baseName + ext);
-				TextAsset t = new TextAsset { name = Path.GetFileName(path), bytesValue = bytes, textValue = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF') };
+				TextAsset t = new TextAsset { name = Path.GetFileName(path), textValue = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF') };
 				loaded["text:" + path] = t;
 				return t;
 			}

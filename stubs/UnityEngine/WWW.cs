@@ -47,7 +47,7 @@ namespace UnityEngine
 		public string error { get { return isDone ? err : null; } }
 		public byte[] bytes { get { return isDone ? data : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(data) : ""; } }
-		// No images are decoded: a placeholder texture named after the URL, sized from a PNG header when there is one.
+		// No images are decoded: a placeholder texture named after the URL, its height from a PNG header when there is one.
 		public Texture2D texture
 		{
 			get
@@ -57,7 +57,6 @@ namespace UnityEngine
 					tex = new Texture2D { name = url };
 					if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
 					{
-						tex.width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
 						tex.height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
 					}
 				}
@@ -75,14 +74,11 @@ namespace UnityEngine
 	public sealed class WWWForm
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public sealed class AssetBundleCreateRequest : AsyncOperation
@@ -163,8 +159,6 @@ namespace UnityEngine
 				else { var c = go.GetComponent(type); if (c) found.Add(c); }
 			return found.ToArray();
 		}
-
-		public Object Load(string name, Type type) { return Find(name, type); }
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{

@@ -1,23 +1,14 @@
 // Stand-in for the Amazon Appstore In-App Purchasing Unity plug-in (AmazonIAP, AmazonIAPManager, AmazonItem,
 // AmazonReceipt). The store answers unpaid: an item-data request answers with the SKUs asked for and their prices
 // (after onSdkAvailableEvent(true): a test store), a user-id request with a local user id, and a purchase ends in
-// purchaseFailedEvent. Only a test's own call to AmazonIAP.TestCompleteNextPurchase() lets the next purchase
-// succeed (purchaseSuccessfulEvent). Answers come on a later frame (SdkAnswers).
+// purchaseFailedEvent. Answers come on a later frame (SdkAnswers).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class AmazonIAP
 {
-	static bool completeNextPurchase;
 	static bool sdkAnnounced;
-	static int receipts;
-
-	// TEST ONLY: nothing in the game or the host calls this. The next initiatePurchaseRequest succeeds.
-	public static void TestCompleteNextPurchase()
-	{
-		completeNextPurchase = true;
-	}
 
 	public static void initiateItemDataRequest(string[] items)
 	{
@@ -44,14 +35,7 @@ public static class AmazonIAP
 
 	public static void initiatePurchaseRequest(string sku)
 	{
-		if (!completeNextPurchase)
-		{
-			SdkAnswers.Post(() => AmazonIAPManager.RaisePurchaseFailed("Purchase not completed (store stand-in: unpaid)"));
-			return;
-		}
-		completeNextPurchase = false;
-		AmazonReceipt receipt = new AmazonReceipt { sku = sku, token = "test-receipt-" + (++receipts) };
-		SdkAnswers.Post(() => AmazonIAPManager.RaisePurchaseSuccessful(receipt));
+		SdkAnswers.Post(() => AmazonIAPManager.RaisePurchaseFailed("Purchase not completed (store stand-in: unpaid)"));
 	}
 }
 
@@ -68,7 +52,6 @@ public class AmazonIAPManager : MonoBehaviour
 
 	internal static void RaiseItemDataRequestFinished(List<string> unavailable, List<AmazonItem> available) { if (itemDataRequestFinishedEvent != null) itemDataRequestFinishedEvent(unavailable, available); }
 	internal static void RaisePurchaseFailed(string message) { if (purchaseFailedEvent != null) purchaseFailedEvent(message); }
-	internal static void RaisePurchaseSuccessful(AmazonReceipt receipt) { if (purchaseSuccessfulEvent != null) purchaseSuccessfulEvent(receipt); }
 	internal static void RaiseSdkAvailable(bool isTestMode) { if (onSdkAvailableEvent != null) onSdkAvailableEvent(isTestMode); }
 	internal static void RaiseGetUserIdResponse(string userId) { if (onGetUserIdResponseEvent != null) onGetUserIdResponseEvent(userId); }
 }

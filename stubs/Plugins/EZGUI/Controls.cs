@@ -1,7 +1,6 @@
 // Stand-in for EZ GUI's controls (POINTER_INFO, IUIObject, AutoSpriteControlBase, UIButton,
 // UIStateToggleBtn, UITextField), written from the game's calls alone. Input reaches a control through
-// UIManager.SimulateTap; a control passes each event to its input delegates, then to
-// scriptWithMethodToInvoke.methodToInvoke (SendMessage) on whenToInvoke.
+// UIManager.SimulateTap; a control passes each event to its input delegates.
 using UnityEngine;
 
 public interface IUIObject
@@ -12,7 +11,7 @@ public interface IUIObject
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+	public enum INPUT_EVENT { PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
 
 	public INPUT_EVENT evt;
 	public IUIObject targetObj;
@@ -22,13 +21,6 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 {
-	// A state label equal to this keeps the current text.
-	public const string DittoString = "[\"]";
-
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
-	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
-
 	[SerializeField] protected bool m_controlIsEnabled = true;
 	protected SpriteText spriteText;
 	protected SpriteRoot[][] aggregateLayers;
@@ -85,13 +77,12 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
 	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
-	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
 
-	// Shows the given state's label on the control's text.
+	// Shows the given state's label on the control's text; EZ GUI's ditto label "[\"]" keeps the current text.
 	protected void UseStateLabel(int index)
 	{
 		string label = GetStateLabel(index);
-		if (spriteText != null && label != null && label != DittoString)
+		if (spriteText != null && label != null && label != "[\"]")
 			spriteText.Text = label;
 	}
 
@@ -122,8 +113,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	{
 		if (inputDelegate != null)
 			inputDelegate(ref ptr);
-		if (ptr.evt == whenToInvoke && scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
-			scriptWithMethodToInvoke.SendMessage(methodToInvoke, SendMessageOptions.DontRequireReceiver);
 	}
 }
 

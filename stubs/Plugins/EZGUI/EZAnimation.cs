@@ -194,7 +194,6 @@ public class AnimatePosition : EZAnimation
 		subject.transform.localPosition = new Vector3(Ease(t, from.x, dest.x), Ease(t, from.y, dest.y), Ease(t, from.z, dest.z));
 	}
 
-	public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp) { return Do(sub, mode, dest, interp, defaultDuration, 0f, null, null); }
 	public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur) { return Do(sub, mode, dest, interp, dur, 0f, null, null); }
 	public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur, float delay) { return Do(sub, mode, dest, interp, dur, delay, null, null); }
 	public static AnimatePosition Do(GameObject sub, ANIM_MODE mode, Vector3 dest, Interpolator interp, float dur, float delay, CompletionDelegate del) { return Do(sub, mode, dest, interp, dur, delay, null, del); }
@@ -222,10 +221,7 @@ public class FadeMaterial : EZAnimation
 		subject.color = new Color(Ease(t, from.r, dest.r), Ease(t, from.g, dest.g), Ease(t, from.b, dest.b), Ease(t, from.a, dest.a));
 	}
 
-	public static FadeMaterial Do(Material sub, ANIM_MODE mode, Color dest, Interpolator interp) { return Do(sub, mode, dest, interp, defaultDuration, 0f, null, null); }
-	public static FadeMaterial Do(Material sub, ANIM_MODE mode, Color dest, Interpolator interp, float dur) { return Do(sub, mode, dest, interp, dur, 0f, null, null); }
 	public static FadeMaterial Do(Material sub, ANIM_MODE mode, Color dest, Interpolator interp, float dur, float delay) { return Do(sub, mode, dest, interp, dur, delay, null, null); }
-	public static FadeMaterial Do(Material sub, ANIM_MODE mode, Color dest, Interpolator interp, float dur, float delay, CompletionDelegate del) { return Do(sub, mode, dest, interp, dur, delay, null, del); }
 	public static FadeMaterial Do(Material sub, ANIM_MODE mode, Color dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate del)
 	{
 		FadeMaterial a = new FadeMaterial();
@@ -298,6 +294,6 @@ public class EZAnimator : MonoBehaviour
 			if (a.running)
 				a.Step(dt);
 		foreach (EZTransition t in transitions.ToArray())
-			t.Step(dt);
+			t.End();
 	}
 }

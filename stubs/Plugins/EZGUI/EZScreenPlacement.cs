@@ -12,13 +12,11 @@ public class EZScreenPlacement : MonoBehaviour
 	{
 		public HORIZONTAL_ALIGN horizontal = HORIZONTAL_ALIGN.SCREEN_LEFT;
 		public VERTICAL_ALIGN vertical = VERTICAL_ALIGN.SCREEN_TOP;
-		public EZScreenPlacement script;
 
 		RelativeTo() { }
 
 		public RelativeTo(EZScreenPlacement sp, RelativeTo rt)
 		{
-			script = sp;
 			if (rt != null)
 			{
 				horizontal = rt.horizontal;
@@ -27,8 +25,6 @@ public class EZScreenPlacement : MonoBehaviour
 		}
 	}
 
-	// The camera to place against; when unset, the first UI camera, else the main camera.
-	public Camera renderCamera;
 	// x right from the left edge (or from the right edge when negative inward), y up from the bottom
 	// (or from the top edge), z distance from the camera.
 	public Vector3 screenPos;
@@ -44,9 +40,10 @@ public class EZScreenPlacement : MonoBehaviour
 		float x = relativeTo.horizontal == HORIZONTAL_ALIGN.SCREEN_RIGHT ? Screen.width + screenPos.x : screenPos.x;
 		float y = relativeTo.vertical == VERTICAL_ALIGN.SCREEN_TOP ? Screen.height + screenPos.y : screenPos.y;
 		Vector3 p = new Vector3(x, y, screenPos.z);
-		Camera cam = renderCamera;
+		// Placed against the first UI camera, else the main camera.
+		Camera cam = null;
 		UIManager ui = UIManager.Current;
-		if (cam == null && ui != null && ui.uiCameras.Length > 0)
+		if (ui != null && ui.uiCameras.Length > 0)
 			cam = ui.uiCameras[0].camera;
 		if (cam == null)
 			cam = Camera.main;

@@ -1,31 +1,27 @@
 // Stand-in for EZ GUI's state transitions (EZTransition, EZTransitionList), written from the game's
-// calls alone. A transition runs for `duration` seconds of real time once started, then calls its end
-// delegates. The kinds listed in animationTypes are kept as data only (no scene gives them values).
+// calls alone. A started transition ends on the animator's next frame and calls its end delegates.
+// animationTypes is kept as data only (no scene gives it values).
 using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
 public class EZTransition
 {
-	public enum ANIM_KIND { AnimateScale, AnimatePosition, FadeMaterial }
+	public enum ANIM_KIND { }
 
 	public delegate void OnTransitionEndDelegate(EZTransition transition);
 
-	public string name;
 	public ANIM_KIND[] animationTypes = new ANIM_KIND[0];
-	public float duration;
 
 	GameObject mainSubject;
 	readonly List<GameObject> subSubjects = new List<GameObject>();
 	OnTransitionEndDelegate endDelegates;
 	bool running;
-	float elapsed;
 
 	EZTransition() { }
 
 	public EZTransition(string n)
 	{
-		name = n;
 	}
 
 	public GameObject MainSubject
@@ -48,7 +44,6 @@ public class EZTransition
 	public void Start()
 	{
 		running = true;
-		elapsed = 0f;
 		EZAnimator.instance.Add(this);
 	}
 
@@ -67,13 +62,6 @@ public class EZTransition
 	public void StopSafe()
 	{
 		End();
-	}
-
-	internal void Step(float dt)
-	{
-		elapsed += dt;
-		if (elapsed >= duration)
-			End();
 	}
 }
 

@@ -1,17 +1,15 @@
 // Stand-in for SpriteManager 2 / EZ GUI sprite classes (SpriteRoot, SimpleSprite, AutoSpriteBase,
 // PackedSprite, TextureAnim, CSpriteFrame, UVAnimation), written from the game's calls alone. Sprites
-// hold size, anchor, colour, texture, state and visibility; a hidden sprite has its renderer disabled,
-// so a sprite is on screen when its GameObject is active and its renderer enabled.
+// hold size, anchor, state and visibility and put their texture on their renderer's material; a hidden
+// sprite has its renderer disabled, so a sprite is on screen when its GameObject is active and its
+// renderer enabled.
 using UnityEngine;
 
 [System.Serializable]
 public class CSpriteFrame
 {
-	public Rect uvs;
-
 	public void Copy(CSpriteFrame f)
 	{
-		uvs = f.uvs;
 	}
 }
 
@@ -43,7 +41,6 @@ public class UVAnimation
 	}
 
 	public int GetFrameCount() { return frames.Length; }
-	public CSpriteFrame GetFrame(int i) { return frames[i]; }
 }
 
 public class SpriteRoot : MonoBehaviour
@@ -59,7 +56,6 @@ public class SpriteRoot : MonoBehaviour
 	public float width;
 	public float height;
 	public ANCHOR_METHOD anchor = ANCHOR_METHOD.MIDDLE_CENTER;
-	public Color color = Color.white;
 	public bool managed;
 	[HideInInspector] public bool deleted;
 
@@ -67,7 +63,6 @@ public class SpriteRoot : MonoBehaviour
 	[SerializeField] protected bool m_hidden;
 	[SerializeField] protected CSpriteFrame frameInfo = new CSpriteFrame();
 	[SerializeField] protected Vector2 pixelSize;
-	[SerializeField] protected Texture2D texture;
 
 	public ANCHOR_METHOD Anchor
 	{
@@ -118,12 +113,10 @@ public class SpriteRoot : MonoBehaviour
 
 	public virtual void SetColor(Color c)
 	{
-		color = c;
 	}
 
 	public void SetTexture(Texture2D tex)
 	{
-		texture = tex;
 		if (renderer != null && renderer.material != null)
 			renderer.material.mainTexture = tex;
 	}
@@ -162,7 +155,6 @@ public class AutoSpriteBase : SpriteRoot
 	[SerializeField] protected TextureAnim[] m_states = new TextureAnim[0];
 	UVAnimation[] m_animations;
 	TextureAnim[] m_animationsFrom;
-	[SerializeField] protected int curAnimIndex;
 
 	public virtual TextureAnim[] States
 	{
@@ -194,14 +186,6 @@ public class AutoSpriteBase : SpriteRoot
 			if (string.Equals(a[i].name, stateName, System.StringComparison.OrdinalIgnoreCase))
 				return i;
 		return -1;
-	}
-
-	public override void SetState(int index)
-	{
-		curAnimIndex = index;
-		UVAnimation[] a = animations;
-		if (index >= 0 && index < a.Length && a[index].GetFrameCount() > 0)
-			frameInfo.Copy(a[index].GetFrame(0));
 	}
 }
 

@@ -6,13 +6,8 @@ using UnityEngine;
 [System.Serializable]
 public struct Rect3D
 {
-	public Vector3 topLeft, topRight, bottomLeft;
-
 	public Rect3D(Vector3 tl, Vector3 tr, Vector3 bl)
 	{
-		topLeft = tl;
-		topRight = tr;
-		bottomLeft = bl;
 	}
 }
 

@@ -66,7 +66,7 @@ public class UIManager : MonoBehaviour
 	}
 
 	// A finger's tap on the EZ GUI control on controlObject: PRESS, then RELEASE and TAP, each given
-	// to the control's input delegates and its methodToInvoke. Delivered only while the control is
+	// to the control's input delegates. Delivered only while the control is
 	// enabled (component enabled, controlIsEnabled, collider not switched off) and its object active;
 	// the sequence stops if a handler disables or deactivates it. Returns whether the tap was delivered.
 	public static bool SimulateTap(GameObject controlObject)

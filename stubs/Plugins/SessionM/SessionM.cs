@@ -1,9 +1,7 @@
 // Stand-in for the SessionM rewards SDK (SessionM, ISessionM, ISessionMCallback, IAchievementData, SessionState,
-// ActivityType, UserAction): the session never becomes available and no portal is available. Calls are recorded
-// in SessionM.Recorded ("LogAction|<action>", "SetUserOptOutStatus|<bool>", "PresentActivity|<type>"). A presented
+// ActivityType, UserAction): the session never becomes available and no portal is available. A presented
 // activity is dismissed at once: on the next frame the callback gets NotifyActivityPresented and then
 // NotifyActivityDismissed, so the game is never left paused.
-using System;
 using System.Collections.Generic;
 
 public enum SessionState { Stopped, Available }
@@ -33,8 +31,6 @@ public class SessionM : ISessionM
 {
 	static readonly SessionM instance = new SessionM();
 
-	public static readonly List<string> Recorded = new List<string>();
-
 	ISessionMCallback callback;
 
 	public static SessionM GetInstance() { return instance; }
@@ -49,13 +45,12 @@ public class SessionM : ISessionM
 
 	public int GetUnclaimedAchievementCount() { return 0; }
 
-	public void LogAction(string action) { Recorded.Add("LogAction|" + action); }
+	public void LogAction(string action) { }
 
-	public void SetUserOptOutStatus(bool status) { Recorded.Add("SetUserOptOutStatus|" + status); }
+	public void SetUserOptOutStatus(bool status) { }
 
 	public bool PresentActivity(ActivityType type)
 	{
-		Recorded.Add("PresentActivity|" + type);
 		ISessionMCallback target = callback;
 		if (target != null)
 		{
