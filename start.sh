@@ -3,13 +3,14 @@
 # servers on 127.0.0.1, points the game at the addresses they print (GAME_PRICES_URL, GAME_PROPERTIES_URL,
 # GAME_CONTENT_URL, GAME_NTP_HOST, GAME_NTP_PORT), runs the host on this terminal's input and output, and
 # stops the servers when the host ends.   Usage: bash start.sh [PREFS_FILE]
+# Paths (and the default ./.prefs and ./.data) are where it is run from; standard output is the game's.
 set -e
-cd "$(dirname "$0")"
-dotnet build host/Host.csproj -nologo -v q -clp:ErrorsOnly
-dotnet build stubs/Servers/Servers.csproj -nologo -v q -clp:ErrorsOnly
+here=$(dirname "$0")
+dotnet build "$here/host/Host.csproj" -nologo -v q -clp:ErrorsOnly >&2
+dotnet build "$here/stubs/Servers/Servers.csproj" -nologo -v q -clp:ErrorsOnly >&2
 
 addresses=$(mktemp)
-dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll >"$addresses" 2>/dev/null &
+dotnet "$here/stubs/Servers/bin/Debug/net10.0/Servers.dll" >"$addresses" 2>/dev/null &
 servers=$!
 trap 'kill $servers 2>/dev/null; rm -f "$addresses"' EXIT
 while [ "$(wc -l <"$addresses")" -lt 4 ]; do
@@ -25,4 +26,4 @@ while read -r name address; do
 	esac
 done <"$addresses"
 
-dotnet host/bin/Debug/net10.0/Host.dll "$@"
+dotnet "$here/host/bin/Debug/net10.0/Host.dll" "$@"

@@ -290,8 +290,9 @@ public class GameHost : IDisposable
 		List<string> flying = new List<string>();
 		// The trophy room's shelves in view: each trophy, dark until collected, and its "new" mark.
 		List<string> shelves = new List<string>();
-		// The coins out and not yet credited, and what they are worth.
+		// The coins out and not yet credited, what they are worth, and where a touch collects them.
 		int coins, coinsWorth;
+		string hitBox = "";
 		// The power-ups running on their HUD meters.
 		List<string> powerups = new List<string>();
 		string sound = "sound " + (AudioListener.volume > 0f ? "on" : "off");
@@ -311,6 +312,11 @@ public class GameHost : IDisposable
 				foreach (AudioSource a in go.GetComponents<AudioSource>())
 					if (a.loop && a.isPlaying)
 						music.Add(a.clip.name);
+				if (go.name == "HitBox" && main != null && InView(new List<Camera> { main }, go.transform.position))
+				{
+					Vector3 h = main.WorldToScreenPoint(go.transform.position);
+					hitBox = ", a touch on the HitBox at " + Mathf.RoundToInt(h.x) + " " + Mathf.RoundToInt(h.y) + " collects them";
+				}
 				foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
 				{
 					if (m == null)
@@ -341,18 +347,26 @@ public class GameHost : IDisposable
 						stage.Add(go.name.Replace("(Clone)", "") + Clip(go.GetComponent<Animation>()));
 					AutoSpriteControlBase c = m as AutoSpriteControlBase;
 					if (c != null && c.enabled && !c.IsHidden())
-						controls.Add(go.name + (c.controlIsEnabled ? "" : " (off)") + Toggle(c as UIStateToggleBtn));
+						controls.Add(go.name + (c.controlIsEnabled && (c.collider == null || c.collider.enabled) ? "" : " (off)") + Toggle(c as UIStateToggleBtn));
 					SpriteText t = m as SpriteText;
-					if (t != null && t.enabled && (t.renderer == null || t.renderer.enabled) && !string.IsNullOrEmpty(t.Text) && go.transform.lossyScale.x != 0f && InView(cameras, go.transform.position))
+					if (t != null && t.enabled && (t.renderer == null || t.renderer.enabled) && t.color.a > 0f && !string.IsNullOrEmpty(t.Text) && go.transform.lossyScale.x != 0f && InView(cameras, go.transform.position))
 					{
 						int id = go.GetInstanceID();
-						string where = go.transform.parent != null ? go.transform.parent.name + "/" + go.name : go.name;
-						texts[id] = where + ": " + t.Text.Replace("\n", " | ");
+						texts[id] = Where(go.transform) + ": " + t.Text.Replace("\n", " | ");
 						textOrder.Add(id);
 					}
 				}
 			}
 			sound += music.Count > 0 ? ", music " + string.Join(", ", music) : ", no music";
+		}
+
+		// A text's place: the control it stands on (a store item's price on its overlay), else its parent.
+		static string Where(Transform t)
+		{
+			for (Transform a = t.parent; a != null; a = a.parent)
+				if (a.GetComponent<AutoSpriteControlBase>() != null)
+					return a.name + "/" + t.name;
+			return t.parent != null ? t.parent.name + "/" + t.name : t.name;
 		}
 
 		// The clip an animated thing is playing (the plumber's idles, hit reactions, leg shake).
@@ -421,7 +435,7 @@ public class GameHost : IDisposable
 			if (powerups.Count > 0)
 				sb.Append("powerups: ").Append(string.Join(", ", powerups)).Append('\n');
 			if (coins > 0)
-				sb.Append("coins: ").Append(coins).Append(" worth ").Append(coinsWorth).Append('\n');
+				sb.Append("coins: ").Append(coins).Append(" worth ").Append(coinsWorth).Append(hitBox).Append('\n');
 			sb.Append(sound).Append('\n');
 			foreach (int id in textOrder)
 				sb.Append("text ").Append(texts[id]).Append('\n');

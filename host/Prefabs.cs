@@ -195,7 +195,8 @@ static class Prefabs
 		// The restart button stands in its group, which Zen hides.
 		pause.restartButton.transform.parent = pause.restartButtonTopLevel;
 
-		GameOverPopup over = Popup<GameOverPopup>("GameOverPopup", "arcadeUnlock", "timeattackUnlock", "sharpshooterUnlock");
+		// The game over popup is not dismissed: it has no cancel button.
+		GameOverPopup over = Popup<GameOverPopup>("GameOverPopup", "arcadeUnlock", "timeattackUnlock", "sharpshooterUnlock", "cancelButton");
 		over.arcadeUnlock = ArcadeUnlock;
 		over.timeattackUnlock = TimeAttackUnlock;
 		over.sharpshooterUnlock = SharpShooterUnlock;
@@ -269,6 +270,10 @@ static class Prefabs
 		BombCounter bombs = Make.Child<BombCounter>(hud, "BombCounter", -2.5f, -4f);
 		bombs.gameObject.AddComponent<EZScreenPlacement>().screenPos = new Vector3(5, 0, HudZ);
 		bombs.bombButton.states = States(3);
+		// The count's colours: white, yellow when low, red when out.
+		bombs.regularTextColor = Color.white;
+		bombs.lowTextColor = new Color(1, 1, 0, 1);
+		bombs.emptyTextColor = Color.red;
 		h.bombCounter = bombs;
 
 		// Strike marks for two and for three lives.
@@ -379,6 +384,11 @@ static class Prefabs
 		pool.arcadeXPopup = Make.Fill(Make.Prefab("ArcadeXPopup").AddComponent<ArcadeXPopup>(), "zoomPath1", "zoomPath2");
 		Make.Renderer(pool.arcadeXPopup.gameObject);
 		pool.arcadeXPopup.gameObject.AddComponent<AudioSource>();
+
+		// The levels' ambient clips (blank placeholder sounds).
+		pool.officeSounds.AddRange(new[] { "office1", "office2", "office3" });
+		pool.beachSounds.AddRange(new[] { "beach1", "beach2", "beach3" });
+		pool.halloweenSounds.AddRange(new[] { "halloween1", "halloween2", "halloween3" });
 
 		TapDetector tap = Make.Obj("TapDetector", pool.gameObject).AddComponent<TapDetector>();
 		Make.Box(tap.gameObject, Vector3.one, default(Vector3), true);

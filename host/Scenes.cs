@@ -145,8 +145,8 @@ static class Scenes
 
 	// ---------------------------------------------------------------------------------------------
 	// The game: the pool (whose Start must come before the GameHandler's), the coin sound, the
-	// main camera with the GameHandler and the Launcher. The level, the plumber and the HUD are
-	// loaded by the GameHandler.
+	// main camera with the GameHandler and the Launcher, the cereal box. The level, the plumber and
+	// the HUD are loaded by the GameHandler.
 
 	static void GameScene()
 	{
@@ -186,6 +186,8 @@ static class Scenes
 			launcher.arrow = arrow;
 			Make.Fill(launcher, "setState", "hitBox", "coinCluster");
 		}).GetComponent<GameHandler>().levelCenter = center;
+		// The cereal box prop, which keeps the HUD's cereal box button off until offers are available.
+		Root("CerealBox", go => go.AddComponent<CerealBox>());
 	}
 
 	// ---------------------------------------------------------------------------------------------
@@ -232,6 +234,8 @@ static class Scenes
 			ItemButton item = Make.Prefab("ItemButton").AddComponent<ItemButton>();
 			item.button = Make.Add<UIStateToggleBtn>(item.gameObject);
 			list.itemButtonPrefab = Make.Fill(item, "storeItem");
+			// The price stands on the price overlay, which a purchase hides.
+			item.priceText.transform.parent = item.priceOverlay.transform;
 			Make.Fill(list, "categoryList");
 		}).GetComponent<ItemsList>();
 
@@ -257,8 +261,8 @@ static class Scenes
 	}
 
 	// ---------------------------------------------------------------------------------------------
-	// The achievements scene: no code of the game draws a list there; it holds the banner and a
-	// screen whose back button returns where the player came from.
+	// The achievements scene: the banner and a screen listing the achievements, whose back button
+	// returns where the player came from.
 
 	static void AchievementScene()
 	{
@@ -271,6 +275,7 @@ static class Scenes
 			screen.loadLevelOnCancel = true;
 			screen.cancelButton = Make.Button(go, "backButton");
 			Make.Fill(screen);
+			Make.Fill(go.AddComponent<AchievementsScreen>());
 		});
 	}
 }

@@ -135,6 +135,23 @@ public class MetaTests
 	}
 
 	[Fact]
+	public void AnAchievementEarnedShowsDoneAndNewOnTheAchievementsScreenWhoseVisitClearsTheBadge()
+	{
+		Play first = new Play();
+		Throw(first, 15, seen => seen.Contains("STEADY SHOT"));
+		using (Play p = Play.SecondLaunch(first))
+		{
+			Assert.Contains("text Badge(Clone)/countText: 1", p.Screen);
+			string list = p.Do("tap achievementButton", "wait 2");
+			Assert.Contains(": Steady Shot - Got 10 in a row - 1/1 (new)\n", list);
+			Assert.Contains(": Precision - Get 30 in a row - 0/1\n", list);
+			Assert.Contains("scene MainMenu", p.Do("tap backButton"));
+			Assert.DoesNotContain("countText", p.Screen);
+			Assert.Null(p.Pref("achieve.newlist"));
+		}
+	}
+
+	[Fact]
 	public void AnAchievementReachedAgainIsCountedButAnnouncedOnlyOnce()
 	{
 		using (Play p = Play.SecondLaunch())

@@ -176,16 +176,13 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void M8_WithNoOfferOrVideoTheFreeBucksEntriesStayHiddenAndTheOffersPopupOffersNothing()
+	public void M8_WithNoOfferOrVideoTheCerealBoxAndTheFreeBucksEntriesStayOff()
 	{
 		using (Play game = new Play())
 		{
-			game.Do("tap cerealBoxButton");
-			Assert.Contains("+popup OffersPopup(Clone)", game.Output);
-			Assert.DoesNotContain("offersButton", game.Screen);
-			Assert.DoesNotContain("videosButton", game.Screen);
-			game.Do("tap cancelButton");
-			Assert.Contains("-popup OffersPopup(Clone)", game.Output);
+			// The cereal box keeps its HUD button off while no offers are available.
+			Assert.Contains("cerealBoxButton (off)", game.Screen);
+			Assert.Contains("no active control cerealBoxButton", game.Do("tap cerealBoxButton"));
 			using (Play p = game.Restart())
 			{
 				Assert.DoesNotContain("freeBucksButton", p.Screen);
