@@ -305,6 +305,8 @@ public class GameHost : IDisposable
 		{
 			List<Camera> cameras = Cameras();
 			Camera main = Camera.main;
+			// The play field's camera, which the box, trophies, unlocks and the HitBox are picked through.
+			List<Camera> field = main != null ? new List<Camera> { main } : new List<Camera>();
 			foreach (GameObject go in EngineHost.AllSceneObjects())
 			{
 				if (go == null || !go.activeInHierarchy)
@@ -312,22 +314,18 @@ public class GameHost : IDisposable
 				foreach (AudioSource a in go.GetComponents<AudioSource>())
 					if (a.loop && a.isPlaying)
 						music.Add(a.clip.name);
-				if (go.name == "HitBox" && main != null && InView(new List<Camera> { main }, go.transform.position))
-				{
-					Vector3 h = main.WorldToScreenPoint(go.transform.position);
-					hitBox = ", a touch on the HitBox at " + Mathf.RoundToInt(h.x) + " " + Mathf.RoundToInt(h.y) + " collects them";
-				}
+				if (go.name == "HitBox" && InView(field, go.transform.position))
+					hitBox = ", a touch on the " + At(main, go) + " collects them";
 				foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
 				{
 					if (m == null)
 						continue;
 					if (m is PopupBase || Array.IndexOf(PopupTypes, m.GetType().Name) >= 0)
 						popups.Add(go.name);
-					if ((m is MysteryBox || m is Trophy || m is UnlockItem) && main != null && InView(new List<Camera> { main }, go.transform.position))
+					if ((m is MysteryBox || m is Trophy || m is UnlockItem) && InView(field, go.transform.position))
 					{
-						Vector3 p = main.WorldToScreenPoint(go.transform.position);
 						things.Add(go.name);
-						thingsAt.Add(go.name + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y));
+						thingsAt.Add(At(main, go));
 					}
 					Transform spot = go.transform.parent;
 					if (m is Trophy && spot != null && spot.parent != null && spot.parent.GetComponent<TrophyShelf>() != null && InView(cameras, go.transform.position))
@@ -347,7 +345,7 @@ public class GameHost : IDisposable
 						stage.Add(go.name.Replace("(Clone)", "") + Clip(go.GetComponent<Animation>()));
 					AutoSpriteControlBase c = m as AutoSpriteControlBase;
 					if (c != null && c.enabled && !c.IsHidden())
-						controls.Add(go.name + (c.controlIsEnabled && (c.collider == null || c.collider.enabled) ? "" : " (off)") + Toggle(c as UIStateToggleBtn));
+						controls.Add(go.name + (UIManager.TakesInput(c) ? "" : " (off)") + Toggle(c as UIStateToggleBtn));
 					SpriteText t = m as SpriteText;
 					if (t != null && t.enabled && (t.renderer == null || t.renderer.enabled) && t.color.a > 0f && !string.IsNullOrEmpty(t.Text) && go.transform.lossyScale.x != 0f && InView(cameras, go.transform.position))
 					{
@@ -358,6 +356,13 @@ public class GameHost : IDisposable
 				}
 			}
 			sound += music.Count > 0 ? ", music " + string.Join(", ", music) : ", no music";
+		}
+
+		// An object and where it is on the screen of camera c.
+		static string At(Camera c, GameObject go)
+		{
+			Vector3 p = c.WorldToScreenPoint(go.transform.position);
+			return go.name + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
 		}
 
 		// A text's place: the control it stands on (a store item's price on its overlay), else its parent.

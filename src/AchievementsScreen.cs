@@ -19,7 +19,7 @@ public class AchievementsScreen : MonoBehaviour
 			SpriteText line = (SpriteText)Instantiate(linePrefab);
 			line.transform.parent = transform;
 			line.transform.localPosition = new Vector3(0, y, 1f);
-			line.Text = a.name + " - " + (done ? a.oldDesc : a.newDesc) + " - " + (done ? a.count : KeychainPrefs.GetInt(a.code + ".c")) + "/" + a.count
+			line.Text = a.name + " - " + (done ? a.oldDesc : a.newDesc) + " - " + (done ? a.count : KeychainPrefs.GetInt(a.code + Achievements.countSuffix)) + "/" + a.count
 				+ (achievements.IsNewAchievement(a.code) ? " (new)" : "");
 			y -= 0.18f;
 		}

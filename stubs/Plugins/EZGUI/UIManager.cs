@@ -89,7 +89,8 @@ public class UIManager : MonoBehaviour
 		return true;
 	}
 
-	static bool TakesInput(AutoSpriteControlBase ctl)
+	// Whether a tap reaches the control (the host also marks the others "(off)").
+	public static bool TakesInput(AutoSpriteControlBase ctl)
 	{
 		return ctl != null && ctl.enabled && ctl.gameObject.activeInHierarchy && ctl.controlIsEnabled
 			&& (ctl.collider == null || ctl.collider.enabled);
