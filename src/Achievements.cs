@@ -189,7 +189,7 @@ public class Achievements : MonoBehaviour
     /// Appended to an achievement code to form the key of its raw counter, kept apart from the key
     /// under the bare code, which holds the last reported percent (0 to 100).
     /// </summary>
-    public static string countSuffix = ".c";
+    private static string countSuffix = ".c";
 
     private string agcConnectState = string.Empty;
     private int agcConnectAttempt;

@@ -11,15 +11,17 @@ public class AchievementsScreen : MonoBehaviour
 	void Start()
 	{
 		Achievements achievements = Achievements.GetInstance();
+		achievements.CheckAchievementProgress();
 		float y = 5f;
 		foreach (Achievements.AchievementDetails a in Achievements.KEY_TO_ACHIEVEMENT.Values)
 		{
-			// Done once the stored percent reached 100; progress is the stored counter.
-			bool done = KeychainPrefs.GetFloat(a.code) >= 100;
+			// Progress is the percent CheckAchievementProgress stores under the code; done at 100.
+			float percent = KeychainPrefs.GetFloat(a.code);
+			bool done = percent >= 100;
 			SpriteText line = (SpriteText)Instantiate(linePrefab);
 			line.transform.parent = transform;
 			line.transform.localPosition = new Vector3(0, y, 1f);
-			line.Text = a.name + " - " + (done ? a.oldDesc : a.newDesc) + " - " + (done ? a.count : KeychainPrefs.GetInt(a.code + Achievements.countSuffix)) + "/" + a.count
+			line.Text = a.name + " - " + (done ? a.oldDesc : a.newDesc) + " - " + Mathf.Round(percent) + "%"
 				+ (achievements.IsNewAchievement(a.code) ? " (new)" : "");
 			y -= 0.18f;
 		}

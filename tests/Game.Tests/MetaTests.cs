@@ -139,12 +139,14 @@ public class MetaTests
 	{
 		Play first = new Play();
 		Throw(first, 15, seen => seen.Contains("STEADY SHOT"));
+		first.Do(Hit, "tap bombButton", "wait 1", Hit, "tap bombButton", "wait 1");
 		using (Play p = Play.SecondLaunch(first))
 		{
 			Assert.Contains("text Badge(Clone)/countText: 1", p.Screen);
 			string list = p.Do("tap achievementButton", "wait 2");
-			Assert.Contains(": Steady Shot - Got 10 in a row - 1/1 (new)\n", list);
-			Assert.Contains(": Precision - Get 30 in a row - 0/1\n", list);
+			Assert.Contains(": Steady Shot - Got 10 in a row - 100% (new)\n", list);
+			Assert.Contains(": Precision - Get 30 in a row - 0%\n", list);
+			Assert.Contains(": Bomb Amateur - Detonate 20 bombs - 10%\n", list);
 			Assert.Contains("scene MainMenu", p.Do("tap backButton"));
 			Assert.DoesNotContain("countText", p.Screen);
 			Assert.Null(p.Pref("achieve.newlist"));
