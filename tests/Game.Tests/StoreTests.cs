@@ -131,8 +131,8 @@ public class StoreTests
 		Assert.DoesNotContain("bundleButton", p.Do("tap buyBucksButton"));
 		using (new ServerStandIns())
 		{
-			// Back from the background, the game asks the time server, which now answers.
-			p.Do("tap cancelButton", "pause", "resume");
+			// The launch's fetch found no time server; the game's own 30 s retry asks it, and it now answers.
+			p.Do("tap cancelButton", "wait 31");
 			AwaitNetworkTime(p);
 			Assert.Contains("+control bundleButton", p.Do("tap buyBucksButton"));
 		}
