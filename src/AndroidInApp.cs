@@ -30,7 +30,7 @@ public class AndroidInApp : MonoBehaviour
     private void InitPayment()
     {
         // Init Payment
-        if (unityPlayerClass != null)
+        if (inAppPlugin != null)
             return;
 
         try
@@ -75,9 +75,9 @@ public class AndroidInApp : MonoBehaviour
 
     public void BuyItem(string prodId)
     {
-        if (unityPlayerClass == null)
+        if (inAppPlugin == null)
             InitPayment();
-        if (unityPlayerClass == null)
+        if (inAppPlugin == null)
         {
             PopupManager.GetInstance.InfoPopup("Unable to initialize payment processing.", "Purchase Failed");
             return;

@@ -101,10 +101,14 @@ public class CategoryButton : MonoBehaviour, System.IComparable
 
     public void MarkCategoryAsOnSale()
     {
+        // A button without a sale overlay has nothing to mark, as Awake allows.
+        if (!saleOverlay)
+        {
+            return;
+        }
         if (FetchPrices.SectionHasSale(categoryType.ToString()))
         {
             Debug.LogError("Category was set to sale: " + categoryType.ToString());
-            // Assumes saleOverlay is assigned; Awake checks it, but this does not.
             saleOverlay.SetActive(true);
         }
         else

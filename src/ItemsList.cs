@@ -103,7 +103,9 @@ public class ItemsList : MonoBehaviour {
 		// the list.
 		itemScrollList.ClearList(true);
 		itemScrollList.PositionItems();
-		StartCoroutine(LoadButtons(category));
+		// Only one load runs: an earlier one still waiting on its bundle is stopped.
+		StopCoroutine("LoadButtons");
+		StartCoroutine("LoadButtons", category);
 	}
 	
 	public void DestroyButtons() {

@@ -151,6 +151,7 @@ public class OffersPopup : MonoBehaviour
 			Yerdy.LogFeatureUse ("Complete Offers");
 			StatsTracking.logEvent("offersClicked");
 			// IENUMERATOR ALLOWS FOR A SECOND FOR THE SCREEN TO BE PROPERLY SHOWN
+			BlockInput(false);
 			StartCoroutine("DelayReenable");
 			// The offerwall opens one frame later through DelayEarn.
 			StartCoroutine("DelayEarn");

@@ -76,6 +76,7 @@ public class PlayerCustomization : MonoBehaviour {
                     modelSpawnPoint.transform.position.z + store_model.zOffset);
 
                 character = storeCharacterInst;
+                storeCharacterTransform = storeCharacterInst.transform;
                 // Material references must be refreshed for each new instance, or texture changes
                 // would go to the destroyed one.
                 initCharacterMaterials();
@@ -199,28 +200,29 @@ public class PlayerCustomization : MonoBehaviour {
 
 
 
-            // Pixel Offset for female tattoos
-            if (gameData.currentModel == Outfit.CharacterModel.FemalePlumber && gameData.playerSavedOutfit.tattooTexture != null)
+            // Pixel Offset for female tattoos, from the tattoo and model shown; any other gets none
+            storeCharacterTattooMaterial.SetTextureOffset("_MainTex", Vector2.zero);
+            if (character.characterModel == Outfit.CharacterModel.FemalePlumber)
             {
-                if (gameData.playerSavedOutfit.tattooTexture.name.Contains("Mom"))
+                if (textureToApply.name.Contains("Mom"))
                     storeCharacterTattooMaterial.SetTextureOffset("_MainTex", new Vector2(0.02f, 0.05f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains("Tribal"))
+                else if (textureToApply.name.Contains("Tribal"))
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0.02f, 0f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("Butterfly"))
+                else if (textureToApply.name.Contains ("Butterfly"))
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0f, 0.05f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("Flower"))
+                else if (textureToApply.name.Contains ("Flower"))
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0.05f, 0.06f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains("lips"))
+                else if (textureToApply.name.Contains("lips"))
                     storeCharacterTattooMaterial.SetTextureOffset("_MainTex", new Vector2(0.03f, 0.06f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("rose")) 
+                else if (textureToApply.name.Contains ("rose")) 
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0.03f, 0.05f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("daddys")) 
+                else if (textureToApply.name.Contains ("daddys")) 
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0f, 0.05f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("squid")) 
+                else if (textureToApply.name.Contains ("squid")) 
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0.02f, 0.07f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("stars")) 
+                else if (textureToApply.name.Contains ("stars")) 
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (-0.02f, 0.02f));
-                else if (gameData.playerSavedOutfit.tattooTexture.name.Contains ("Target")) 
+                else if (textureToApply.name.Contains ("Target")) 
                     storeCharacterTattooMaterial.SetTextureOffset ("_MainTex", new Vector2 (0f, 0.02f));
 
             }

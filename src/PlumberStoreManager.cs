@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public abstract class PlumberStoreManager : StoreManager
 {
 #region StoreManager overrides
@@ -57,22 +59,22 @@ public abstract class PlumberStoreManager : StoreManager
 		switch(eItem.categoryType)
 		{
 			case CategoryType.Outfits:
-			if (gd.selectedStoreButtons.outfitButton == this.name)
+			if (gd.selectedStoreButtons.outfitButton == eItem.name)
 				return true;
 			break;
 			
 			case CategoryType.OutfitsFemale:
-			if (gd.selectedStoreButtons.outfitButton == this.name)
+			if (gd.selectedStoreButtons.outfitButton == eItem.name)
 				return true;
 			break;
 			
 			case CategoryType.Tattoos:
-			if (gd.selectedStoreButtons.tattooButton == this.name)
+			if (gd.selectedStoreButtons.tattooButton == eItem.name)
 				return true;
 			break;
 			
 			case CategoryType.Projectiles:
-			if (gd.selectedStoreButtons.projectileButton == this.name)
+			if (gd.selectedStoreButtons.projectileButton == eItem.name)
 				return true;
 			break;
 		}
@@ -126,20 +128,20 @@ public abstract class PlumberStoreManager : StoreManager
 			switch(eItem.categoryType)
 			{
 				case CategoryType.Outfits:
-				gd.selectedStoreButtons.outfitButton = this.name;
+				gd.selectedStoreButtons.outfitButton = eItem.name;
 				SwitchEquippedOutfit(gd, eItem);
 				break;
 				
 				// Female outfits share the outfit slot, so equipping one replaces any selected
 				// male outfit.
 				case CategoryType.OutfitsFemale:
-				gd.selectedStoreButtons.outfitButton = this.name;
+				gd.selectedStoreButtons.outfitButton = eItem.name;
 				SwitchEquippedOutfit(gd, eItem);
 				break;
 				
 				case CategoryType.Tattoos:
 				TattooItem tattooItem = (TattooItem)eItem;
-				gd.selectedStoreButtons.tattooButton = this.name;
+				gd.selectedStoreButtons.tattooButton = eItem.name;
 				// A tattoo sets both textures and all its bonus values together, so none of the
 				// previous tattoo's values remain.
 				gd.playerSavedOutfit.tattooTexture = tattooItem.tattooTexture;
@@ -152,7 +154,7 @@ public abstract class PlumberStoreManager : StoreManager
 				
 				case CategoryType.Projectiles:
 				ProjectileItem projectileItem = (ProjectileItem)eItem;
-				gd.selectedStoreButtons.projectileButton = this.name;
+				gd.selectedStoreButtons.projectileButton = eItem.name;
 				gd.projectileTypeToSpawn = projectileItem.projectileType;
 				gd.projectileProperties.chanceForDollar = projectileItem.chanceForDollar;
 				gd.projectileProperties.chanceForTrophy = projectileItem.chanceForTrophy;
@@ -167,8 +169,12 @@ public abstract class PlumberStoreManager : StoreManager
 	{
 		OutfitItem outfitItem = (OutfitItem)equipableItem;
 		// The item's outfit replaces the saved one first, because SaveOutfit is called on the
-		// newly assigned outfit.
+		// newly assigned outfit. The equipped tattoo is kept, since GetOutfit has none.
+		Texture2D tatt = gd.playerSavedOutfit.tattooTexture;
+		Texture2D femaleTatt = gd.playerSavedOutfit.femaleTattooTexture;
 		gd.playerSavedOutfit = outfitItem.GetOutfit();
+		gd.playerSavedOutfit.tattooTexture = tatt;
+		gd.playerSavedOutfit.femaleTattooTexture = femaleTatt;
 		gd.playerSavedOutfit.SaveOutfit();
 	}
 	

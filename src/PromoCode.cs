@@ -99,7 +99,9 @@ public class PromoCode : MonoBehaviour {
         timeOfLastRequest        = Time.time;
             
         Debug.Log("Submitting promo code validation request");
-        StartCoroutine(TimeOut(timeOut));
+        // An earlier request's timer is stopped, so it cannot time out this one.
+        StopCoroutine("TimeOut");
+        StartCoroutine("TimeOut", timeOut);
 
         WWW request             = new WWW(requestURL);
         

@@ -57,7 +57,7 @@ public class SamplePreview : Preview {
 				dollarBuffText.Text = "N/A";
 			}
 			
-			if (storeManager.isEquipped(item)) {
+			if (!storeManager.isEquipped(item)) {
 				if (isEquippedText) {
 					isEquippedText.Text = string.Empty;
 				}

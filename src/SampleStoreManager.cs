@@ -456,11 +456,13 @@ public class SampleStoreManager : StoreManager
     private void SwitchEquippedOutfit(GameData gd, EquipableItem equipableItem)
     {
         OutfitItem outfitItem = (OutfitItem)equipableItem;
-        // The current tattoo is kept across the outfit swap, since GetOutfit returns the outfit's
-        // own tattoo.
+        // The current tattoo (both textures) is kept across the outfit swap, since GetOutfit
+        // returns the outfit's own tattoo.
         Texture2D tatt = gd.playerSavedOutfit.tattooTexture;
+        Texture2D femaleTatt = gd.playerSavedOutfit.femaleTattooTexture;
         gd.playerSavedOutfit = outfitItem.GetOutfit();
         gd.playerSavedOutfit.tattooTexture = tatt;
+        gd.playerSavedOutfit.femaleTattooTexture = femaleTatt;
         gd.playerSavedOutfit.SaveOutfit();
     }
     

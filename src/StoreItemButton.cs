@@ -309,7 +309,7 @@ public class StoreItemButton : MonoBehaviour, System.IComparable
                             if (buyableProperties.isPurchasable)
                             {
                                 buyableProperties.isPurchasable = false;
-                                cost.SetColor(Color.green);
+                                cost.SetColor(Color.red);
                             }
                             else
                             {

@@ -124,7 +124,7 @@ public class StorePopup : PopupBase
 	        playerCustomization = GetComponent<PlayerCustomization>();
 	        if (!playerCustomization)
 	        {
-	            Log.W(name + " COULD NOT FIND " + playerCustomization.GetType() + "!");
+	            Log.W(name + " COULD NOT FIND " + typeof(PlayerCustomization) + "!");
 	            Kill();
 	            return;
 	        }
@@ -136,7 +136,7 @@ public class StorePopup : PopupBase
 			
 			if(!collectionTracker)
 			{
-				Log.W(name + " COULD NOT FIND " + collectionTracker.GetType() + "!");
+				Log.W(name + " COULD NOT FIND " + typeof(CollectionTracker) + "!");
 				Kill();
 				return;
 			}
@@ -866,6 +866,10 @@ public class StorePopup : PopupBase
                 if (lastItemClicked.projectilePreviewPrefab)
                 {
                     currentProjectilePreview = Instantiate(lastItemClicked.projectilePreviewPrefab, projectileSpawnPoint.position, Quaternion.identity) as GameObject;   
+                }
+                else
+                {
+                    break;
                 }
 
                 currentProjectilePreview.transform.parent = projectileSpawnPoint.transform;
