@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public static class Extensions
 {
@@ -78,7 +79,7 @@ public static class Extensions
         }
 
         if (fullFloat.Length > 0)
-            return float.Parse(fullFloat);
+            return float.Parse(fullFloat, CultureInfo.InvariantCulture);
         else
             return 0;
     }
@@ -113,7 +114,7 @@ public static class Extensions
         float aspect = newWidth/oldSpriteSize.x;
         float newHeight = oldSpriteSize.y * aspect;
         // When the size is not set, the sprite keeps its previous size.
-        if(!float.IsNaN(newWidth) && !float.IsNaN(newHeight))
+        if(!float.IsNaN(newWidth) && !float.IsNaN(newHeight) && !float.IsInfinity(newHeight))
             sR.PixelSize = new Vector2(newWidth,newHeight);
     }
 

@@ -78,24 +78,23 @@ public class GenericDialog : MonoBehaviour {
     private void YesDelegate(ref POINTER_INFO pointer) {
         // Only taps act; other pointer events are ignored.
         if (pointer.evt == POINTER_INFO.INPUT_EVENT.TAP) {
+            // Hide runs before the callback, so a callback that reopens this dialog keeps it shown.
+            this.Hide();
+            
             if (yesClickDelegate != null) {
                 yesClickDelegate();
             }
-            
-            // Hide runs after the callback, so a callback that reopens this dialog has it hidden
-            // again.
-            this.Hide();
         }
     }
     
     // input delegate for the no button
     private void NoDelegate(ref POINTER_INFO pointer) {
         if (pointer.evt == POINTER_INFO.INPUT_EVENT.TAP) {
+            this.Hide();
+            
             if (noClickDelegate != null) {
                 noClickDelegate();
             }
-            
-            this.Hide();
         }
     }
     

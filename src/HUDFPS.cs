@@ -47,10 +47,11 @@ public class HUDFPS : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Mean of the interval FPS values since the last reset; it also resets both sums.
+	/// Mean of the interval FPS values since the last reset (0 when no interval ended); it also
+	/// resets both sums.
 	/// </summary>
 	public float StopAndGetAverage() {
-		float returnVal = accumFramesForAvg / totalFramesToAvg;
+		float returnVal = totalFramesToAvg > 0 ? accumFramesForAvg / totalFramesToAvg : 0;
 		
 		accumFramesForAvg = 0;
 		totalFramesToAvg = 0;
@@ -73,9 +74,12 @@ public class HUDFPS : MonoBehaviour
 		
 		if(!stopTimeout) {
 			timeleft -= Time.deltaTime;
-			// This frame's rate scaled by timeScale: a 0.02 s frame at timeScale 1 adds 50.
-			accum += Time.timeScale/Time.deltaTime;
-			++frames;
+			// This frame's rate scaled by timeScale: a 0.02 s frame at timeScale 1 adds 50. A
+			// paused frame (no time passed) is not counted.
+			if(Time.deltaTime > 0) {
+				accum += Time.timeScale/Time.deltaTime;
+				++frames;
+			}
 			
 			// Interval ended - update GUI text and start new interval
 			if (timeleft <= 0.0)

@@ -1236,22 +1236,21 @@ public class HUDPopup : MonoBehaviour
 		
 		if(gameHandler.CurrentGameMode != GameHandler.GameMode.Zen)
 		{
-			// Score grows in steps, so each achievement is checked inside a small window above its
-			// threshold and not on an exact value; a single increment bigger than the window can
-			// jump past it.
-			if(scoreThisGame >= 100 && scoreThisGame < 110)
+			// Score grows in steps, so each achievement is checked on the increment that crosses
+			// its threshold and not on an exact value, however large the increment.
+			if(scoreThisGame >= 100 && scoreThisGame - score < 100)
 			{
 				Achievements.GetInstance().CheckAchievement(Achievements.score100, 1, false);	
 			}
-			if(scoreThisGame >= 250 && scoreThisGame < 270)
+			if(scoreThisGame >= 250 && scoreThisGame - score < 250)
 			{
 				Achievements.GetInstance().CheckAchievement(Achievements.score250, 1, false);	
 			}
-			if(scoreThisGame >= 1000 && scoreThisGame < 1020)
+			if(scoreThisGame >= 1000 && scoreThisGame - score < 1000)
 			{
 				Achievements.GetInstance().CheckAchievement(Achievements.score1k, 1, false);	
 			}
-			if(scoreThisGame >= 10000 && scoreThisGame < 10020)
+			if(scoreThisGame >= 10000 && scoreThisGame - score < 10000)
 			{
 				Achievements.GetInstance().CheckAchievement(Achievements.score10k, 1, false);	
 			}

@@ -26,7 +26,7 @@ public class MysteryMeter : MonoBehaviour
 	public static MysteryMeter GetInstance()
 	{
 		if(instance == null)
-			instance = new MysteryMeter();
+			instance = (MysteryMeter)FindObjectOfType(typeof(MysteryMeter));
 		
 		return instance;
 	}

@@ -74,10 +74,13 @@ public class PopupBase : MonoBehaviour
         if (shouldAnimate)
         {
             // When animating, the background color is saved, faded to clear, and scale set to 0 so
-            // EnableBackground can restore both.
-            backgroundColor = background.renderer.material.color;
-            FadeMaterial.Do(background.renderer.material, EZAnimation.ANIM_MODE.To, Color.clear, 
-                EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), 0, 0);
+            // EnableBackground can restore both. A popup without a background only scales.
+            if (background)
+            {
+                backgroundColor = background.renderer.material.color;
+                FadeMaterial.Do(background.renderer.material, EZAnimation.ANIM_MODE.To, Color.clear, 
+                    EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), 0, 0);
+            }
             transform.localScale = new Vector3(0f, 0f, 0f);
         }
         
@@ -244,6 +247,10 @@ public class PopupBase : MonoBehaviour
 		}
 		
 		
+		// Initialize can kill the popup before it has found the popup manager; the pause it set is
+		// still undone.
+		if (!popupManager)
+			popupManager = PopupManager.GetInstance;
 		if (popupManager)
 		{
             popupManager.ActivePopups.Remove(gameObject);

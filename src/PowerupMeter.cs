@@ -85,13 +85,8 @@ public class PowerupMeter : MonoBehaviour
 		
 		percent = Mathf.Clamp01(newPercent);
 		
-        Vector3 pos = helix.transform.localPosition;
-        // The extra (1 - percent) * 0.02 nudges the helix further when nearly empty; at percent 0
-        // it adds 0.02.
-        pos.z = helixBaseZ + percent * helixFullLengthZ + (1 - percent) * 0.02F;
-        helix.transform.localPosition = pos;
-
-		// Zero progress calls Reset, which stops the colour animation and hides the meter.
+		// Zero progress calls Reset, which stops the colour animation and hides the meter. Showing
+		// the meter measures the helix base first, so the helix below is placed from it.
 		if(percent > 0)
 		{
 			UpdateVisibility(true);
@@ -100,5 +95,11 @@ public class PowerupMeter : MonoBehaviour
 		{
 			Reset();
 		}
+
+        Vector3 pos = helix.transform.localPosition;
+        // The extra (1 - percent) * 0.02 nudges the helix further when nearly empty; at percent 0
+        // it adds 0.02.
+        pos.z = helixBaseZ + percent * helixFullLengthZ + (1 - percent) * 0.02F;
+        helix.transform.localPosition = pos;
 	}
 }
