@@ -63,8 +63,9 @@ public class BackgroundBirds : MonoBehaviour
 			
 			if(firstRun){
 				// The first wait is only 0 to 2 seconds, since the integer Random.Range excludes
-				// its upper bound; firstRun is never cleared here, so every wait stays this short.
+				// its upper bound; the later waits take the configured delays.
 				yield return new WaitForSeconds(Random.Range(0,3));
+				firstRun = false;
 			}
 			else{
 				yield return new WaitForSeconds(Random.Range(minDelay,maxDelay));

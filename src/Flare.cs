@@ -43,9 +43,9 @@ public class Flare : MonoBehaviour
 	
 	public void SetLayer( string layer  )
 	{
-		gameObject.layer = LayerMask.NameToLayer("HudPopup");
+		gameObject.layer = LayerMask.NameToLayer(layer);
 		foreach( ParticleEmitter ps in particleSystems )
-			ps.gameObject.layer = LayerMask.NameToLayer("HudPopup");
+			ps.gameObject.layer = LayerMask.NameToLayer(layer);
 	}
 	
 	void EnableParticles( bool on  )

@@ -18,12 +18,13 @@ public class GooseScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Only the local x is advanced. Resetting currX does not move the goose back to its start.
+		// The goose advances along its local x and goes back to its start once past endX.
 		myTransform.Translate(new Vector3(speed * Time.deltaTime, 0, 0));
 		currX = myTransform.position.x;
 		
 		if (currX > endX) {
 			currX = startPosition.x;
+			myTransform.position = startPosition;
 		}
 	}
 	

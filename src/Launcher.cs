@@ -382,9 +382,9 @@ public class Launcher : MonoBehaviour {
             float speedDiff = fakeSpeed - swipePower;
 
             // Help weight falls as hits grow. With firstHitsToHelpWith 10 and 2 hits it is (8 - 2)
-            // / 10 = 0.6, so the throw moves 60% of the way to the assisted values. It goes
-            // negative past 80% of the hits, which pushes the throw away from the assisted values.
-            float distance = (float)(GameValues.firstHitsToHelpWith * 0.8 - GameValues.hitsToDate) / GameValues.firstHitsToHelpWith;
+            // / 10 = 0.6, so the throw moves 60% of the way to the assisted values. Past 80% of the
+            // hits it stays at 0, so the throw is no longer helped but never pushed away.
+            float distance = Mathf.Max(0f, (float)(GameValues.firstHitsToHelpWith * 0.8 - GameValues.hitsToDate) / GameValues.firstHitsToHelpWith);
 
 			angle += angleDiff * distance;
 			swipePower += speedDiff * distance;

@@ -233,6 +233,7 @@ public class PlumberController : MonoBehaviour {
             nextIndex = GameValues.comboCoinMultiplierOrder.Length - 1;
         }
 	    consecutiveHits = GameValues.comboCubeCountOrder[nextIndex];
+	    lastMultiplier = currentMultiplier;
 	    currentMultiplier = GameValues.comboCoinMultiplierOrder[nextIndex];
         // At the top tier the meter gets -1 as its next goal and the top threshold as its base.
         if(nextIndex == GameValues.comboCubeCountOrder.Length - 1)

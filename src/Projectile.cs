@@ -309,7 +309,7 @@ public class Projectile : ProjectileBase
 
         // fade out the projectile
         if (fadingOut == true)
-            renderer.material.color = Color.white - Color.black * (Mathf.Clamp01((Time.time - fadeStartTime) / fadeOutTime));
+            myRenderer.material.color = Color.white - Color.black * (Mathf.Clamp01((Time.time - fadeStartTime) / fadeOutTime));
     }
     
     /*
@@ -406,6 +406,7 @@ public class Projectile : ProjectileBase
         hitCharacter = false;
         flewOutsideWindow = false;
         wasRimShot = false;
+        timeOnRim = 0;
         hitAnythingBeforeCrack = false;
         hitSniperBoundary = false;
         startedAtTopOfBack = false;
@@ -702,8 +703,9 @@ public class Projectile : ProjectileBase
 
     public void EndRimJobTimer()
     {
-        // Reuses the start timestamp as the elapsed time; it only means a duration after
-        // StartRimJobTimer ran first.
+        // Reuses the start timestamp as the elapsed time. Launch clears it, so a shot that never
+        // reached the rim has no start and is no rim shot.
+        if (timeOnRim == 0) return;
         timeOnRim = Time.realtimeSinceStartup - timeOnRim;
         if (timeOnRim > GameValues.rimJobTime) wasRimShot = true;
     }

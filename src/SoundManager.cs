@@ -159,10 +159,11 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops only pooled sources, not sources passed in by callers.
+	/// Stops the pooled sources, the ones playing as well as the idle ones, not sources passed in by
+	/// callers.
 	/// </summary>
 	public void StopSounds(){
-		foreach (AudioSource audioSource in audioSourcePool) {
+		foreach (AudioSource audioSource in gameObject.GetComponents<AudioSource>()) {
 			audioSource.Stop();	
 		}
 	}

@@ -46,12 +46,13 @@ public class ThrowArrow : MonoBehaviour {
         }
         Vector3 currentRot = transform.rotation.eulerAngles;
         
-        // Direction flips only inside these 5-degree zones just past each limit.
-        if(currentRot.z > minAngle && currentRot.z < minAngle + 5)
+        // Direction flips anywhere past each limit, on its own side of the circle, so a long frame
+        // that steps past a limit still turns the arrow back.
+        if(currentRot.z > minAngle && currentRot.z < 180)
         {
             clockWise = true;
         }
-        else if (currentRot.z < maxAngle && currentRot.z > maxAngle - 5)
+        else if (currentRot.z < maxAngle && currentRot.z > 180)
         {
             clockWise = false;
         }
@@ -99,7 +100,7 @@ public class ThrowArrow : MonoBehaviour {
         float retVal = 0;
         // E.g. z 20 gives -20 and z 340 gives 20. A z of exactly 0 takes the else branch and gives
         // 360.
-        if (currentRot.z > 0 && currentRot.z < (minAngle + 5))
+        if (currentRot.z > 0 && currentRot.z < 180)
         {
             retVal = -1 * currentRot.z;
         }
