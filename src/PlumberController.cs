@@ -392,6 +392,11 @@ public class PlumberController : MonoBehaviour {
 			}
 		}
 
+		if(gameData == null)
+		{
+            gameData = FindObjectOfType(typeof(GameData)) as GameData;
+		}
+
 		var hitAnimsList = new System.Collections.Generic.List<string>();
         foreach (var hitAnim in hitAnimsMayExist)
         {
@@ -411,10 +416,6 @@ public class PlumberController : MonoBehaviour {
         fartEmitter.transform.parent = fartSpawn.transform;
         fartEmitter.transform.localPosition = Vector3.zero;
 
-		if(gameData == null)
-		{
-            gameData = FindObjectOfType(typeof(GameData)) as GameData;
-		}
         objectPool = FindObjectOfType(typeof(ObjectPool)) as ObjectPool;
 		hudPopup = HUDPopup.GetInstance;
 		gameHandler = GameHandler.GetInstance;
