@@ -290,6 +290,8 @@ public class GameHost : IDisposable
 		List<string> flying = new List<string>();
 		// The trophy room's shelves in view: each trophy, dark until collected, and its "new" mark.
 		List<string> shelves = new List<string>();
+		// The trophy room's page dots that show, the open page's lit.
+		List<string> dots = new List<string>();
 		// The coins out and not yet credited, what they are worth, and where a touch collects them.
 		int coins, coinsWorth;
 		string hitBox = "";
@@ -330,6 +332,10 @@ public class GameHost : IDisposable
 					Transform spot = go.transform.parent;
 					if (m is Trophy && spot != null && spot.parent != null && spot.parent.GetComponent<TrophyShelf>() != null && InView(cameras, go.transform.position))
 						shelves.Add(Shelved((Trophy)m, spot));
+					if (m is TrophyPopup room && room.DotSpawn != null)
+						foreach (GameObject dot in room.DotSpawn)
+							if (dot.activeInHierarchy)
+								dots.Add(dot.name + (dot.renderer.material.color.a < 1f ? "" : " (lit)"));
 					LegObjectTimeout coin = m as LegObjectTimeout;
 					if (coin != null && coin.itemType == LegObjectTimeout.ItemType.Coin && !coin.IsInPool)
 					{
@@ -437,6 +443,8 @@ public class GameHost : IDisposable
 				sb.Append("flying: ").Append(string.Join(", ", flying)).Append('\n');
 			if (shelves.Count > 0)
 				sb.Append("shelves: ").Append(string.Join(", ", shelves)).Append('\n');
+			if (dots.Count > 0)
+				sb.Append("pages: ").Append(string.Join(", ", dots)).Append('\n');
 			if (powerups.Count > 0)
 				sb.Append("powerups: ").Append(string.Join(", ", powerups)).Append('\n');
 			if (coins > 0)

@@ -47,9 +47,7 @@ public class ChooseScenePopup : MonoBehaviour
 	/// </summary>
 	void UpdateFeaturedScene()
 	{
-		// This check does not trim, so " none" with spaces falls through to the else branch and
-		// shows the button.
-		if (GameValues.featuredScene.ToLower() == "none")
+		if (GameValues.featuredScene.ToLower().Trim() == "none")
 		{
 			Debug.LogError("No featured scene found, hide buttons and shrink popup");
 			featuredSceneButton.enabled = false;
@@ -104,12 +102,16 @@ public class ChooseScenePopup : MonoBehaviour
 		gameObject.SetActiveRecursively(true);
 		name = GetType().ToString();
 		
-		// Each call adds another input delegate, so calling Initialize twice makes one tap fire
-		// its handler twice.
+		// Removing before adding keeps each delegate registered once when the popup is reopened.
+		kitchenButton.RemoveInputDelegate(NormButtonDelegate);
 		kitchenButton.AddInputDelegate(NormButtonDelegate);
+		officeButton.RemoveInputDelegate(BettyButtonDelegate);
 		officeButton.AddInputDelegate(BettyButtonDelegate);
+		golfCourseButton.RemoveInputDelegate(GolfCourseButtonDelegate);
 		golfCourseButton.AddInputDelegate(GolfCourseButtonDelegate);
+		featuredSceneButton.RemoveInputDelegate(FeaturedButtonDelegate);
 		featuredSceneButton.AddInputDelegate(FeaturedButtonDelegate);
+		cancelButton.RemoveInputDelegate(CancelButtonDelegate);
 		cancelButton.AddInputDelegate(CancelButtonDelegate);
 		
 		gameData = GameData.GetInstance;

@@ -28,7 +28,9 @@ public class HudTutorial : MonoBehaviour {
 	
 	void Start() {
 		hud = HUDPopup.GetInstance;
-		dismiss.RenderCamera = hud.camera;
+		if (hud) {
+			dismiss.RenderCamera = hud.camera;
+		}
 		dismiss.AddInputDelegate(DismissButtonDelegate);
 	}
 	

@@ -296,7 +296,7 @@ public class SharedSheetSprite : AutoSpriteControlBase
         // disabled.
         if (transitionQueued)
         {
-            nextTransition.RemoveTransitionEndDelegate(this.RunFollowupTrans);
+            prevTransition.RemoveTransitionEndDelegate(this.RunFollowupTrans);
             transitionQueued = false;
         }
 
@@ -332,12 +332,9 @@ public class SharedSheetSprite : AutoSpriteControlBase
         if (m_ctrlState == s)
             return;
 
-        // if we are in this second as an exit transition, be sure not to actually
-        // switch control states (the second means that this wasn't a natural animation)
-        if (!alwaysFinishActiveTransition ||
-            (prevTransition != transitions[2].list[0] &&
-             ((prevTransition != transitions[2].list[1] ||
-              !prevTransition.IsRunning()))))
+        // with alwaysFinishActiveTransition, a state change that comes while a transition is
+        // running is queued until that transition ends
+        if (!alwaysFinishActiveTransition || prevTransition == null || !prevTransition.IsRunning())
         {
             // prevState is kept to choose the transition to play. Below, m_controlIsEnabled is
             // written directly because the controlIsEnabled setter would call back into this
@@ -363,6 +360,9 @@ public class SharedSheetSprite : AutoSpriteControlBase
             // update all sub-layers to use the new visual state
             for (int i = 0; i < layers.Length; ++i)
             {
+                // Empty layer elements are skipped, as in Start.
+                if (layers[i] == null)
+                    continue;
                 // Layers with a frame for the new state follow this control's hidden flag; layers
                 // without one are hidden.
                 if (stateIndices[i, (int)s] != -1)
@@ -403,8 +403,8 @@ public class SharedSheetSprite : AutoSpriteControlBase
     protected int DetermineNextTransition(int newState, int prevState)
     {
         // The result indexes transitions[newState].list and depends on prevState; pairs not listed
-        // fall back to 0. For the two states here, NORMAL from DISABLED and DISABLED from NORMAL
-        // both give 0, as does the -1 set in OnEnable.
+        // fall back to 0. For the two states here, NORMAL from DISABLED gives 2 ("From Disabled")
+        // and DISABLED from NORMAL gives 0 ("From Normal"); the -1 set in OnEnable gives 0.
         int idx = 0;
 
         switch (newState)
@@ -412,7 +412,7 @@ public class SharedSheetSprite : AutoSpriteControlBase
             case 0:
                 switch (prevState)
                 {
-                    case 1: idx = 0; break;
+                    case 1: idx = 2; break;
                     case 2: idx = 1; break;
                     case 3: idx = 2; break;
                 }

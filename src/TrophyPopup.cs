@@ -120,6 +120,7 @@ public class TrophyPopup : PopupBase {
                 
                 //Instantiate yhe dots for pagination
                 GameObject tempDot = Instantiate(activeDot) as GameObject;
+                tempDot.active = true;
                 
                 //Set the CollectionWall data to the collection dwta from the xml
                 CollectionWall cw = tempContainer.GetComponent<CollectionWall>();
@@ -236,8 +237,10 @@ public class TrophyPopup : PopupBase {
     
     
     void CleanUp() {
-        // Clears the list items before unloading the assets they referenced.
-        scrollWall.ClearList(true);
+        // Clears the list items before unloading the assets they referenced. Without a wall
+        // (Initialized was not successful) there is nothing to clear.
+        if(scrollWall)
+            scrollWall.ClearList(true);
         
         Resources.UnloadUnusedAssets();
         

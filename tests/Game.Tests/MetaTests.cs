@@ -117,6 +117,18 @@ public class MetaTests
 		}
 	}
 
+	[Fact]
+	public void TheTrophyRoomShowsADotForEachWallWithTheOpenPageLit()
+	{
+		using (Play p = Play.SecondLaunch())
+		{
+			p.Do("tap trophyButton", "wait 1", "tap cancelButton");
+			Assert.Contains("pages: Garage (lit), Garden, Kitchen, Plumbing", p.Screen);
+			p.Do("tap nextPage");
+			Assert.Contains("pages: Garage, Garden (lit), Kitchen, Plumbing", p.Screen);
+		}
+	}
+
 	// ---------------------------------------------------------------------------------------------
 	// M10 Achievements
 
