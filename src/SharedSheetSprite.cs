@@ -81,8 +81,7 @@ public class SharedSheetSprite : AutoSpriteControlBase
 
     /// <summary>
     /// If true and the MultiSprite's state is changed while a transition is running,
-    /// the current transition will be stopped in its current state before the next state
-    /// transition is started.
+    /// the new state waits until the current transition has finished.
     /// This flag should be set to false when a smooth transition through a complex result is desired
     /// (e.g. Over -> ButtonDown -> Active -> newSpriteState)
     /// </summary>
