@@ -339,6 +339,9 @@ public class GameHandler : MonoBehaviour {
 	public void Start () 
 	{
 		PostAwake();
+		// PostAwake has ended the game when the scene cannot start.
+		if(isGameOverUp)
+			return;
 		
 		StatsTracking.logEvent("Game Selected", "Mode", gameData.gameMode.ToString());
 		StatsTracking.logEvent("Game Selected", "Level", gameData.levelNameToLoad);
@@ -696,10 +699,10 @@ public class GameHandler : MonoBehaviour {
 			
 			Accessory accessory = accessoryObject.GetComponent<Accessory>();
 			
-			accessory.accessoryMesh.renderer.sharedMaterial.mainTexture = gameData.playerSavedOutfit.outfitTexture;
-			
 			if(accessory)
 			{
+				accessory.accessoryMesh.renderer.sharedMaterial.mainTexture = gameData.playerSavedOutfit.outfitTexture;
+				
 				accessory.transform.parent = player.transform;
 				accessory.transform.localPosition = Vector3.zero;
 				accessory.transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -1255,6 +1258,14 @@ public class GameHandler : MonoBehaviour {
         // Cleared so the next ResetGameValues marks a fresh reset.
         wasAlreadyReset = false;
 
+        // A start that failed in PostAwake has no HUD or pool to clean up: back to the main menu.
+        if (!hud || !objectPool) {
+            if (GameData.GetInstance)
+                GameData.GetInstance.nextSceneToLoad = GameValues.mainMenuScene;
+            Application.LoadLevel("Load");
+            return;
+        }
+
         hud.EnablePauseButton(false);
   		
   		objectPool.CollectMoney();
@@ -1613,13 +1624,14 @@ public class GameHandler : MonoBehaviour {
 
 		// don't show the popup until the mystery box offscreen/destroyed
 		start = Time.realtimeSinceStartup;
+		iterations = 0;
 		while ((objectPool.tmpMysteryBox != null || trophyIsShowing)
         && Time.realtimeSinceStartup < start+2.0f) {
 			yield return new WaitForSeconds(0.5f);
 			iterations++;
-			// iterations carries on from the coin loop, so a pending mystery box is stopped after
-			// 18 polls counted across both loops.
-			if (iterations > 18) {
+			// After about two seconds of a pending mystery box, it is stopped so the game-over
+			// popup is not held back.
+			if (iterations > 3) {
 				objectPool.StopMysteryBox();
 			}
 		}

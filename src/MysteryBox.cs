@@ -237,7 +237,10 @@ public class MysteryBox : MonoBehaviour
     public void Reset()
     {
         DestroyObject(particleEffectOnOpen.gameObject);
-        DestroyObject(mysteryBoxAnim.gameObject);
+        if (mysteryBoxAnim)
+        {
+            DestroyObject(mysteryBoxAnim.gameObject);
+        }
         DestroyObject(gameObject);
     }
 

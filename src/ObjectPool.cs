@@ -662,9 +662,11 @@ public AudioClip angry5 {
 
 		public bool CoinStillActive ()
 		{
-				foreach (LegObjectTimeout a in this.regularCoins) {
-						if (!a.IsInPool) {
-								return true;
+				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+						foreach (LegObjectTimeout a in coins) {
+								if (!a.IsInPool) {
+										return true;
+								}
 						}
 				}
 				return false;
@@ -675,8 +677,12 @@ public AudioClip angry5 {
 				foreach (ComboPopup a in this.comboPopups) {
 						a.SendBackToPool ();
 				}
-				foreach (LegObjectTimeout a in this.regularCoins) {
-						a.CleanUp (true);
+				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+						foreach (LegObjectTimeout a in coins) {
+								if (!a.IsInPool) {
+										a.CleanUp (true);
+								}
+						}
 				}
 
 				return false;
@@ -796,11 +802,15 @@ public AudioClip angry5 {
 						}
 
 						foreach (Puddle a in this.puddles) {
-								Destroy (a.gameObject);
+								if (a != null) {
+										Destroy (a.gameObject);
+								}
 						}
 
 						foreach (MusicNote a in this.musicNotes) {
-								Destroy (a.gameObject);
+								if (a != null) {
+										Destroy (a.gameObject);
+								}
 						}
 
 						foreach (ComboPopup a in this.comboPopups) {
@@ -879,8 +889,10 @@ public AudioClip angry5 {
 						}
 				}
 
-				foreach (LegObjectTimeout a in this.regularCoins) {
-						a.Reset (false);
+				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+						foreach (LegObjectTimeout a in coins) {
+								a.Reset (false);
+						}
 				}
 
 				foreach (ArcadeXPopup a in this.arcadeXes) {
@@ -1095,7 +1107,7 @@ public AudioClip angry5 {
 	{
 			if (this.tmpMysteryBox != null) {
 				EZAnimator.instance.Stop ( this.tmpMysteryBox );
-			Object.DestroyObject (this.tmpMysteryBox);
+			Object.DestroyObject (this.tmpMysteryBox.gameObject);
 			}
 
 		foreach (ArcadeXPopup a in this.arcadeXes) {

@@ -147,12 +147,6 @@ public class PowerUp : MonoBehaviour
         float timeInFuture = duration - powerupData.timeRemaining;
 
         startTime = Time.time - timeInFuture;
-        // When Time.time is below timeInFuture, the clamp leaves more than the saved time
-        // remaining.
-        if (startTime < 0.1f)
-        {
-            startTime = 0.1f;
-        }
 
         isPaused = false;
     }
@@ -258,10 +252,10 @@ public class PowerUp : MonoBehaviour
     public void OnDestroy()
     {
         var timePassed = Time.time - startTime;
-        var currentData = gameData.GetCurrentPowerUp();
+        var currentData = gameData.currentPowerUp;
 
         // A power-up still running is saved so it can be restored later.
-        if (timePassed < duration && currentData != null)
+        if (timePassed < duration && currentData != null && currentData.timeRemaining > 0)
         {
             GameValues.SavePowerUp(currentData);
         }

@@ -84,10 +84,12 @@ public class Puddle : MonoBehaviour {
 	 */
 	public void Reset()
 	{
-		// Reset returns the puddle without stopping any running animation, whose completion may
-		// still fire later.
+		// Any running grow or fade is stopped first, so its completion cannot fire on a reused
+		// puddle.
 		if ( this.myTransform)
 		{
+			EZAnimator.instance.Stop(this.gameObject);
+			EZAnimator.instance.Stop(mat);
 			isInPool = true;
 			this.myTransform.position = poolTransform.position;
 			this.myTransform.localScale = Vector3.zero;
