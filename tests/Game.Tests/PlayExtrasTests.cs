@@ -134,6 +134,22 @@ public class PlayExtrasTests
 	}
 
 	[Fact]
+	public void G7_CoinsOfAHigherTierStillOutWhenThePlayerQuitsAreCredited()
+	{
+		using (Play p = Zen())
+		{
+			// Five hits raise the multiplier to x2; once their coins are in, one more hit drops only
+			// coins of the x2 tier.
+			Hits(p, 5, null, "1.5");
+			p.Do("wait 8", Hit, "wait 1.5");
+			int meter = Saved(p, "playerCoins"), worth = CoinsOut(p), bucks = MeterBucks(p);
+			Assert.True(worth > 0);
+			Assert.Contains("scene MainMenu", p.Do("tap PauseButton", "tap quitButton", "wait 5"));
+			Assert.Equal(meter + worth, Saved(p, "playerCoins") + 100 * (MeterBucks(p) - bucks));
+		}
+	}
+
+	[Fact]
 	public void G8_ABombBlowsUpWhatFliesAndOneIsUsed()
 	{
 		using (Play p = FirstRun())

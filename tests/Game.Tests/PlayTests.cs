@@ -248,6 +248,21 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void G11_ARestartClearsTheCoinsOfEveryTier()
+	{
+		using (Play p = Menu())
+		{
+			Start(p, "arcadeButton");
+			// Six hits: coins of the x1 and the x2 tier are out.
+			for (int i = 0; i < 6; i++)
+				p.Do(Hit, "wait 1.5");
+			Assert.Contains("coins: ", p.Screen);
+			p.Do("tap PauseButton", "tap restartButton", "wait 1.5");
+			Assert.DoesNotContain("coins: ", p.Screen);
+		}
+	}
+
+	[Fact]
 	public void G12_GameOverSumsUpRestartsOffersTheUnlockAndGoesToTheMenu()
 	{
 		using (Play p = Menu())
