@@ -261,8 +261,7 @@ public class PowerUp : MonoBehaviour
         }
         else if (currentData != null && currentData.timeRemaining <= 0)
         {
-            // Reached after CheckForEnd zeroes the time, since by then elapsed time exceeds
-            // duration.
+            // Reached after CheckForEnd or CancelPowerUp zeroes the time.
             GameValues.ClearSavedPowerUp();
         }
     }
