@@ -660,9 +660,14 @@ public AudioClip angry5 {
 				return false;
 		}
 
+		// Every coin pool: the six values and the super coins.
+		LegObjectTimeout[][] AllCoins {
+				get { return new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }; }
+		}
+
 		public bool CoinStillActive ()
 		{
-				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+				foreach (LegObjectTimeout[] coins in this.AllCoins) {
 						foreach (LegObjectTimeout a in coins) {
 								if (!a.IsInPool) {
 										return true;
@@ -677,7 +682,7 @@ public AudioClip angry5 {
 				foreach (ComboPopup a in this.comboPopups) {
 						a.SendBackToPool ();
 				}
-				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+				foreach (LegObjectTimeout[] coins in this.AllCoins) {
 						foreach (LegObjectTimeout a in coins) {
 								if (!a.IsInPool) {
 										a.CleanUp (true);
@@ -889,7 +894,7 @@ public AudioClip angry5 {
 						}
 				}
 
-				foreach (LegObjectTimeout[] coins in new LegObjectTimeout[][] { this.regularCoins, this.regularCoins1, this.regularCoins2, this.regularCoins3, this.regularCoins4, this.regularCoins5, this.superCoins }) {
+				foreach (LegObjectTimeout[] coins in this.AllCoins) {
 						foreach (LegObjectTimeout a in coins) {
 								a.Reset (false);
 						}

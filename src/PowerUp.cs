@@ -147,6 +147,12 @@ public class PowerUp : MonoBehaviour
         float timeInFuture = duration - powerupData.timeRemaining;
 
         startTime = Time.time - timeInFuture;
+        // When Time.time is below timeInFuture, the clamp leaves more than the saved time
+        // remaining.
+        if (startTime < 0.1f)
+        {
+            startTime = 0.1f;
+        }
 
         isPaused = false;
     }
