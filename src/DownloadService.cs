@@ -29,13 +29,16 @@ public class DownloadService : Service
         base.OnData(data);
         try
         {
-            Stream stream = new FileStream(path, FileMode.Create);
-            stream.Write(data, 0, data.Length);
-            stream.Close();
+            using (Stream stream = new FileStream(path, FileMode.Create))
+            {
+                stream.Write(data, 0, data.Length);
+            }
         }
         catch (System.Exception e)
         {
             Debug.Log("Failed to download: " + e.ToString());
+            OnFailed(e.Message);
+            return;
         }
         if (Downloaded != null)
         {

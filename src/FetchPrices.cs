@@ -123,7 +123,8 @@ public class FetchPrices : MonoBehaviour {
 
 			// The timeout coroutine and the request run side by side; whichever finishes first
 			// decides, through didSucceed and didTimeOut.
-			StartCoroutine(TimeOut(timeOut));
+			StopCoroutine("TimeOut");
+			StartCoroutine("TimeOut", timeOut);
 		
 			WWW wwwReq = new WWW(pricesUrl);
 			StartCoroutine(WaitForRequest(wwwReq, !isDefaultUrl));

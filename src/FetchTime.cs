@@ -106,7 +106,7 @@ public class FetchTime : MonoBehaviour
 				SetToday(DateTime.MinValue);
 				
 	            if (thread.IsAlive)
-	                thread.Abort();
+	                try { thread.Abort(); } catch (PlatformNotSupportedException) { } // where threads cannot be aborted, Join waits out the fetch's own timeouts
 	                
 	            thread.Join();
 				running = false;
@@ -140,7 +140,7 @@ public class FetchTime : MonoBehaviour
 	/// <returns>network time, or DateTime.MinValue if unable to retrieve.</returns>
 	public DateTime GetNtpTime()
 	{
-        if (!ntpError.HasValue && gameObject.active)
+        if (!ntpError.HasValue)
 		{
             return DateTime.MinValue;
 		}
@@ -149,7 +149,7 @@ public class FetchTime : MonoBehaviour
 	
 	public DateTime GetNtpUtcTime()
 	{
-        if (!ntpError.HasValue && gameObject.active)
+        if (!ntpError.HasValue)
 		{
             return DateTime.MinValue;
 		}
@@ -234,8 +234,6 @@ public class FetchTimeThread
 		System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, 
 				System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
 				
-		socket.Connect(possibleAddress);
-				
 		var ntpData = new byte[48];
 
 		// SNTP allows pretty much all the fields to be 0, except for the first byte,
@@ -244,7 +242,6 @@ public class FetchTimeThread
 		for (int i = 1; i < 48; i++)
 			ntpData[i] = 0;
 
-		socket.Send(ntpData);
 		// updated because sometimes we update multiple times, and we don't
 		// want this to chew up too much time.
 		socket.ReceiveTimeout = 1500;
@@ -252,10 +249,12 @@ public class FetchTimeThread
 		// if this fails due to time-out, the IP might be dummy.
 		try
 		{
+			socket.Connect(possibleAddress);
+			socket.Send(ntpData);
 			socket.Receive(ntpData);
 		}
 		catch (System.Net.Sockets.SocketException e)
-		{ // no answer: like a thread that died, leave no result and let the caller's timeout retry
+		{ // no connection or no answer: like a thread that died, leave no result and let the caller's timeout retry
 
 			Debug.LogError("FetchTimeThread.Run() stop RECEIVE EXCEPTION");
 

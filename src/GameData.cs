@@ -244,7 +244,7 @@ public class GameData : MonoBehaviour {
             TimeSpan span = System.DateTime.Today.Subtract(new System.DateTime(1970, 1, 1));
             // DateTime.Today is local midnight, so this offset is only true UTC midnight when the
             // device runs on UTC.
-            float timeAtMidnight = (float)span.TotalSeconds; //A little iffy, but we need the number of seconds from today at midnight UTC
+            double timeAtMidnight = span.TotalSeconds; //A little iffy, but we need the number of seconds from today at midnight UTC
             //Notifications start at 9pm (9pm -timeAtMidnight should be 63000).
             float frameUpper = 63000;
             if(timeAtMidnight + frameUpper < GameValues.CurrentUnixTime())
@@ -262,7 +262,7 @@ public class GameData : MonoBehaviour {
             {
                 // For example, with daysTillComebackBombs1 = 2, the reminder fires at midnight +
                 // 63000 + 172800 seconds.
-                float time1 = timeAtMidnight + frameUpper + secondsInOneDay * GameValues.daysTillComebackBombs1;
+                double time1 = timeAtMidnight + frameUpper + secondsInOneDay * GameValues.daysTillComebackBombs1;
                 AndroidNotificationBinding.AddNotification(new AndroidNotification()
                 {
                     notifyTime = (long)time1 * 1000,
@@ -276,7 +276,7 @@ public class GameData : MonoBehaviour {
             //Comeback window 2
             if (GameValues.daysTillComebackBombs2 > 0)
             {
-                float time2 = timeAtMidnight + frameUpper + secondsInOneDay * GameValues.daysTillComebackBombs2;
+                double time2 = timeAtMidnight + frameUpper + secondsInOneDay * GameValues.daysTillComebackBombs2;
                 AndroidNotificationBinding.AddNotification(new AndroidNotification()
                 {
                     notifyTime = (long)time2 * 1000,

@@ -4,6 +4,8 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -230,6 +232,13 @@ public class MetaTests
 	}
 
 	[Fact]
+	public void TheComebackRemindersAreSetToTheMinuteOfTheirSlot()
+	{
+		using (Play p = Play.SecondLaunch())
+			Assert.Matches(@"notification 2 at \S+ 17:30 UTC: Plumber Crack misses you", p.Do("pause"));
+	}
+
+	[Fact]
 	public void InGameABombRegeneratesEveryFiveMinutesOnlyBelowTheCap()
 	{
 		using (Play p = Play.SecondLaunch())
@@ -327,6 +336,28 @@ public class MetaTests
 			Assert.True(Await(p, "BundleDate"));
 			DateTime bundle = DateTime.Parse(p.Pref("BundleDate"), CultureInfo.CurrentCulture);
 			Assert.InRange((DateTime.Now - bundle).TotalDays, 9.9, 10.1);
+		}
+	}
+
+	[Fact]
+	public void ATimeServerThatDoesNotAnswerIsAskedAgainThirtySecondsLater()
+	{
+		// Each launch asks a time server that takes the question and never answers; 30 s of game time
+		// later (sooner than the clock at the main menu here) the game asks again.
+		using (new ServerStandIns())
+		using (UdpClient silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+		{
+			Environment.SetEnvironmentVariable("GAME_NTP_PORT", ((IPEndPoint)silent.Client.LocalEndPoint).Port.ToString());
+			using (Play p = Play.SecondLaunch())
+			{
+				// The questions of the first launch and of this one.
+				IPEndPoint from = null;
+				silent.Client.ReceiveTimeout = 5000;
+				silent.Receive(ref from);
+				silent.Receive(ref from);
+				p.Do("wait 31");
+				silent.Receive(ref from);
+			}
 		}
 	}
 
