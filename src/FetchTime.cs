@@ -106,7 +106,11 @@ public class FetchTime : MonoBehaviour
 				SetToday(DateTime.MinValue);
 				
 	            if (thread.IsAlive)
-	                try { thread.Abort(); } catch (PlatformNotSupportedException) { } // where threads cannot be aborted, Join waits out the fetch's own timeouts
+	            {
+	                // Where a thread cannot be aborted, Join waits out the fetch's own timeouts.
+	                try { thread.Abort(); }
+	                catch (PlatformNotSupportedException) { }
+	            }
 	                
 	            thread.Join();
 				running = false;
