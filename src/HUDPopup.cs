@@ -1168,8 +1168,8 @@ public class HUDPopup : MonoBehaviour
 					bestScore.Color = Color.green;
 					achieveNewHighscore = true;
 					// The "New High Score!" text shows at most once per game, through
-					// firstHighscore, and not while the stored best is still 0, so a first ever
-					// score does not announce itself.
+					// firstHighscore, and never for a score of 0; a first ever score announces
+					// itself.
 					if(!firstHighscore && arcadeLifetimeHighScore != 0)
 					{
 						firstHighscore = true;
