@@ -129,9 +129,6 @@ public class StoreTests
 	{
 		Play p = Store();
 		Assert.DoesNotContain("bundleButton", p.Do("tap buyBucksButton"));
-		// The launch's fetch thread ends within 5 s (a 3 s lookup, a 1.5 s answer) and finds no time server. Game
-		// time runs ahead of the clock here, and the retry's Thread.Abort throws on .NET, so it must end first.
-		Thread.Sleep(5000);
 		using (new ServerStandIns())
 		{
 			// The game's own 30 s retry asks the time server, and it now answers.
