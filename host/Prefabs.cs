@@ -301,7 +301,7 @@ static class Prefabs
 		ToolTip(h.coinPowerupMeter.gameObject, "CoinBoostToolTip");
 		ToolTip(h.mysteryPowerupMeter.gameObject, "MysteryBoostToolTip");
 
-		Make.Fill(h, "xXx");
+		Make.Fill(h, "strikeDisplay");
 		// The buck count shows on the buck button's label.
 		Make.Text(h.buckButton.gameObject, "bucksText");
 		h.projectilePreview.localPosition = new Vector3(0, -3f, 0);

@@ -58,7 +58,7 @@ public class HUDPopup : MonoBehaviour
 	
 	public GameObject earnBucksButton;
 	
-	private XXX xXx;
+	private XXX strikeDisplay;
 	private Launcher launcher;
     private SharpShooterBubble sharpShooterBubble;
 	private TimeAttackBubble timeAttackBubble;
@@ -72,7 +72,7 @@ public class HUDPopup : MonoBehaviour
 	
 	private static string maxComboEverParam = "MaXCmbo";
 
-	public XXX GetXXX { get { return xXx; } }
+	public XXX GetStrikeDisplay { get { return strikeDisplay; } }
 	public Launcher getLauncher { get { return launcher; } }
 
 	public SharpShooterBubble GetSharpShooterBubble { get { return sharpShooterBubble; } }
@@ -228,14 +228,14 @@ public class HUDPopup : MonoBehaviour
 		bombCounter.tapDelegate = BombButtonDelegate;
 		
 		// The two-strike and three-strike displays are chosen by the arcade life count;
-		// ArcadeStrikes reads this xXx, so it must be set before any strike update.
+		// ArcadeStrikes reads strikeDisplay, so it must be set before any strike update.
 		if(GameValues.arcadeLives == 2)
 		{
-			xXx = xx.GetComponent<XXX>();	
+			strikeDisplay = xx.GetComponent<XXX>();	
 		}
 		else
 		{
-			xXx = xxx.GetComponent<XXX>();
+			strikeDisplay = xxx.GetComponent<XXX>();
 		}
 		
 		sharpShooterBubble = gameObject.GetComponentInChildren<SharpShooterBubble>();
@@ -250,11 +250,11 @@ public class HUDPopup : MonoBehaviour
 		UpdateMoneyValues();
 
 		// Strikes start hidden; a two-mark set has only indices 0 and 1, so index 2 is guarded.
-		xXx.strikes[0].active = false;
-		xXx.strikes[1].active = false;
-		if(xXx.strikes.Length > 2)
+		strikeDisplay.strikes[0].active = false;
+		strikeDisplay.strikes[1].active = false;
+		if(strikeDisplay.strikes.Length > 2)
 		{
-			xXx.strikes[2].active = false;
+			strikeDisplay.strikes[2].active = false;
 		}
 		
 		if(gameHandler.CurrentGameMode == GameHandler.GameMode.Zen)
@@ -1307,53 +1307,53 @@ public class HUDPopup : MonoBehaviour
 			// With a two-mark set and 3 lives left, nothing is changed here.
 			if(ArcadeStrikesLeft == 3)
 			{
-				if(xXx.strikes.Length > 2)
+				if(strikeDisplay.strikes.Length > 2)
 				{
-					xXx.strikes[0].active = false;
-					xXx.strikes[1].active = false;
-					xXx.strikes[2].active = false;
+					strikeDisplay.strikes[0].active = false;
+					strikeDisplay.strikes[1].active = false;
+					strikeDisplay.strikes[2].active = false;
 				}
 			}
 			else if(ArcadeStrikesLeft == 2)
 			{
-				if(xXx.strikes.Length > 2)
+				if(strikeDisplay.strikes.Length > 2)
 				{
-					xXx.strikes[0].active = true;
-					xXx.strikes[1].active = false;
-					xXx.strikes[2].active = false;
+					strikeDisplay.strikes[0].active = true;
+					strikeDisplay.strikes[1].active = false;
+					strikeDisplay.strikes[2].active = false;
 				}
 				else
 				{
-					xXx.strikes[0].active = false;
-					xXx.strikes[1].active = false;
+					strikeDisplay.strikes[0].active = false;
+					strikeDisplay.strikes[1].active = false;
 				}
 			}
 			else if(ArcadeStrikesLeft == 1)
 			{
-				if(xXx.strikes.Length > 2)
+				if(strikeDisplay.strikes.Length > 2)
 				{
-					xXx.strikes[0].active = true;
-					xXx.strikes[1].active = true;
-					xXx.strikes[2].active = false;
+					strikeDisplay.strikes[0].active = true;
+					strikeDisplay.strikes[1].active = true;
+					strikeDisplay.strikes[2].active = false;
 				}
 				else
 				{
-					xXx.strikes[0].active = true;
-					xXx.strikes[1].active = false;
+					strikeDisplay.strikes[0].active = true;
+					strikeDisplay.strikes[1].active = false;
 				}
 			}
 			else if(ArcadeStrikesLeft == 0)
 			{
-				if(xXx.strikes.Length > 2)
+				if(strikeDisplay.strikes.Length > 2)
 				{
-					xXx.strikes[0].active = true;
-					xXx.strikes[1].active = true;
-					xXx.strikes[2].active = true;
+					strikeDisplay.strikes[0].active = true;
+					strikeDisplay.strikes[1].active = true;
+					strikeDisplay.strikes[2].active = true;
 				}
 				else
 				{
-					xXx.strikes[0].active = true;
-					xXx.strikes[1].active = true;
+					strikeDisplay.strikes[0].active = true;
+					strikeDisplay.strikes[1].active = true;
 					
 				}
 			}
