@@ -103,10 +103,10 @@ public class ChooseScenePopup : MonoBehaviour
 		name = GetType().ToString();
 		
 		// Removing before adding keeps each delegate registered once when the popup is reopened.
-		kitchenButton.RemoveInputDelegate(NormButtonDelegate);
-		kitchenButton.AddInputDelegate(NormButtonDelegate);
-		officeButton.RemoveInputDelegate(BettyButtonDelegate);
-		officeButton.AddInputDelegate(BettyButtonDelegate);
+		kitchenButton.RemoveInputDelegate(KitchenButtonDelegate);
+		kitchenButton.AddInputDelegate(KitchenButtonDelegate);
+		officeButton.RemoveInputDelegate(OfficeButtonDelegate);
+		officeButton.AddInputDelegate(OfficeButtonDelegate);
 		golfCourseButton.RemoveInputDelegate(GolfCourseButtonDelegate);
 		golfCourseButton.AddInputDelegate(GolfCourseButtonDelegate);
 		featuredSceneButton.RemoveInputDelegate(FeaturedButtonDelegate);
@@ -120,7 +120,7 @@ public class ChooseScenePopup : MonoBehaviour
 	}
 	
 	
-	void NormButtonDelegate(ref POINTER_INFO pointer)
+	void KitchenButtonDelegate(ref POINTER_INFO pointer)
 	{
 		if (pointer.evt == POINTER_INFO.INPUT_EVENT.TAP)
 		{
@@ -138,7 +138,7 @@ public class ChooseScenePopup : MonoBehaviour
 	}
 	
 	
-	void BettyButtonDelegate(ref POINTER_INFO pointer)
+	void OfficeButtonDelegate(ref POINTER_INFO pointer)
 	{
 		if (pointer.evt == POINTER_INFO.INPUT_EVENT.TAP)
 		{

@@ -62,9 +62,9 @@ public class OptionsPopup : MonoBehaviour
 			
 
 		// Toggle shows "On" while not all tutorials have been seen.
-		bool tutorialCompleted = ! (GameValues.HasSeenAllTutorials());
+		bool tutorialsOn = ! (GameValues.HasSeenAllTutorials());
 		tutorialButton.AddInputDelegate(TutorialButtonDelegate);
-		tutorialButton.SetToggleState(tutorialCompleted ? "On" : "Off" );
+		tutorialButton.SetToggleState(tutorialsOn ? "On" : "Off" );
 		tutorialButton.controlIsEnabled = true;
 
 		cancelButton.AddInputDelegate(CancelButtonDelegate);

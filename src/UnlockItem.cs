@@ -119,10 +119,10 @@ public class UnlockItem : MonoBehaviour
         }
         else 
         {
-            DialogUnlock newFlare = PopupManager.GetInstance.UnlockPopup(this);
-            if(newFlare != null)
+            DialogUnlock newPUnlock = PopupManager.GetInstance.UnlockPopup(this);
+            if(newPUnlock != null)
             {
-                newFlare.myPostKillDelegate = new PopupBase.PostKillDelegate(this.AfterClose);
+                newPUnlock.myPostKillDelegate = new PopupBase.PostKillDelegate(this.AfterClose);
             }
         }
         // Moved to the popup layer after the popup is created so the item and its price text
