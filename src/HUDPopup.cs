@@ -1477,8 +1477,7 @@ public class HUDPopup : MonoBehaviour
     /// </summary>
     void InitTutorialDict()
     {
-        HUDPopup handler = this;
-        handler.TUTORIAL_OBJECTS = new Dictionary<string, GameObject>()
+        TUTORIAL_OBJECTS = new Dictionary<string, GameObject>()
         {
             { GameValues.TUT_MULTIPLIER, tutorialMultiplier },
             { GameValues.TUT_COIN, tutorialCoinMeter },

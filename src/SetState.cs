@@ -43,13 +43,13 @@ public class SetState : MonoBehaviour
     /// Stores into the first empty slot, and setting i ends the loop. With no empty slot the
     /// rigidbody is not stored.
     /// </summary>
-    public void pushRigidbody(Rigidbody temp)
+    public void pushRigidbody(Rigidbody tracker)
     {
         for (int i = 0; i < trackers.Length; i++)
         {
             if (trackers[i] == null)
             {
-                trackers[i] = temp;
+                trackers[i] = tracker;
                 i = trackers.Length;
             }
         }

@@ -17,10 +17,6 @@ public class ShakingIcon : MonoBehaviour
 	private float shakeAmount = 0.7f;
 	private float decreaseFactor = 1f;
 	
-	public ShakingIcon()
-	{
-	}
-	
 	public bool IsShaking
 	{
 		get
@@ -46,10 +42,10 @@ public class ShakingIcon : MonoBehaviour
 		// about 20 seconds.
 		if (this.shake > 0f)
 		{
-			Vector3 vector = UnityEngine.Random.insideUnitSphere * this.shakeAmount;
+			Vector3 offset = UnityEngine.Random.insideUnitSphere * this.shakeAmount;
 			// Z is zeroed so the icon only moves within its own plane.
-			vector.z = 0f;
-			this.transform.localPosition = this.startPos + vector;
+			offset.z = 0f;
+			this.transform.localPosition = this.startPos + offset;
 			this.shake -= Time.deltaTime * this.decreaseFactor;
 		}
 		else

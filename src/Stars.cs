@@ -10,10 +10,6 @@ public class Stars : MonoBehaviour
 	private bool isInPool;
 	private Transform poolTransform;
 	
-	public Stars()
-	{
-	}
-	
 	public Transform SetPoolTransform
 	{
 		set
