@@ -39,7 +39,7 @@ public class CoinMultiplierMeter : MonoBehaviour
 	public void UpdateCubeCount(int cubes, int nextCubeLevel, int lastCubeLevel)
 	{
 		// Progress runs from lastCubeLevel to nextCubeLevel; equal levels divide by zero.
-		percent = (float)((float)cubes - (float)lastCubeLevel) / ((float)nextCubeLevel - (float)lastCubeLevel);
+		percent = ((float)cubes - (float)lastCubeLevel) / ((float)nextCubeLevel - (float)lastCubeLevel);
 
 		// Held within 0.01 to 0.99 so the helix never sits fully at either end.
 		if (percent >= 0.99f)

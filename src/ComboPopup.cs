@@ -110,7 +110,7 @@ public class ComboPopup : MonoBehaviour {
 	
 	public void Activate(GameValues.SpecialShot combo, float textWidth){
 	   	
-        ((Component)comboText).gameObject.layer = LayerMask.NameToLayer("HudPopup");
+        comboText.gameObject.layer = LayerMask.NameToLayer("HudPopup");
 
 		if(comboAltDestinations.Count <= 0)
 			Shuffle();
