@@ -263,7 +263,7 @@ public class ComboPopup : MonoBehaviour {
 		    tempCollection.Add(staticComboAltDestinations[i]);
 		for(int i = 0; i < length; i++)
 	    {
-	     	 // The same as Random.Range(0, Count), so the index is in 0 to Count-1.
+	     	 // Range's upper bound is exclusive: 0 to Count-2, or 0 when one entry is left.
 	     	 int rand = Random.Range(1, tempCollection.Count) - 1;
 			 if(i == 0)
 			 {

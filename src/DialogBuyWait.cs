@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Yes-only dialog; tapping Yes sends the yes message and closes this popup or the linked one.
+/// Yes-only dialog; tapping Yes sends the yes message and closes this popup and, if set, the
+/// linked one.
 /// </summary>
 public class DialogBuyWait : PopupBase 
 {
@@ -24,7 +25,7 @@ public class DialogBuyWait : PopupBase
 	protected PopupBase additionalPopupToKill;
 	public PopupBase AdditionalPopupToKill
 	{
-		// When set, Yes closes this popup instead of closing the current dialog.
+		// When set, Yes closes this popup as well as the dialog.
 		set { additionalPopupToKill = value; }
 		get { return additionalPopupToKill; }
 	}
@@ -88,8 +89,8 @@ public class DialogBuyWait : PopupBase
 			// also kill our additional popup if we have one
 			if (additionalPopupToKill != null)
 			{
-				// Only the linked popup is killed here; this dialog is not killed separately in
-				// this branch.
+				// Kill(PopupBase) closes this dialog and then the linked popup, so no separate
+				// Kill follows.
 				Kill(additionalPopupToKill);
 			}
 			else

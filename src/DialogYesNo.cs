@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Yes/No confirmation; tapping Yes closes this popup, or the linked one if set, then runs the
-/// delegate.
+/// Yes/No confirmation; tapping Yes closes this popup, and the linked one too if set, then runs
+/// the delegate.
 /// </summary>
 public class DialogYesNo : PopupBase 
 {
@@ -95,7 +95,7 @@ public class DialogYesNo : PopupBase
 			// also kill our additional popup if we have one
 			if (additionalPopupToKill != null)
 			{
-				// When a linked popup is set, only it is killed here.
+				// Kill(PopupBase) closes this dialog and then the linked popup.
 				Kill(additionalPopupToKill);
 			}
 			else
