@@ -91,8 +91,6 @@ public class PlumberController : MonoBehaviour {
     private string[] outfitsToBlockHit = { "Easter Bunny" };
     private bool blockHitReact = false;
 
-    private static Dictionary<string,int> kf;
-
 	public Accessory Accessory {
 		get { return accessory; }
 		set { accessory = value; }
