@@ -548,12 +548,12 @@ public AudioClip angry5 {
 				currentProjectileScale = new Vector3 (999f, 999f, 999f);
 				projectileMaterial = null;
 
-				foreach (Projectile a in activeProjectiles) {
-						if (a) {
-								if (a.myState == Projectile.ProjectileState.InPool || a.myState == Projectile.ProjectileState.Idle) {
-										Destroy (a.gameObject);
+				foreach (Projectile proj in activeProjectiles) {
+						if (proj) {
+								if (proj.myState == Projectile.ProjectileState.InPool || proj.myState == Projectile.ProjectileState.Idle) {
+										Destroy (proj.gameObject);
 								} else {
-										a.DestroyWhenDone = true;
+										proj.DestroyWhenDone = true;
 								}
 						}
 				}
@@ -598,10 +598,10 @@ public AudioClip angry5 {
 		/// </summary>
 		public Projectile GetNewProjectile ()
 		{
-				foreach (Projectile a in activeProjectiles) {
-						if (a.myState == Projectile.ProjectileState.InPool) {
-								a.gameObject.active = true;
-								return a;
+				foreach (Projectile proj in activeProjectiles) {
+						if (proj.myState == Projectile.ProjectileState.InPool) {
+								proj.gameObject.active = true;
+								return proj;
 						}
 				}
 
@@ -610,9 +610,9 @@ public AudioClip angry5 {
 
 		public void CreateMusicNote (Vector3 pos)
 		{
-				foreach (MusicNote a in this.musicNotes) {
-						if (a != null && a.IsInPool) {
-								a.Activate (pos);
+				foreach (MusicNote note in this.musicNotes) {
+						if (note != null && note.IsInPool) {
+								note.Activate (pos);
 								break;
 						}
 				}
@@ -640,11 +640,11 @@ public AudioClip angry5 {
 
 		public void CreatePopupText (GameValues.SpecialShot specialShot, float textWidth )
 		{
-				foreach (ComboPopup a in this.comboPopups) {
-						if (a.IsInPool) {
-								a.isInPool = false;
-								StartCoroutine ( PlayComboSound ( specialShot, a ) );
-								a.Activate (specialShot, textWidth);
+				foreach (ComboPopup combo in this.comboPopups) {
+						if (combo.IsInPool) {
+								combo.isInPool = false;
+								StartCoroutine ( PlayComboSound ( specialShot, combo ) );
+								combo.Activate (specialShot, textWidth);
 								break;
 						}
 				}
@@ -652,8 +652,8 @@ public AudioClip angry5 {
 
 		public bool ComboStillActive ()
 		{
-				foreach (ComboPopup a in this.comboPopups) {
-						if (!a.IsInPool) {
+				foreach (ComboPopup combo in this.comboPopups) {
+						if (!combo.IsInPool) {
 								return true;
 						}
 				}
@@ -668,8 +668,8 @@ public AudioClip angry5 {
 		public bool CoinStillActive ()
 		{
 				foreach (LegObjectTimeout[] coins in this.AllCoins) {
-						foreach (LegObjectTimeout a in coins) {
-								if (!a.IsInPool) {
+						foreach (LegObjectTimeout coin in coins) {
+								if (!coin.IsInPool) {
 										return true;
 								}
 						}
@@ -679,13 +679,13 @@ public AudioClip angry5 {
 
 		public bool DeactivateCombosCoinsMystery ()
 		{
-				foreach (ComboPopup a in this.comboPopups) {
-						a.SendBackToPool ();
+				foreach (ComboPopup combo in this.comboPopups) {
+						combo.SendBackToPool ();
 				}
 				foreach (LegObjectTimeout[] coins in this.AllCoins) {
-						foreach (LegObjectTimeout a in coins) {
-								if (!a.IsInPool) {
-										a.CleanUp (true);
+						foreach (LegObjectTimeout coin in coins) {
+								if (!coin.IsInPool) {
+										coin.CleanUp (true);
 								}
 						}
 				}
@@ -695,10 +695,10 @@ public AudioClip angry5 {
 
 	public void CreateArcadeXPopup (Vector3 pos)
 		{
-				foreach (ArcadeXPopup a in this.arcadeXes) {
-						if (a.IsInPool) {
+				foreach (ArcadeXPopup arcadeX in this.arcadeXes) {
+						if (arcadeX.IsInPool) {
 			try {
-								a.Activate (pos);
+								arcadeX.Activate (pos);
 			} catch ( System.Exception e ) {
 				Debug.LogError ( "ERROR " + e );
 			}
@@ -709,8 +709,8 @@ public AudioClip angry5 {
 
 	public bool ArcadeStillActive ()
 	{
-		foreach (ArcadeXPopup a in this.arcadeXes) {
-						if (!a.IsInPool) {
+		foreach (ArcadeXPopup arcadeX in this.arcadeXes) {
+						if (!arcadeX.IsInPool) {
 								return true;
 						}
 				}
@@ -770,9 +770,9 @@ public AudioClip angry5 {
 
 		public void CreatePuddle (Vector3 pos)
 		{
-				foreach (Puddle a in this.puddles) {
-						if (a != null && a.IsInPool) {
-								a.Activate (pos);
+				foreach (Puddle puddle in this.puddles) {
+						if (puddle != null && puddle.IsInPool) {
+								puddle.Activate (pos);
 								break;
 						}
 				}
@@ -780,9 +780,9 @@ public AudioClip angry5 {
 
 		public Projectile GetFlyingProjectile ()
 		{
-				foreach (Projectile a in activeProjectiles) {
-						if (a.myState == Projectile.ProjectileState.Flying) {
-								return a;
+				foreach (Projectile proj in activeProjectiles) {
+						if (proj.myState == Projectile.ProjectileState.Flying) {
+								return proj;
 						}
 				}
 				return null;
@@ -791,8 +791,8 @@ public AudioClip angry5 {
 		public int GetFlyingProjectileCount ()
 		{
 				var count = 0;
-				foreach (Projectile a in activeProjectiles) {
-						if (a.myState == Projectile.ProjectileState.Flying) {
+				foreach (Projectile proj in activeProjectiles) {
+						if (proj.myState == Projectile.ProjectileState.Flying) {
 								count++;
 						}
 				}
@@ -802,24 +802,24 @@ public AudioClip angry5 {
 		public void DestroyPools ()
 		{
 				try {
-						foreach (Projectile a in activeProjectiles) {
-								Destroy (a.gameObject);
+						foreach (Projectile proj in activeProjectiles) {
+								Destroy (proj.gameObject);
 						}
 
-						foreach (Puddle a in this.puddles) {
-								if (a != null) {
-										Destroy (a.gameObject);
+						foreach (Puddle puddle in this.puddles) {
+								if (puddle != null) {
+										Destroy (puddle.gameObject);
 								}
 						}
 
-						foreach (MusicNote a in this.musicNotes) {
-								if (a != null) {
-										Destroy (a.gameObject);
+						foreach (MusicNote note in this.musicNotes) {
+								if (note != null) {
+										Destroy (note.gameObject);
 								}
 						}
 
-						foreach (ComboPopup a in this.comboPopups) {
-								Destroy (a.gameObject);
+						foreach (ComboPopup combo in this.comboPopups) {
+								Destroy (combo.gameObject);
 						}
 
 						foreach (ArcadeXPopup arcadeX in this.arcadeXes) {
@@ -837,32 +837,32 @@ public AudioClip angry5 {
 		public void DestroyCoins ()
 		{
 				try {
-						foreach (LegObjectTimeout a in this.regularCoins) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.regularCoins1) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins1) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.regularCoins2) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins2) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.regularCoins3) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins3) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.regularCoins4) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins4) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.regularCoins5) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.regularCoins5) {
+								Destroy (coin.gameObject);
 						}
 
-						foreach (LegObjectTimeout a in this.superCoins) {
-								Destroy (a.gameObject);
+						foreach (LegObjectTimeout coin in this.superCoins) {
+								Destroy (coin.gameObject);
 						}
 				} catch {
 				}
@@ -875,10 +875,10 @@ public AudioClip angry5 {
 		public int KillProjectiles (bool killAll)
 		{
 				var numActiveProjectilesFlying = 0;
-				foreach (Projectile a in activeProjectiles) {
-						if (killAll || a.myState == Projectile.ProjectileState.Flying) {
+				foreach (Projectile proj in activeProjectiles) {
+						if (killAll || proj.myState == Projectile.ProjectileState.Flying) {
 								numActiveProjectilesFlying++;
-								a.Kill ();
+								proj.Kill ();
 						}
 				}
 				return numActiveProjectilesFlying;
@@ -888,20 +888,20 @@ public AudioClip angry5 {
 		{
 				KillProjectiles (true);
 
-				foreach (Puddle a in puddles) {
-						if (a != null) {
-								a.Reset ();
+				foreach (Puddle puddle in puddles) {
+						if (puddle != null) {
+								puddle.Reset ();
 						}
 				}
 
 				foreach (LegObjectTimeout[] coins in this.AllCoins) {
-						foreach (LegObjectTimeout a in coins) {
-								a.Reset (false);
+						foreach (LegObjectTimeout coin in coins) {
+								coin.Reset (false);
 						}
 				}
 
-				foreach (ArcadeXPopup a in this.arcadeXes) {
-						a.Reset ();
+				foreach (ArcadeXPopup arcadeX in this.arcadeXes) {
+						arcadeX.Reset ();
 				}
 
 				foreach (ComboPopup combo in this.comboPopups) {
@@ -1066,19 +1066,19 @@ public AudioClip angry5 {
 						}
 				}
 
-				foreach (LegObjectTimeout a in coinPrefabs) {
-						if (a.IsInPool) {
-				a.Activate (pos, myCoinValue);
+				foreach (LegObjectTimeout coin in coinPrefabs) {
+						if (coin.IsInPool) {
+				coin.Activate (pos, myCoinValue);
 				// The scale is reset to the small start size before ScaleUpObject grows it, so a
 				// reused coin never keeps the size from its last use.
-				a.gameObject.transform.localScale = this.startCoinScale;
-								a.gameObject.transform.rotation = Quaternion.Euler (new Vector3 (Random.Range (-30, 30), Random.Range (-30, 30), Random.Range (-30, 30)));
+				coin.gameObject.transform.localScale = this.startCoinScale;
+								coin.gameObject.transform.rotation = Quaternion.Euler (new Vector3 (Random.Range (-30, 30), Random.Range (-30, 30), Random.Range (-30, 30)));
 								// The coin stays kinematic while PushObjectForward moves it by
 								// hand. Physics is switched back on only after it reaches its
 								// target.
-								a.gameObject.rigidbody.isKinematic = true;
-								StartCoroutine (this.ScaleUpObject (a.gameObject, coinTargetScale));
-								return a;
+								coin.gameObject.rigidbody.isKinematic = true;
+								StartCoroutine (this.ScaleUpObject (coin.gameObject, coinTargetScale));
+								return coin;
 						}
 				}
 
@@ -1115,9 +1115,9 @@ public AudioClip angry5 {
 			Object.DestroyObject (this.tmpMysteryBox.gameObject);
 			}
 
-		foreach (ArcadeXPopup a in this.arcadeXes) {
-						if (a != null && !a.IsInPool) {
-				EZAnimator.instance.Stop ( a );
+		foreach (ArcadeXPopup arcadeX in this.arcadeXes) {
+						if (arcadeX != null && !arcadeX.IsInPool) {
+				EZAnimator.instance.Stop ( arcadeX );
 						}
 		}
 	}
