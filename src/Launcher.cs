@@ -681,32 +681,32 @@ public class Launcher : MonoBehaviour {
 		
 		float maxAngle = 90.0f;
 	    float minAngle = -maxAngle;
-		float a; 
+		float dx; 
 		// Both branches give the same absolute horizontal distance. The sign is applied below,
 		// from the swipe direction.
 		if (Point1.x < Point2.x) {
-			a = Mathf.Abs(Point1.x - Point2.x);
+			dx = Mathf.Abs(Point1.x - Point2.x);
 		} else {
-			a = Mathf.Abs(Point2.x - Point1.x);
+			dx = Mathf.Abs(Point2.x - Point1.x);
 		}
 		
-		float b = Mathf.Abs(Point1.y - Point2.y);
-		// A purely horizontal swipe makes b zero, and Atan of infinity gives 90 degrees. Callers
+		float dy = Mathf.Abs(Point1.y - Point2.y);
+		// A purely horizontal swipe makes dy zero, and Atan of infinity gives 90 degrees. Callers
 		// only pass upward swipes, though.
-		float c = Mathf.Atan(a / b);
+		float angle = Mathf.Atan(dx / dy);
 		// Converts radians to degrees.
-		c *= 57.29578f;
+		angle *= 57.29578f;
         if (Point1.x > Point2.x) {
-            c *= -1;
+            angle *= -1;
         }
 		
-		if (c < minAngle) {
-			c = minAngle;
-		} else if (c > maxAngle) {
-			c = maxAngle;
+		if (angle < minAngle) {
+			angle = minAngle;
+		} else if (angle > maxAngle) {
+			angle = maxAngle;
 		}
 		
-	    return c;
+	    return angle;
 	}
 	#endregion
 	
