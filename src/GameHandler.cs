@@ -212,49 +212,49 @@ public class GameHandler : MonoBehaviour {
 			GameValues.minSoundDelayTime = 4.0f;
 			
 			//hard coded jank to support the new levels, YAY!
-			UnityEngine.Object temp;
+			UnityEngine.Object characterPrefab;
 			// Themed levels use the sitting character model and their own music. Any other name
 			// falls through to the standing model.
 			if(gameData.levelNameToLoad.Contains(GameValues.kitchenLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_suburbs3") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.officeLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_office_ambient1") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.xmasLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_xmas_ambient") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.beachLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_beach") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.gardenLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_nature3") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.golfLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_nature3") as AudioClip;
 			}
 			else if(gameData.levelNameToLoad.Contains(GameValues.halloweenLevel))
 			{
 				string sittingStr = "GameCharacters/Sitting/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(sittingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(sittingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_halloween") as AudioClip;
 				audio.volume = .72f;
                 // Set after the shared default of 4 above, so only the Halloween level uses the
@@ -264,13 +264,13 @@ public class GameHandler : MonoBehaviour {
 			else
 			{
 				string standingStr = "GameCharacters/Standing/"+gameData.outfitProperties.modelToUse;
-				temp = Resources.Load(standingStr, typeof(PlumberController));
+				characterPrefab = Resources.Load(standingStr, typeof(PlumberController));
 				backgroundMusic = Resources.Load("Sounds/l_mechanic1") as AudioClip;
 			}
 			
-			if(temp)
+			if(characterPrefab)
 			{
-				player = (PlumberController)Instantiate(temp);
+				player = (PlumberController)Instantiate(characterPrefab);
 				player.transform.position = new Vector3(levelCenter.position.x, levelCenter.position.y, levelCenter.position.z+player.zOffset);
 				// Turned 180 degrees so the character faces the launcher.
 				player.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
