@@ -123,7 +123,7 @@ public class PowerUp : MonoBehaviour
     {
         // Restore step one. For example, 12s left of a 30s duration gives 0.4 on the meter while
         // paused.
-        tmpPercent = powerupData.timeRemaining / duration;
+        pausedPercent = powerupData.timeRemaining / duration;
 
         // Twenty seconds ahead keeps elapsed time negative, so CheckForEnd keeps looping while
         // paused until StartPowerUpStep2.
@@ -287,7 +287,7 @@ public class PowerUp : MonoBehaviour
         }
     }
 
-    private float tmpPercent;
+    private float pausedPercent;
     public IEnumerator CheckForEnd()
     {
         var soundStarted = false;
@@ -336,7 +336,7 @@ public class PowerUp : MonoBehaviour
             }
             else
             {
-                UpdateProgressMeter(tmpPercent);
+                UpdateProgressMeter(pausedPercent);
             }
 
             yield return new WaitForSeconds(.1f);
