@@ -19,13 +19,13 @@ public class IgnoreCollisions : MonoBehaviour {
 		}
 	}
 	
-	void CheckColliders(Collider x) {
-		if(!x.enabled) {
-			x.enabled = true;
-			Physics.IgnoreCollision(this.collider, x);
-			x.enabled = false;
+	void CheckColliders(Collider other) {
+		if(!other.enabled) {
+			other.enabled = true;
+			Physics.IgnoreCollision(this.collider, other);
+			other.enabled = false;
 		} else {
-			Physics.IgnoreCollision(this.collider, x);
+			Physics.IgnoreCollision(this.collider, other);
 		}
 	}
 }
