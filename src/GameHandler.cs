@@ -413,7 +413,7 @@ public class GameHandler : MonoBehaviour {
 		StatsTracking.endTimedEvent(currentGameMode.ToString());
         int? score = null;
         if (this.currentGameMode != GameMode.None && this.currentGameMode != GameMode.Zen) {
-            score = (int?)this.gameData.currentGameSaveData.score;
+            score = this.gameData.currentGameSaveData.score;
         }
 		StatsTracking.EndGameSession(score);
 	}
@@ -1276,7 +1276,7 @@ public class GameHandler : MonoBehaviour {
 		if(gameOverSound == null)
 			gameOverSound = Resources.Load("Sounds/failTrombone") as AudioClip;
 		if(gameOverSound != null)
-			gameData.soundManager.PlaySound(null, gameOverSound as AudioClip);
+			gameData.soundManager.PlaySound(null, gameOverSound);
 		
 		string gameOverTxt = null;
 		

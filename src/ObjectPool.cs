@@ -525,7 +525,7 @@ public AudioClip angry5 {
 
 				activeProjectiles = new Projectile[maxProjectiles];
 
-				projectileParent = new GameObject ("ACTIVEPROJECTILES").transform as Transform;
+				projectileParent = new GameObject ("ACTIVEPROJECTILES").transform;
 				projectileParent.parent = transform;
 				projectileParent.position = poolLocation;
 				LoadProjectiles ();
