@@ -51,9 +51,7 @@ public class ProbablilityProperties : MonoBehaviour {
 		else
 			trophyColored = GameValues.storeItemRedColor + chanceForTrophy * -100f + "%";
 		
-		string strn = coinColored + "\n" + dollarColored + "\n" + trophyColored;
-		
-		return strn;
+		return coinColored + "\n" + dollarColored + "\n" + trophyColored;
     }
 
     public string GetDescription()

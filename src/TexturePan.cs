@@ -6,10 +6,6 @@ public class TexturePan : MonoBehaviour
 	public float startOffset = 0.3f;
 	private Material myMat;
 	
-	public TexturePan()
-	{
-	}
-	
 	private void Start()
 	{
 		this.myMat = this.renderer.material;
@@ -19,7 +15,6 @@ public class TexturePan : MonoBehaviour
 	{
 		// Offset follows Time.time rather than accumulating, so it stays the same however often
 		// FixedUpdate runs.
-		float num = Time.time * this.scrollSpeed;
-		this.myMat.mainTextureOffset = new Vector2(this.startOffset + num, 0f);
+		this.myMat.mainTextureOffset = new Vector2(this.startOffset + Time.time * this.scrollSpeed, 0f);
 	}
 }
