@@ -22,8 +22,7 @@ public class Projectile : ProjectileBase
     }
 
     /// <summary>
-    /// Declared but never read in this class; a crack hit scores 1 times the type's points
-    /// multiplier in HitCrack.
+    /// A crack hit scores this times the type's points multiplier (see HitCrack).
     /// </summary>
     private const int BUTT_CRACK_SCORE = 1;
     /// <summary>
@@ -483,7 +482,7 @@ public class Projectile : ProjectileBase
         }
         // update the gamehandler with value if it hasn't hit the floor yet
         if (myState == ProjectileState.Flying)
-            gameHandler.ShotMade(1 * GameValues.getProjectilePointsMultiplier(projectileType));
+            gameHandler.ShotMade(BUTT_CRACK_SCORE * GameValues.getProjectilePointsMultiplier(projectileType));
 
         // finally send the ball back to the launcher
         this.CheckInvokeAndCancel("Kill");
