@@ -2235,8 +2235,6 @@ public class GameHandler : MonoBehaviour {
 			
 			if(dropDollar > 0)
 			{
-				// The existing comment marks this as SetCoinValue, which saves as well as setting
-				// the value.
 				playerStats.SetCoinValue(dropDollar); // "SetCoinValues" save, doesn't just set... do not use DropDollar!!
                 Debug.Log("New Dollar Dropping? Current trophies = " + objectPool.currentTrophyCount);
                 
