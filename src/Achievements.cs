@@ -485,9 +485,9 @@ public class Achievements : MonoBehaviour
     public int GetNewAchievementCount()
     {
         if (KeychainPrefs.HasKey(newAchievementListKey)) {
-            string json = KeychainPrefs.GetString(newAchievementListKey);
+            string joined = KeychainPrefs.GetString(newAchievementListKey);
 
-            string[] split = json.Split (new char[] {','});
+            string[] split = joined.Split (new char[] {','});
             return split.Length;
         }
         return 0;
@@ -502,9 +502,9 @@ public class Achievements : MonoBehaviour
         List<string> codes = new List<string>();
         if (KeychainPrefs.HasKey(newAchievementListKey))
         {
-            string json = KeychainPrefs.GetString(newAchievementListKey);
+            string joined = KeychainPrefs.GetString(newAchievementListKey);
 
-            string[] split = json.Split (new char[] {','});
+            string[] split = joined.Split (new char[] {','});
             codes = new List<string>(split);
         }
         codes.Add(achievementCode);
@@ -514,9 +514,9 @@ public class Achievements : MonoBehaviour
     public bool IsNewAchievement(string achieveCode)
     {
         if (KeychainPrefs.HasKey(newAchievementListKey)) {
-            string json = KeychainPrefs.GetString(newAchievementListKey);
+            string joined = KeychainPrefs.GetString(newAchievementListKey);
             
-            string[] split = json.Split (new char[] {','});
+            string[] split = joined.Split (new char[] {','});
             List<string> codes = new List<string>(split);
             return codes.Contains(achieveCode);
         }
@@ -572,13 +572,13 @@ public class Achievements : MonoBehaviour
     /// </summary>
     public void UpdateUsedProjectiles(string projType)
     {
-        string jsonList = String.Empty;
+        string joinedList = String.Empty;
         if (KeychainPrefs.HasKey(usedProjectilesKey))
         {
-            jsonList = KeychainPrefs.GetString(usedProjectilesKey);
+            joinedList = KeychainPrefs.GetString(usedProjectilesKey);
         }
 
-        string[] split = jsonList.Split (new char[] {','});
+        string[] split = joinedList.Split (new char[] {','});
         List<string> projsUsed = new List<string>(split);
         List<string> cleanList = new List<string>();
         foreach (string proj in projsUsed)
@@ -609,13 +609,13 @@ public class Achievements : MonoBehaviour
     /// </summary>
     public void UpdateUsedOutfits(string outfit)
     {
-        string jsonList = String.Empty;
+        string joinedList = String.Empty;
         if (KeychainPrefs.HasKey(usedOutfitsKey))
         {
-            jsonList = KeychainPrefs.GetString(usedOutfitsKey);
+            joinedList = KeychainPrefs.GetString(usedOutfitsKey);
         }
         
-        string[] split = jsonList.Split (new char[] {','});
+        string[] split = joinedList.Split (new char[] {','});
         List<string> outfitsUsed = new List<string>(split);
         List<string> cleanList = new List<string>();
         foreach (string used in outfitsUsed)
