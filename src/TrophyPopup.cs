@@ -70,7 +70,7 @@ public class TrophyPopup : PopupBase {
         trophyCamera.orthographicSize = 4.9f;
     }
     
-    private float activeTransform;
+    private float dotX;
     
     
     private int numCollections;
@@ -108,7 +108,7 @@ public class TrophyPopup : PopupBase {
             
             // Start half the row width left of activeDot. Each dot adds 0.35 before it is placed,
             // so with 4 collections the dots land at x-0.35, x, x+0.35 and x+0.7.
-            activeTransform = activeDot.transform.position.x - 
+            dotX = activeDot.transform.position.x - 
                 ((collectionTracker.Collections.Count / 2f) * 0.35f);
             
             currWallIndex = 0;
@@ -138,10 +138,10 @@ public class TrophyPopup : PopupBase {
                 //Add the UIListItemContainer to the UIScrollList
                 scrollWall.AddItem(tempContainer);
                 
-                activeTransform += 0.35f;
+                dotX += 0.35f;
                 
                 //Calculate the x position for the dots
-                tempDot.transform.position = new Vector3(activeTransform, 
+                tempDot.transform.position = new Vector3(dotX, 
                     activeDot.transform.position.y, 
                     activeDot.transform.position.z);
                 
