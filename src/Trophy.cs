@@ -716,9 +716,9 @@ public class Trophy : MonoBehaviour {
 			if(thisTrophyUnlocks != null && !GameValues.LoadItemUnlocked(thisTrophyUnlocks.unlockItemName)) {
 				//Add the ability to unlock this trophy
 				//Open up a unlock popup
-				Object popUp = Resources.Load("LockedIcon/LockedIconButton", typeof(GameObject)); 
+				Object lockedButtonPrefab = Resources.Load("LockedIcon/LockedIconButton", typeof(GameObject)); 
 				
-				lockedItemButton = (GameObject)Instantiate(popUp, gameObject.transform.position, Quaternion.identity); 
+				lockedItemButton = (GameObject)Instantiate(lockedButtonPrefab, gameObject.transform.position, Quaternion.identity); 
 				lockedItemButton.layer = gameObject.layer;
 				// Parenting keeps the button moving with the trophy. The offset below is applied
 				// in world space.

@@ -87,8 +87,8 @@ public class TrophyShelf : MonoBehaviour {
             
             if(trophyCount >= 10) {//Numbers bigger than 1 digit are cut off, need to expand the frame and just this way negative scale doesnt work
                 // The frame is the first SpriteRoot found under the label.
-                GameObject temp = trophyText.gameObject.GetComponentInChildren<SpriteRoot>().gameObject;
-                temp.transform.localScale = new Vector3(1.35f, 1.0f, 1.0f);
+                GameObject frame = trophyText.gameObject.GetComponentInChildren<SpriteRoot>().gameObject;
+                frame.transform.localScale = new Vector3(1.35f, 1.0f, 1.0f);
                 
                 Vector3 temppos = trophyText.transform.localPosition;
                 temppos.x -= 0.07f;
