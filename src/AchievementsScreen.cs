@@ -13,16 +13,16 @@ public class AchievementsScreen : MonoBehaviour
 		Achievements achievements = Achievements.GetInstance();
 		achievements.CheckAchievementProgress();
 		float y = 5f;
-		foreach (Achievements.AchievementDetails a in Achievements.KEY_TO_ACHIEVEMENT.Values)
+		foreach (Achievements.AchievementDetails achievement in Achievements.KEY_TO_ACHIEVEMENT.Values)
 		{
 			// Progress is the percent CheckAchievementProgress stores under the code; done at 100.
-			float percent = KeychainPrefs.GetFloat(a.code);
+			float percent = KeychainPrefs.GetFloat(achievement.code);
 			bool done = percent >= 100;
 			SpriteText line = (SpriteText)Instantiate(linePrefab);
 			line.transform.parent = transform;
 			line.transform.localPosition = new Vector3(0, y, 1f);
-			line.Text = a.name + " - " + (done ? a.oldDesc : a.newDesc) + " - " + Mathf.Round(percent) + "%"
-				+ (achievements.IsNewAchievement(a.code) ? " (new)" : "");
+			line.Text = achievement.name + " - " + (done ? achievement.oldDesc : achievement.newDesc) + " - " + Mathf.Round(percent) + "%"
+				+ (achievements.IsNewAchievement(achievement.code) ? " (new)" : "");
 			y -= 0.18f;
 		}
 		achievements.ResetNewAchievementCount();
