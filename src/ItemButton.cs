@@ -207,16 +207,16 @@ public class ItemButton : MonoBehaviour
 		switch(state)
 		{
 		case DEFAULT_STATE:
-			button.SetToggleState(0);
+			button.SetToggleState(DEFAULT_STATE);
 			buyText.renderer.enabled = false;
 			buttonIconSprite.gameObject.active = true;
 			break;
 		case BUY_STATE:
-			button.SetToggleState(2);
+			button.SetToggleState(BUY_STATE);
 			buyText.renderer.enabled = true;
 			break;
 		case EQUIPPED_STATE:
-			button.SetToggleState(1);
+			button.SetToggleState(EQUIPPED_STATE);
 			buyText.renderer.enabled = false;
 			buttonIconSprite.gameObject.active = true;
 			break;

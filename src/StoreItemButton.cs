@@ -163,7 +163,7 @@ public class StoreItemButton : MonoBehaviour, System.IComparable
 
     public void SwitchToDefaultState()
     {
-        button.SetToggleState(0);
+        button.SetToggleState((int)StoreItemButtonState.Default);
         lockedImage.SetSize(0, 0);
         itemImage.SetSize(itemImageOriginalSize.x, itemImageOriginalSize.y);
         if(buyableProperties.isPurchased)
@@ -178,7 +178,7 @@ public class StoreItemButton : MonoBehaviour, System.IComparable
 
     public void SwitchToEquipedState()
     {
-        button.SetToggleState(1);
+        button.SetToggleState((int)StoreItemButtonState.Equiped);
         lockedImage.SetSize(0, 0);
         itemImage.SetSize(itemImageOriginalSize.x, itemImageOriginalSize.y);
         ShowPrice(false);
@@ -186,7 +186,7 @@ public class StoreItemButton : MonoBehaviour, System.IComparable
 
     public void SwitchToBuyState()
     {
-        button.SetToggleState(2);
+        button.SetToggleState((int)StoreItemButtonState.Buy);
         lockedImage.SetSize(0, 0);
         itemImage.SetSize(0, 0);
         ShowPrice(true);
