@@ -506,11 +506,11 @@ public class StorePopup : PopupBase
         }
 
         //if we can fit less than the items in the scroll up event spot in one, remove prev and next buttons
-        if (selectedItemScrollListNumOfCols <= 3)
+        if (selectedItemScrollListNumOfCols <= selectedItemScrollListColsPerPage)
         {
             prevPageButton.gameObject.SetActiveRecursively(false);
             nextPageButton.gameObject.SetActiveRecursively(false);
-            if (selectedItemScrollListNumOfCols == 3)
+            if (selectedItemScrollListNumOfCols == selectedItemScrollListColsPerPage)
             {
                 selectedItemScrollList.ScrollToItem(1, 0);
             }
@@ -691,8 +691,8 @@ public class StorePopup : PopupBase
     private void CheckScrollPositions() {
         // The prev and next buttons are disabled within 5% of either scroll end. Both are disabled
         // when everything fits on one page, which is 3 columns or fewer.
-        UpdatePrevNextButtons(selectedItemScrollList.ScrollPosition > 0.05 && selectedItemScrollListNumOfCols > 3,
-            selectedItemScrollList.ScrollPosition < 0.95 && selectedItemScrollListNumOfCols > 3);
+        UpdatePrevNextButtons(selectedItemScrollList.ScrollPosition > 0.05 && selectedItemScrollListNumOfCols > selectedItemScrollListColsPerPage,
+            selectedItemScrollList.ScrollPosition < 0.95 && selectedItemScrollListNumOfCols > selectedItemScrollListColsPerPage);
     }
 
     private IEnumerator PageButtonScroll(int pages)
@@ -709,7 +709,7 @@ public class StorePopup : PopupBase
 		// Aims at the middle column of the target page, 3 columns per page plus 1. The result is
 		// then clamped to a valid container index, so paging past either end stops at the first or
 		// last container.
-		int item = nextPage * 3 + 1;
+		int item = nextPage * selectedItemScrollListColsPerPage + 1;
 				
 		if(item >= selectedItemScrollList.Items.Count)
 		{
