@@ -212,7 +212,7 @@ public class ItemsList : MonoBehaviour {
 				//Each container should only care about vertical alignment, since horizontal is scrollable
 				UIListItemContainer buttonsContainer = PositionButtonsIntoContainer(lastButton, itemButton);
 				//place the container - this will call PositionItems
-				itemScrollList.AddItem((IUIListObject) buttonsContainer);
+				itemScrollList.AddItem(buttonsContainer);
 			}
 		 	//if current index is even && last item
 			else if (currentStoreItemNum+1 >= storeItems.Count) {
@@ -220,7 +220,7 @@ public class ItemsList : MonoBehaviour {
 				// own on the top row. For example, 5 items give containers (0,1), (2,3), (4).
 				UIListItemContainer buttonsContainer = PositionButtonsIntoContainer(itemButton, null);
 				//place the container - this will call PositionItems
-				itemScrollList.AddItem((IUIListObject) buttonsContainer);
+				itemScrollList.AddItem(buttonsContainer);
 			}
 			// Kept so the next odd index can pair with it as the top button.
 			lastButton = itemButton;

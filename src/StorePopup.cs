@@ -417,7 +417,7 @@ public class StorePopup : PopupBase
             Debug.Log("Checking for downloadable content " + path);
             FileStream fs = new FileStream(path, FileMode.Open);
             byte[] data = new byte[fs.Length];
-            fs.Read(data, 0, (int) data.Length);
+            fs.Read(data, 0, data.Length);
             fs.Close();
 
             AssetBundleCreateRequest request = AssetBundle.CreateFromMemory(data);
@@ -563,13 +563,11 @@ public class StorePopup : PopupBase
             }
         }
 		
-		int i1 = i;
-		
 		// Only odd indices build a container, pairing the previous item (top) with this one
 		// (bottom). This depends on storeItemButtons[i-1] having been added by the previous call,
 		// so addButton must run in ascending index order, once per index, starting from an empty
 		// list.
-		if(i1 % 2 != 0)
+		if(i % 2 != 0)
 		{
 			UIListItemContainer container = PositionButtonsIntoContainer(storeItemButtons[i-1], item);
 			selectedItemScrollList.AddItem(container);
