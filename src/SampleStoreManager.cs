@@ -223,10 +223,10 @@ public class SampleStoreManager : StoreManager
         // selects the female category.
         if (gameData.selectedStoreButtons.outfitButton != null)
         {
-            var doos = Resources.LoadAll(STORE_ROOT_PATH() + CategoryType.OutfitsFemale, typeof(EquipableItem));
-            foreach (var doo in doos)
+            var femaleOutfits = Resources.LoadAll(STORE_ROOT_PATH() + CategoryType.OutfitsFemale, typeof(EquipableItem));
+            foreach (var femaleOutfit in femaleOutfits)
             {
-                if (((EquipableItem)doo).name == gameData.selectedStoreButtons.outfitButton)
+                if (((EquipableItem)femaleOutfit).name == gameData.selectedStoreButtons.outfitButton)
                 {
                     return CategoryType.OutfitsFemale;
                 }
