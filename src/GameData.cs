@@ -227,11 +227,11 @@ public class GameData : MonoBehaviour {
                 if (GameValues.localPushMode == 1 || GameValues.localPushMode == 0) //or full bomb regen
                 {
                     AndroidNotification newNotification = new AndroidNotification();
-                    DateTime jan1970 = DateTime.UtcNow;
-                    jan1970 = jan1970.AddSeconds(numSeconds);
+                    DateTime notifyDate = DateTime.UtcNow;
+                    notifyDate = notifyDate.AddSeconds(numSeconds);
                     // The notify time is in milliseconds since the Unix epoch. The cast applies to
                     // TotalSeconds before multiplying by 1000, so fractional seconds are dropped.
-                    newNotification.notifyTime = (long)(jan1970 - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds * 1000;
+                    newNotification.notifyTime = (long)(notifyDate - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds * 1000;
                     newNotification.notificationId = 1;
                     newNotification.title = "Plumber Crack";
                     newNotification.alertBody = "You have "+ GameValues.bombRegenMaxBombs + " bombs! Take another crack at it!";
@@ -307,16 +307,15 @@ public class GameData : MonoBehaviour {
             // gone backward.
             if (GameValues.GetCurrentBombCount() < GameValues.bombRegenMaxBombs && KeychainPrefs.HasKey(GameValues.bombRegenLastTimePlayed) && currTime > lastPlayed)
             {
-                // Despite the name, this is a bomb count: elapsed seconds divided by the offline
-                // interval, rounded down.
-                int numSecs = (int)((currTime - lastPlayed) / GameValues.bombRegenTimeOffline);                
+                // Elapsed seconds divided by the offline interval, rounded down.
+                int offlineBombs = (int)((currTime - lastPlayed) / GameValues.bombRegenTimeOffline);                
                 // This clamps the count to the room left. For example, a max of 5 with 3 held and
                 // 4 earned gives 2.
-                numSecs = ((GameValues.GetCurrentBombCount() + numSecs) > GameValues.bombRegenMaxBombs ? (GameValues.bombRegenMaxBombs - GameValues.GetCurrentBombCount()) : numSecs);                
+                offlineBombs = ((GameValues.GetCurrentBombCount() + offlineBombs) > GameValues.bombRegenMaxBombs ? (GameValues.bombRegenMaxBombs - GameValues.GetCurrentBombCount()) : offlineBombs);                
 
-                IncrementBombs(numSecs);
+                IncrementBombs(offlineBombs);
 
-                numNewBombs += numSecs;
+                numNewBombs += offlineBombs;
             }
 
             // Comeback bonuses are not capped by the max, so they can push the count above
