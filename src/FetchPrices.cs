@@ -89,23 +89,22 @@ public class FetchPrices : MonoBehaviour {
 	}
 
 	float LastDownloadTime() {
-		float fl = 0;
+		float downloadTime = 0;
 		if (PlayerPrefs.HasKey(lastSuccessfulDownloadKey)) {
-			fl = PlayerPrefs.GetFloat(lastSuccessfulDownloadKey);
+			downloadTime = PlayerPrefs.GetFloat(lastSuccessfulDownloadKey);
 		}
-		return fl;
+		return downloadTime;
 	}
 
 	void StartDownloadIfNeeded(bool fullBootup) {
 
-		// Despite the name, this holds the time of the last successful download; 0 means no
-		// download has ever succeeded.
-		float delta = LastDownloadTime();
+		// 0 means no download has ever succeeded.
+		float lastDownload = LastDownloadTime();
 
 		float now = GameValues.CurrentUnixTime();
 
 		// Abs also covers a device clock set backwards, where now is earlier than the saved time.
-		if (fullBootup || delta == 0 || Mathf.Abs(now - delta) > minTimeBetweenDownloads) {
+		if (fullBootup || lastDownload == 0 || Mathf.Abs(now - lastDownload) > minTimeBetweenDownloads) {
 			DownloadLatest();
 		}
 	}
