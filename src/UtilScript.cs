@@ -112,14 +112,14 @@ public class UtilScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Seconds from the fixed reference in time2 to useTime, negative when useTime is earlier. The
+    /// Seconds from the fixed reference epoch to useTime, negative when useTime is earlier. The
     /// reference has unspecified Kind, and the subtraction compares ticks with no time zone
     /// conversion.
     /// </summary>
     public static float UnixTime(DateTime useTime)
     {
-        DateTime time2 = new DateTime(0x7b2, 1, 1, 0, 0, 0, 0);
-        return (float)(useTime - time2).TotalSeconds;
+        DateTime epoch = new DateTime(0x7b2, 1, 1, 0, 0, 0, 0);
+        return (float)(useTime - epoch).TotalSeconds;
     }
 
     //Logging methods with test sensitivity to turn on and off easily
@@ -213,8 +213,8 @@ public class UtilScript : MonoBehaviour
             denominator = 1000000;
             largeNumSuffix = "M";
 
-            int tmp1 = (intValue * shiftBy) / denominator;
-            number = tmp1 / (float)shiftBy;
+            int millions = (intValue * shiftBy) / denominator;
+            number = millions / (float)shiftBy;
             
             string text = string.Empty;
             if (number > 0f)
@@ -223,8 +223,8 @@ public class UtilScript : MonoBehaviour
             }
             int moduledInt = intValue % 1000000;
             denominator = 1000;
-            int tmp2 = (moduledInt * shiftBy) / denominator;
-            number = tmp2 / (float)shiftBy;
+            int thousands = (moduledInt * shiftBy) / denominator;
+            number = thousands / (float)shiftBy;
             text = text + number + "K";
 
             return text;
