@@ -13,9 +13,9 @@ public class DownloadService : Service
     {
     }
 
-    public void download(string url, string p)
+    public void download(string url, string filePath)
     {
-        path = p;
+        path = filePath;
         if (path == null)
         {
             path = Application.persistentDataPath + "/" + url.Substring(url.LastIndexOf("/") + 1);
