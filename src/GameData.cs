@@ -325,14 +325,14 @@ public class GameData : MonoBehaviour {
                 float oneDay = 86400;
 
                 //Comeback Window 1
-                if (GameValues.daysTillComebackBombs1 > 0 && currTime > lastPlayed + oneDay * (float)GameValues.daysTillComebackBombs1)//Context for the second inequality is that if last played was 27 hours ago, it will be in the comeback window
+                if (GameValues.daysTillComebackBombs1 > 0 && currTime > lastPlayed + oneDay * GameValues.daysTillComebackBombs1)//Context for the second inequality is that if last played was 27 hours ago, it will be in the comeback window
                 {
                     numNewBombs += GameValues.bombsForComingBack;
                     IncrementBombs(GameValues.bombsForComingBack);
                 }
 
                 //Comeback window 2
-                if (GameValues.daysTillComebackBombs2 > 0 && currTime > lastPlayed + oneDay * (float)GameValues.daysTillComebackBombs2)
+                if (GameValues.daysTillComebackBombs2 > 0 && currTime > lastPlayed + oneDay * GameValues.daysTillComebackBombs2)
                 {
                     numNewBombs += GameValues.bombsForComingBack;
                     IncrementBombs(GameValues.bombsForComingBack);
