@@ -103,11 +103,11 @@ public class GameHost : IDisposable
 	// Runs one command line and returns what it printed.
 	public string Execute(string commandLine)
 	{
-		string[] a = (commandLine ?? "").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		if (a.Length == 0)
+		string[] words = (commandLine ?? "").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
 			return "";
-		string cmd = a[0].ToLowerInvariant();
-		string rest = a.Length > 1 ? commandLine.Trim().Substring(a[0].Length).Trim() : "";
+		string cmd = words[0].ToLowerInvariant();
+		string rest = words.Length > 1 ? commandLine.Trim().Substring(words[0].Length).Trim() : "";
 		changes.Length = 0;
 		try
 		{
@@ -119,10 +119,10 @@ public class GameHost : IDisposable
 				Settle();
 				break;
 			case "touch":
-				Touch(V(a, 1));
+				Touch(V(words, 1));
 				break;
 			case "swipe":
-				Swipe(V(a, 1), V(a, 3), F(a, 5));
+				Swipe(V(words, 1), V(words, 3), F(words, 5));
 				break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
@@ -132,7 +132,7 @@ public class GameHost : IDisposable
 				Settle();
 				break;
 			case "wait":
-				Frames(Mathf.RoundToInt(F(a, 1) / Dt));
+				Frames(Mathf.RoundToInt(F(words, 1) / Dt));
 				break;
 			case "pause":
 				EngineHost.SendApplicationPause(true);
@@ -170,14 +170,14 @@ public class GameHost : IDisposable
 		return changes.ToString();
 	}
 
-	static float F(string[] a, int i)
+	static float F(string[] words, int i)
 	{
-		return float.Parse(a[i], CultureInfo.InvariantCulture);
+		return float.Parse(words[i], CultureInfo.InvariantCulture);
 	}
 
-	static Vector2 V(string[] a, int i)
+	static Vector2 V(string[] words, int i)
 	{
-		return new Vector2(F(a, i), F(a, i + 1));
+		return new Vector2(F(words, i), F(words, i + 1));
 	}
 
 	// A few frames for what a command sets off; passing through "Load" runs on to the next scene.
